@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class NativeReviewRequest
+{
+    public static void RequestReview()
+    {
+		#if UNITY_IOS && !ANDROID 
+        UnityEngine.iOS.Device.RequestStoreReview();
+		#endif
+    }
+}
