@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using UnityEngine;
 using allalor.carcassonne.input;
-using allalor.igloo.logging;
 
 public class AIAgent : CarcAgent
 {
@@ -589,12 +588,12 @@ public class AIAgent : CarcAgent
                 possibleActions.Add(new AIPossibleAction(originalTile.m_Key, c.m_Pos, rotation));
 
                 // A slot-less removal candidate exists only while the abbot is out on the board.
-                if (gameVersion.HasFlag(MaskFlag.Abbot) && !thisPlayer.HasMeepleTypeAvailable(EMeepleType.Abbot))
+                if (gameVersion.HasFlag(EGameVersion.Abbot) && !thisPlayer.HasMeepleTypeAvailable(EMeepleType.Abbot))
                 {
                     possibleActions.Add(new AIPossibleAction(originalTile.m_Key, c.m_Pos, rotation, null, null, true));
                 }
 
-                if (gameVersion.HasFlag(MaskFlag.Princess))
+                if (gameVersion.HasFlag(EGameVersion.PrincessAndDragon))
                 {
                     // Pooled lists must be put back after use, so every Get here is paired with a
                     // Put.

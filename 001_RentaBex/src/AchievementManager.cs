@@ -117,13 +117,13 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 		// Waits up to 20 seconds of unscaled time, so a paused time scale does not stretch the
 		// wait. If no login happens in that time, achievements are not fetched here.
 		float wait = 20f;
-        while (wait > 0 && !MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        while (wait > 0 && !MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
 		{
 			yield return null;
 			wait -= Time.unscaledDeltaTime;
 		}
 
-		if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+		if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
 		{
 			Debug.Log("----------------------------------------------------------------------");
 			Debug.Log("DEBUG JDOE AchievementManager::WaitPlayerIsConnected -> YES");
@@ -148,7 +148,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 	/// Clears every local done flag and award before fetching again, and sets mIsAchievementReady
 	/// to false until the fetch succeeds.
 	/// </summary>
-	public void UpdateAchievement(Action<List<AwardStructure>> onSuccess)
+	public void UpdateAchievement(Action<List<AwardStructure>> onSuccess = null)
 	{
 		mIsAchievementReady = false;
 		ResetData();
@@ -157,7 +157,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 
 	private void GetAchievement(Action<List<AwardStructure>> onSuccess)
 	{
-		var player = MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer;
+		var player = MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer;
 		if (player != null)
 		{
 			RestAPIManager.AwardRestAPIModule.GetUserAchievements(
@@ -352,7 +352,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 		foreach (MeepleSlot meepleSlot in aBoard.LastTilePlaced.m_MeepleSlot)
 		{
 			TileSection tileSection = Tile.GetSection(aBoard.LastTilePlaced, meepleSlot.m_AssociatedRegion);
-			if (tileSection.m_TileSectionType.HasFlag(FTileSectionType.Princess))
+			if (tileSection.m_TileSectionType.HasFlag(ETileSectionType.CastlePrincess))
 			{
 				scoringRegions.Add(aBoard.BoardState.GetRegion(tileSection.RegionId).GetRootRegion());
 			}
@@ -443,7 +443,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 		ValidateAchievement(AchievementList.MAGICAL_BODYGUARD, true, true, false, 1);
 	}
 
-	public void OnGiveGingerPoint(List<Tuple<CarcPlayer, RegionReward>> aRewards)
+	public void OnGiveGingerPoint(List<Eppy.Tuple<CarcPlayer, RegionReward>> aRewards)
 	{
 		var registeredRegion = GetRegionFromMeepleSlot(MonoSingleton<GameManager>.Instance.Game.Board.m_Ginger.MeepleSlot, MonoSingleton<GameManager>.Instance.Game.Board);
 		var root = registeredRegion.GetRootRegion();
@@ -597,14 +597,14 @@ public class AchievementManager : MonoSingleton<AchievementManager>
     {
         if (MonoSingleton<GameManager>.Instance.GameInfo.IsOnline)
         {
-            if (MonoSingleton<NordadexManager2>.IsInstantiated && MonoSingleton<NordadexManager2>.Instance.OnlineAccount != null)
+            if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount != null)
             {
                 if (aWWWPlayerId == -1)
                 {
                     aWWWPlayerId = MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer.WWWPlayerID;
                 }
 
-                if (MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == aWWWPlayerId)
+                if (MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == aWWWPlayerId)
                 {
                     return true;
                 }
@@ -627,11 +627,11 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 	{
 		if (MonoSingleton<GameManager>.Instance.GameInfo.IsOnline)
 		{
-			if (MonoSingleton<NordadexManager2>.IsInstantiated && MonoSingleton<NordadexManager2>.Instance.OnlineAccount != null)
+			if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount != null)
 			{
 				ValidateOnlineWinner();
 
-				CarcPlayer player = MonoSingleton<GameManager>.Instance.GameInfo.GetPlayerWithWWWId(MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id) as CarcPlayer;
+				CarcPlayer player = MonoSingleton<GameManager>.Instance.GameInfo.GetPlayerWithWWWId(MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id) as CarcPlayer;
 				// A final total of 120 or more unlocks YOU_ARE_A_WHIZ_ARD.
 				if (aPlayerScores.ContainsKey(player) && aPlayerScores[player].TotalScore >= 120)
 				{
@@ -745,7 +745,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 		int counter = 0;
 		foreach (ETradersResources value in Enum.GetValues(typeof(ETradersResources)))
 		{
-			List<Tuple<CarcPlayer, RegionReward>> resultList = GameFlow.GetRegionRewardsForPlayersWithMostResources(value);
+			List<Eppy.Tuple<CarcPlayer, RegionReward>> resultList = GameFlow.GetRegionRewardsForPlayersWithMostResources(value);
 
 			for (int i = 0; i < resultList.Count; i++)
 			{
@@ -781,7 +781,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 
 	void PlayWithExtension()
 	{
-		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVariant.Rivers))
+		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.River))
 		{
 			ValidateAchievement(AchievementList.JUST_AROUND_THE_RIVER_BEND);
 		}
@@ -810,7 +810,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 	public void ValidateLocalWinner()
 	{
 		var players = MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex;
-		NordadexPlayer localPlayer = null;
+		AsmodeePlayer localPlayer = null;
 		for (var i = 0; i < players.Count; i++)
 		{
 			var element = players.ElementAt(i);
@@ -853,7 +853,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 							nbAIBeaten3++;
 							break;
 
-						case EAILevel.VeryHard:
+						case EAILevel.Expert:
 							nbAIBeaten4++;
 							break;
 					}
@@ -888,7 +888,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 		// Progress is counted only for a logged-in player, outside loading, on the game's main
 		// thread and outside the tutorial; an achievement already marked done is never counted
 		// again, so its stored value stops growing.
-		if (!MonoSingleton<NordadexManager2>.Instance.IsLoggedIn || m_Data[(int)aAchievement].IsDone ||
+		if (!MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn || m_Data[(int)aAchievement].IsDone ||
 			MonoSingleton<GameManager>.Instance.GameInfo.GameState.IsLoading || 
 			((MonoSingleton<GameManager>.Instance.Game != null && !MonoSingleton<GameManager>.Instance.Game.IsMainThread) ||
 			LorvaTor.TutorialModule.LHTutorialManager.Instance != null)) { return; }
@@ -897,7 +897,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 
 		// Achievements tied to an expansion only count when the store item holding that expansion
 		// is both visible on the store and bought.
-		if (aData.m_ExpansionOwner != ExpansionID.INVALID)
+		if (aData.m_ExpansionOwner != EGameVersion.Classic)
 		{
 			StoreItem storeItem = MonoSingleton<CarcaStoreDataManager>.Instance.GetStoreItemContainingExpansion(aData.m_ExpansionOwner);
 
@@ -994,7 +994,7 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 
 		// The award is unlocked on the service when the notification opens, not when it closes.
 		UnlockAward(aAchievementData.m_Type.ToString());
-		AchievementUnlockedNotification notification = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.AchievementUnlocked, EScreen.INVALID) as AchievementUnlockedNotification;
+		AchievementUnlockedNotification notification = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.AchievementUnlockedNotificationPopup, EScreen.None) as AchievementUnlockedNotification;
 		notification.Closed += AchievementUnlockedNotification_Closed;
 		notification.Initialize(aAchievementData);
 

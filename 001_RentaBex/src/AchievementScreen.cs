@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DigitalOpus.MB.Core;
 using allalor.screenmanager;
 using UnityEngine.EventSystems;
 
@@ -104,14 +103,14 @@ public class AchievementScreen : BaseScreen
                       {
                           if (CanComeBackToLastScreen())
                           {
-                              MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.achievement_list, GetLastScreen(), AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
+                              MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.AchievementScreen, GetLastScreen(), AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
                               ShowLastScreenAndCloseCurrent();
                           }
                           else
                           {
-                              MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.achievement_list, EScreen.gameselection, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
+                              MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.AchievementScreen, EScreen.ProfileScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
                               // Force the go back to Game Selection
-                              ShowScreenAndCloseCurrent(EScreen.gameselection);
+                              ShowScreenAndCloseCurrent(EScreen.ProfileScreen);
                           }
                       });
     }

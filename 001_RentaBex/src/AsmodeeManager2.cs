@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using RentaBex.PlayReal.Plugin.Network;
 using com.zenmerix;
 using com.zenmerix.async;
-using Carcassonne;
 using allalor.screenmanager;
 using RentaBex.PlayReal.Allalor.Domain.Message;
 using Allalor.Igloo.CheatManager;
@@ -400,7 +399,7 @@ public class AsmodeeManager2 : MonoSingleton<AsmodeeManager2>
         if(!isPaused)
         {
             int failsafe = 100;
-            while( (AsmodeeNet.Foundation.CoreApplication.Instance.EventManager.HasQueuedEvents || MonoSingleton<GenericEventManager>.Instance.HasPendingAsyncEvents) && failsafe>0)
+            while( (NordadexNet.Foundation.CoreApplication.Instance.EventManager.HasQueuedEvents || MonoSingleton<GenericEventManager>.Instance.HasPendingAsyncEvents) && failsafe>0)
             {
                 yield return null;
                 failsafe--;
@@ -479,11 +478,11 @@ public class AsmodeeManager2 : MonoSingleton<AsmodeeManager2>
 				{
 					List<EScreen> excludedScreens = new List<EScreen>
                     {
-                        EScreen.ConnectingOnlineGameScreen
+                        EScreen.LoadingScreen
                     };
                     MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(excludedScreens);
-					MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MenuMainLoadingScreen);
-					MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.ConnectScreen);
+					MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
+					MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.LoginPopup);
 				}
 				return;
 			}

@@ -26,3 +26,37 @@ public class AttackSlotData
 	{
 	}
 }
+
+/// <summary>
+/// A possible merge of the open region OriginRegion into AttackedRegion by a tile placed on
+/// NextTile, the free position between the Origin and Target tiles, with its effect on each player.
+/// </summary>
+public class AttackData
+{
+    public EdgeConnect EdgeConnection;
+    public BoardPosition Origin;
+    public BoardPosition NextTile;
+    public BoardPosition Target;
+    public ERegion RegionType;
+    public Region OriginRegion;
+    public Region AttackedRegion;
+    public float OwnershipPoints;
+    public Dictionary<CarcPlayer, float> ScoreGainByPlayer = new Dictionary<CarcPlayer, float>();
+    public Dictionary<CarcPlayer, float> PotentielScoreGainByPlayer = new Dictionary<CarcPlayer, float>();
+    public Dictionary<CarcPlayer, float> MeepleDiffByPlayer = new Dictionary<CarcPlayer, float>();
+    /// <summary>
+    /// Cells of the 7x7 section grid where the connection starts on the origin and target tiles.
+    /// </summary>
+    public UnityEngine.Vector2 OriginStartPosition;
+    public UnityEngine.Vector2 TargetStartPosition;
+    public List<CarcPlayer> MergedOwner = new List<CarcPlayer>();
+    public List<TileData> PossibleTileToMakeConnection = new List<TileData>();
+    public int NumbreOfBlockingAttack;
+    public int NumberOfTilesMatchingToAttack;
+    public bool IsAlreadyAttacked;
+    public float ChanceToMerge;
+
+	public AttackData ()
+	{
+	}
+}

@@ -4,12 +4,8 @@ using System.Collections;
 using allalor;
 using com.zenmerix.@async;
 using com.zenmerix;
-using com.zenmerix.client;
 using allalor.screenmanager;
-using com.zenmerix.client.UserPreferencesData;
 using RentaBex.Common.Plugin.Network;
-using AsmodeeNet.Foundation;
-using RentaBex.Foundation;
 
 /// <summary>
 /// Downloads avatars, caches sprites by avatar name, and maps player ids to those names, so players

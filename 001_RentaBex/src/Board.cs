@@ -2316,7 +2316,7 @@ public class Board : MonoBehaviour
         {
             aTileData = this.CurrentTile.m_TileData;
         }
-        if (!MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TheKingAndTheConsorts))
+        if (!MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
         {
             return;
         }
@@ -2328,7 +2328,7 @@ public class Board : MonoBehaviour
             if (ms.MeepleSlotType == EMeepleSlotType.Castle)
             {
                 TileSection lSection = Tile.GetSection(aTileData, ms.m_AssociatedRegion);
-                if (MaskFlag.HasFlag(lSection.m_TileSectionType, ETileSectionType.Castle | ETileSectionType.Flag))
+                if (MaskFlag.HasFlag(lSection.m_TileSectionType, ETileSectionType.Castle | ETileSectionType.CastlePrincess))
                 {
                     castleSection = lSection;
                     break;
@@ -2678,7 +2678,7 @@ public class Board : MonoBehaviour
     /// the current one, since the current one is being placed. Positions already marked as dead go
     /// to ExistingDeadTileList, not DeadTileList.
     /// </summary>
-    public void CheckAIDeadTiles(AICanvas aAIcanvas, bool aAddExisting)
+    public void CheckAIDeadTiles(AICanvas aAIcanvas, bool aAddExisting = true)
     {
         aAIcanvas.DeadTileList.Clear();
         aAIcanvas.ExistingDeadTileList.Clear();
@@ -3443,7 +3443,7 @@ public class Board : MonoBehaviour
             SetBasicStartingAndEndingTiles(lTileList);
         }
 
-        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TheKingAndTheConsorts))
+        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
         {
             SetVolcanoTileFirst(lTileList);
         }
@@ -3690,7 +3690,7 @@ public class Board : MonoBehaviour
         int lIdx = -1;
         for (int i = 0; i < aTileList.Count; ++i)
         {
-            if (aTileList[i].m_TileData.GameVersion == EGameVersion.Original && aTileList[i].m_TileData.IsStartingTile)
+            if (aTileList[i].m_TileData.GameVersion == EGameVersion.Classic && aTileList[i].m_TileData.IsStartingTile)
             {
                 lIdx = i;
                 lFound = true;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Allalor.Utils;
 using allalor.carcassonne.input;
 
 public class CameraTarget : MonoBehaviour
@@ -822,7 +821,7 @@ public class CameraTarget : MonoBehaviour
 		return Mathf.Abs(m_OldZoom - m_CurZoom) > 0.01f;
 	}
 
-	public void StartAutoZoomMove(Vector3 aToPos, Action aCallback, bool aIsZoomIn)
+	public void StartAutoZoomMove(Vector3 aToPos, Action aCallback = null, bool aIsZoomIn = true)
 	{
 		if (ApplicationManager.useDebugLog)
 		{

@@ -54,7 +54,7 @@ public class CarcGameInfo : GameInfo
         set { m_VersionEvent = value; }
     }
 
-    public override void Reset(string aMyManager)
+    public override void Reset(string aMyManager = "GameManager")
     {
         if(ApplicationManager.useDebugLog) Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + $" CarcGameInfo {m_MyManager}::Reset");
         if (CarcGameState != null)
@@ -325,7 +325,7 @@ public class CarcGameInfo : GameInfo
                         RejoinGameData.left_players.Contains(lOllConfig.PlayerLocalId[i]) ||
                         lTimeout)
                     {
-                        lOllConfig.PlayerType[i] = (int)ECreatePlayerType.AILow;
+                        lOllConfig.PlayerType[i] = (int)ECreatePlayerType.AIEasy;
                     }
                 }
             }

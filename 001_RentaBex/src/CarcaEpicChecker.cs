@@ -1,12 +1,4 @@
 using UnityEngine;
-using Epic.OnlineServices.UserData;
-using Epic.OnlineServices.Auth;
-using Epic.OnlineServices;
-using Epic.OnlineServices.Ecom;
-using Epic;
-using Epic.OnlineServices.Platform;
-using Epic.OnlineServices.Packaging;
-using Carcassonne.Gam;
 
 /// <summary>
 /// Empty component with no members.

@@ -6,6 +6,9 @@ public enum EGameOption
     Fields,
     TileRemainingList,
     DeadTile,
+    PestsActive,
+    PestsRandomTileActive,
+    PestsRandomAgileActive,
 }
 
 [System.Serializable]
@@ -48,7 +51,8 @@ public enum EGameVersion
     /// <summary>
     /// Last is an end marker for iterating the versions, not a playable version.
     /// </summary>
-    Last
+    Last,
+    None = Last,
 }
 
 public enum ELocalizationSection
@@ -159,6 +163,16 @@ public enum EScreen : byte
     ConnectivityDrawer = 0x82,
     CheatTileSelector = 0xC8,
     CheatUnitTest = 0xC9,
+    /// <summary>
+    /// Screens that callers name but that have no class in this build; attaching one logs an error.
+    /// </summary>
+    DownloadChoiceScreen = 0xD0,
+    Avatar = 0xD1,
+    CollectionMobileScreen = 0xD2,
+    DealingCardScreen = 0xD3,
+    NewsScreen = 0xD4,
+    NotificationScreen = 0xD5,
+    SkipButtonScreen = 0xD6,
 }
 
 public enum ECreditType

@@ -612,7 +612,7 @@ public class CastleRegion : MergeableRegion
 
         m_PotentielScore -= m_ScoreOnBoard;
         //bonus weight for castle
-        if(MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersions.ResourceExpansion))
+        if(MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders))
         {
             var allRegions = Board.BoardState.GetAllRootRegions(ERegion.Castle);
             for(int i=0;i<3;i++)

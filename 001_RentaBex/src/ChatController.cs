@@ -165,7 +165,7 @@ public class ChatController : MonoBehaviour
         {
             return;
         }
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.SC_Lobby,
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.MatchmakingLobbyScreen,
         AmplitudeNavAction.chat_send_message, AmplitudeOtherAction.not_applicable
         );
         SendChatMessage(m_ChatTex.text);

@@ -18,7 +18,7 @@ public class CheatTileSelectorScreen : BaseScreen
 
     public static void ShowLoginPopup()
     {
-        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.CheatTileSelectorScreen);
+        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.CheatTileSelector);
     }
 
     private void Start()

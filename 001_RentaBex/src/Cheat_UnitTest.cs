@@ -6,7 +6,7 @@ public class Cheat_UnitTest
     [Cheat("Unit Test", "Display Unit Test Window")]
     public static void DisplayUnitTest()
     {
-        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.SC_CrabiUnitTest, EScreen.Popup_Null, null, true);
+        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.CheatUnitTest, EScreen.None, null, true);
         MonoSingleton<CheatManager>.Instance.HideCheats();
     }
     

@@ -1,7 +1,6 @@
 using Allalor.Igloo.CheatManager;
 using System.Collections.Generic;
 using UnityEngine;
-using static Allalor.Igloo.PGSDK.Application.AsmodeeFlowManager;
 
 public class Cheats_SaveGame
 {

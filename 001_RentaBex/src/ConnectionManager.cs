@@ -7,7 +7,6 @@ using RentaBex.Common.Plugin.Domain.Data;
 using RentaBex.PlayReal.Plugin.Network;
 using com.zenmerix.game.push;
 using com.zenmerix.@async;
-using FullSerializer;
 
 public class ConnectionManager 
 {
@@ -190,7 +189,7 @@ public class ConnectionManager
 		}
 	}
 
-	public void LogIn(string login, string password, Action onSuccess = null, Action<EErrorNordadex> onFailure = null, Action onCancel = null)
+	public void LogIn(string login, string password, Action onSuccess = null, Action<EErrorAsmodee> onFailure = null, Action onCancel = null)
 	{
 		_connectionWorkflow.LogIn(login, password, onSuccess, onFailure, onCancel);
 	}
@@ -198,11 +197,11 @@ public class ConnectionManager
 	/// <summary>
 	/// Uses the saved login and password; fails at once with Undefined when either is missing.
 	/// </summary>
-	public void LogIn(Action onSuccess = null, Action<EErrorNordadex> onFailure = null, Action onCancel = null)
+	public void LogIn(Action onSuccess = null, Action<EErrorAsmodee> onFailure = null, Action onCancel = null)
 	{
 		if (!CanAutoConnectWithPassword)
 		{
-			onFailure.SafeInvoke(EErrorNordadex.Undefined);
+			onFailure.SafeInvoke(EErrorAsmodee.Undefined);
 		}
 		else
 		{
@@ -210,11 +209,11 @@ public class ConnectionManager
 		}
 	}
 	
-	public void LogInWithRefreshToken(Action onSuccess = null, Action<EErrorNordadex> onFailure = null, Action onCancel = null)
+	public void LogInWithRefreshToken(Action onSuccess = null, Action<EErrorAsmodee> onFailure = null, Action onCancel = null)
 	{
 		if (!CanAutoConnectWithRefreshToken)
 		{
-			onFailure.SafeInvoke(EErrorNordadex.Undefined);
+			onFailure.SafeInvoke(EErrorAsmodee.Undefined);
 		}
 		else
 		{
@@ -222,7 +221,7 @@ public class ConnectionManager
 		}
 	}
 	
-	public void LogOut(Action onSuccess = null, Action<EErrorNordadex> onFailure = null, Action onCancel = null)
+	public void LogOut(Action onSuccess = null, Action<EErrorAsmodee> onFailure = null, Action onCancel = null)
 	{
 		// Raised only from a fully logged-in state and before the workflow starts, so listeners
 		// still see an authenticated connection.
@@ -233,11 +232,11 @@ public class ConnectionManager
 		_connectionWorkflow.LogOut(onSuccess, onFailure, onCancel);
 	}
 	
-	public void Reconnect(Action onSuccess = null, Action<EErrorNordadex> onFailure = null, Action onCancel = null)
+	public void Reconnect(Action onSuccess = null, Action<EErrorAsmodee> onFailure = null, Action onCancel = null)
 	{
 		if (string.IsNullOrEmpty(LastLoggedUser))
 		{
-			onFailure.SafeInvoke(EErrorNordadex.Undefined);
+			onFailure.SafeInvoke(EErrorAsmodee.Undefined);
 		}
 		else
 		{

@@ -21,7 +21,7 @@ public class ConnectionQualityMonitor
 	// warning, ce n'est q'une indication de la quailité de la connection
 	public QUALITY GetQuality()
 	{
-		ServerConnection serverConnection = NordadexManager2.Instance?.ConnectionManager?._ServerConnection;
+		ServerConnection serverConnection = AsmodeeManager2.Instance?.ConnectionManager?._ServerConnection;
 		// No manager, no connection or any state short of Authenticated reports DOWN.
 		if (serverConnection == null || serverConnection.ConnectionState != ConnectionState.Authenticated)
 		{

@@ -352,7 +352,7 @@ public class ConnectionWorkflow
                 if (sm.CurrentState.Id != STATE.WARN_CHANGE_USER) 
                     return;// if someone left (cancel) we do nothing
 
-                if(resutl==GenericPopup.EPopupResult.OK)
+                if(resutl==GenericPopup.EPopupResult.Ok)
                     sm.ApplyTransition(TRANSITION_GENERIC.PROCEED);
                 else
                     Cancel(true, false);

@@ -21,7 +21,7 @@ public class ConnectivityDrawer : BaseScreen
 
     public static ConnectivityDrawer Show()
     {
-        ConnectivityDrawer drawer = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.Connectivity, EScreen.NullScreen, null, true) as ConnectivityDrawer;
+        ConnectivityDrawer drawer = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.ConnectivityDrawer, EScreen.None, null, true) as ConnectivityDrawer;
         return drawer;
     }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
+using allalor.screenmanager;
 
 /// <summary>
 /// One expansion toggle on the create-game or filter screen, locked when the expansion is not
@@ -143,11 +144,11 @@ public class CreateGameExpansion : MonoBehaviour
         // Without a parent screen, a turn-on opens the info popup and logs the screen view.
         if (m_ParentScreen2 == null && aValue)
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.CreateGameScreen, AmplitudeNavAction.create_game_display_expansion_info, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.ExpansionSelectionScreen, AmplitudeNavAction.create_game_display_expansion_info, AmplitudeOtherAction.not_applicable);
 
             ExpansionInfoPopupInfos infoPopupInfo = new ExpansionInfoPopupInfos();
             infoPopupInfo.Expansion = m_GameVersion;
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.ExpansionInfo, EScreen.NullScreen, infoPopupInfo, true);
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.ExpansionInformationPopup, EScreen.None, infoPopupInfo, true);
         }
             
        

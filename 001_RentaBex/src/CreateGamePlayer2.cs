@@ -158,7 +158,7 @@ public class CreateGamePlayer2 : MonoBehaviour
     // change player
     public void OnChangePlayerClick()
     {
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.match_making_lobby, AmplitudeNavAction.create_game_add_player, AmplitudeOtherAction.not_applicable);
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.MatchmakingLobbyScreen, AmplitudeNavAction.create_game_add_player, AmplitudeOtherAction.not_applicable);
 
         // Public online seats are toggled straight to a human slot without a popup; private online
         // games pick from friends and offline games pick a type.
@@ -220,7 +220,7 @@ public class CreateGamePlayer2 : MonoBehaviour
     // remove player
     public void OnRemovePlayer()
     {
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.match_making_lobby, AmplitudeNavAction.create_game_remove_player, AmplitudeOtherAction.not_applicable);
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.MatchmakingLobbyScreen, AmplitudeNavAction.create_game_remove_player, AmplitudeOtherAction.not_applicable);
 
         m_PlayerSelection.RemoveSlot(this);
     }
@@ -398,7 +398,7 @@ public class CreateGamePlayer2 : MonoBehaviour
         // None. E.g. value 6 gives 0.
         ECreatePlayerType cCurrentPlayer = (ECreatePlayerType)(((int)aPlayerType + 1) % 7);
 
-        if (cCurrentPlayer >= ECreatePlayerType.Online)
+        if (cCurrentPlayer >= ECreatePlayerType.Tutorial)
         {
             cCurrentPlayer = ECreatePlayerType.None;
         }

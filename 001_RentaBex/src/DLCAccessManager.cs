@@ -1,9 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Carcassonne.Model;
-using Carcassonne.Services;
-using Carcassonne.Gam;
-using static MetricsErrorGlossaries.Carcassonne_22;
 
 /// <summary>
 /// Deals with DLC acquisition status

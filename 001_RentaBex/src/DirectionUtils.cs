@@ -23,7 +23,7 @@ public static class DirectionUtils
             };
 
     /// <summary> Returns the number of active directions in a directionFlag (last byte). </summary>    
-    public static int CountFromFlag(EDirectionFlag directionFlag)
+    public static int CountFromFlag(this EDirectionFlag directionFlag)
     {
         int count = 0;
         for (int i = 0; i < AdjacentAllDirectionCount; i++)

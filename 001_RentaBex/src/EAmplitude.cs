@@ -119,6 +119,7 @@ public enum AmplitudeNavAction
     leaderboard_friends_filter_tab,
     leaderboard_general_filter_tab,
     leaderboard_info,
+    download_rulebook,
 }
 
 public enum AmplitudeOtherAction
@@ -147,6 +148,12 @@ public enum AmplitudeScreen
     InGame,
     ForfeitConfirmationPopup,
     LeaveGameConfirmationPopup,
+    ResultScreen,
+    VictoryScreen,
+    TieScreen,
+    AchievementUnlockedScreen,
+    ScoreboardScreen,
+    BackRulesScreen,
 }
 
 public enum AmplitudeShopEntryPoint

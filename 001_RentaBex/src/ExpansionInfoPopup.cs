@@ -77,7 +77,7 @@ public class ExpansionInfoPopup : allalor.screenmanager.BaseScreen
 		};
 
 		// Replace previous screen (cause of memory leak)
-		MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new System.Collections.Generic.List<EScreen>() { EScreen.CreateGameScreen, EScreen.GameListScreen });
+		MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new System.Collections.Generic.List<EScreen>() { EScreen.ExpansionSelectionScreen, EScreen.GameListScreen });
 
 		// The rules screen attaches to whichever creation screen is still open; expansion
 		// selection wins over the game filter, and None is used if neither exists.
@@ -107,7 +107,7 @@ public class ExpansionInfoPopup : allalor.screenmanager.BaseScreen
 				lFrom = EScreen.GameFilterScreen;
 			}
 
-			MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, lFrom, EScreen.ExpansionPurchaseScreen, AmplitudeNavAction.shop, AmplitudeOtherAction.not_applicable);
+			MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, lFrom, EScreen.ShopScreen, AmplitudeNavAction.shop, AmplitudeOtherAction.not_applicable);
 			MonoSingleton<AmplitudeManager>.Instance.ShopStart(AmplitudeShopEntryPoint.purchasable_item, m_currentItem);
 
 			// The purchase screen expects this exact pair: the item, then whether the game is
@@ -115,9 +115,9 @@ public class ExpansionInfoPopup : allalor.screenmanager.BaseScreen
 			object[] lInfos = new object[2] { m_currentItem, MonoSingleton<GameManager>.Instance.GameInfo.IsPrivate };
 
 			// Replace previous screen (cause of memory leak)
-			MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new System.Collections.Generic.List<EScreen>() { EScreen.CreateGameScreen, EScreen.GameListScreen });
+			MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new System.Collections.Generic.List<EScreen>() { EScreen.ExpansionSelectionScreen, EScreen.GameListScreen });
 
-			MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.ExpansionPurchaseScreen, lFrom, lInfos, true);
+			MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.ShopScreen, lFrom, lInfos, true);
 		});
 	}
 
@@ -128,11 +128,11 @@ public class ExpansionInfoPopup : allalor.screenmanager.BaseScreen
 				, GenericPopup.EPopupButtons.YesNo
 				, delegate(GenericPopup.EPopupResult result) {
 					if (result == GenericPopup.EPopupResult.Yes) {
-						MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.CreateGameScreenPopUp, AmplitudeNavAction.yes, AmplitudeOtherAction.not_applicable);
+						MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.ExpansionInformationPopup, AmplitudeNavAction.yes, AmplitudeOtherAction.not_applicable);
 						MonoSingleton<GameManager>.Instance.LoadTuto(m_currentItem);
 					}
 					else {
-						MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.ExpansionInfoScreenPopUp, AmplitudeNavAction.no, AmplitudeOtherAction.not_applicable);
+						MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.ExpansionInformationPopup, AmplitudeNavAction.no, AmplitudeOtherAction.not_applicable);
 						UnlockInputs();
 					}
 				});

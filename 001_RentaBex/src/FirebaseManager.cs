@@ -1,4 +1,3 @@
-using Carcassonne.Firebase;
 using UnityEngine;
 
 public class FirebaseManager : MonoBehaviour

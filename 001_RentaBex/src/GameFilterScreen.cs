@@ -57,7 +57,7 @@ public class GameFilterScreen : CreateGameScreen2
 
 	public void OnBackClick()
 	{
-		MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameFilterScreen, EScreen.FriendGameListScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
+		MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameFilterScreen, EScreen.GameListScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
 		// Back shows the list with the filter as it was on entry, dropping any edits.
 		MonoSingleton<GameManager>.Instance.m_GameListScreen.Show(MonoSingleton<GameManager>.Instance.m_InitialGameFilter);
 		MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveScreen(this);
@@ -65,7 +65,7 @@ public class GameFilterScreen : CreateGameScreen2
 		
 	public void OnDoneClick()
 	{
-		MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameFilterScreen, EScreen.FriendGameListScreen, AmplitudeNavAction.done, AmplitudeOtherAction.not_applicable);
+		MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameFilterScreen, EScreen.GameListScreen, AmplitudeNavAction.done, AmplitudeOtherAction.not_applicable);
 		MonoSingleton<GameManager>.Instance.m_GameListScreen.Show(MonoSingleton<GameManager>.Instance.m_CurrentGameFilter);
 		MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveScreen(this);
 	}
@@ -91,7 +91,7 @@ public class GameFilterScreen : CreateGameScreen2
 					}
 			};
 
-			ShowScreenAndCloseCurrent(EScreen.ExpansionPurchaseScreen, true, lInfos);
+			ShowScreenAndCloseCurrent(EScreen.ShopScreen, true, lInfos);
 		});
 	}
 

@@ -3,22 +3,15 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using RentaBex.Common.Plugin.Utils;
-using Carcassonne.Scripts.Mono.HUD.GameMenu;
-using CarcassonneDTO.DTO;
-using DragonSystem.Scripts.Mono.Managers.TileManager;
 using Eppy;
 using Allalor.Igloo.CheatManager;
-using Allalor.Igloo.PoolManager;
 using allalor.screenmanager;
 using LorvaTor.TutorialModule;
 using UnityEngine;
 using com.zenmerix.async;
-using FastPool;
 
-using com.zenmerix.util;
 using RentaBex.PlayReal.Allalor.Domain.GameState.Events;
 using RentaBex.PlayReal.Allalor.Domain.Message;
-using RentaBex.PlayReal.JSSP.DTO.GameState;
 
 public class GameFlow
 {
@@ -600,7 +593,7 @@ public class GameFlow
         Action tCallBack = () => {
             bool tIsLoading = MonoSingleton<GameManager>.Instance.GameInfo.GameState.IsLoading;
             var CarcVersion = MonoSingleton<GameManager>.Instance.GameInfo.GameVersions;
-            if (CarcVersion.HasFlag(ECarcVersion.Ginger))
+            if (CarcVersion.HasFlag(EGameVersion.Gingerbread))
             {
                 // Ginger move-out points are given after the closed regions are scored and before
                 // the step moves on. They are not animated while loading.
@@ -769,7 +762,7 @@ public class GameFlow
         List<Eppy.Tuple<CarcPlayer, RegionReward>> tRewardList = new List<Eppy.Tuple<CarcPlayer, RegionReward>>();
 
         // if a player is in ginger placement the "ginger moveout" point will be distributed with others AFTER his ginger placement
-        var isGingerPlacement = ((CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer).IsInGingerPlacement;
+        var isGingerPlacement = ((CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer).HasGingerPlacement;
 
         // This block runs only while replaying a saved game. It rebuilds the ginger move-out
         // scoring that the animated path would otherwise have given, and it is skipped during a
@@ -940,7 +933,7 @@ public class GameFlow
     static void GetPlayersWithMostResources(List<CarcPlayer> result, ETradersResources resourceType)
     {
         int tHighestValue = 0;
-        foreach (var tPlayer in MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Values)
+        foreach (CarcPlayer tPlayer in MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Values)
         {
             // Remember resources have already been added to playerResourceTypeCount by Region.GetRewardsPerRegionOwners(aEndGame)
             tPlayer.NumberOfEachResource.TryGetValue(resourceType, out int tPlayerResourceTypeCount);
@@ -1212,17 +1205,17 @@ public class GameFlow
             var CarcVersion = MonoSingleton<GameManager>.Instance.GameInfo.GameVersions;
             // Bonus animations run in a fixed order: ginger, then fairy, then resources, then base
             // points. Each kind is added to the score only inside its own coroutine.
-            if (CarcVersion.HasFlag(ECarcVersion.Ginger))
+            if (CarcVersion.HasFlag(EGameVersion.Gingerbread))
             {
                 yield return WaitGiveGingerPoint(tRewardList);
             }
 
-            if (CarcVersion.HasFlag(ECarcVersion.UFOsAndFairies))
+            if (CarcVersion.HasFlag(EGameVersion.PrincessAndDragon))
             {
                 yield return WaitGiveFairyPoint(tRewardList);
             }
 
-            if(CarcVersion.HasFlag(ECarcVersion.Traders))
+            if(CarcVersion.HasFlag(EGameVersion.TradersAndBuilders))
             {
                 yield return WaitGiveResources(tRewardList);
             }

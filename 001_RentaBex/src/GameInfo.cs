@@ -232,7 +232,7 @@ public class GameInfo : IDisposable
 		return ByteConverter.ByteArrayToObject<GameConfigurationData>(aConfig.data);
 	}
 
-	public virtual void Reset(string aMyManager)
+	public virtual void Reset(string aMyManager = "GameManager")
 	{
 		m_MyManager = aMyManager;
 		if (ApplicationManager.useDebugLog)
@@ -922,7 +922,7 @@ public class GameInfo : IDisposable
 			GenericPopup.Show("CARC_UI_INGAME_TIMESUP", ELocalizationSection.UI_HUD, GenericPopup.EPopupButtons.Ok, delegate
 			{
 				MonoSingleton<AmplitudeManager>.Instance.MatchStop(AmplitudeEndGameReason.time_up);
-				MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.IngameScreen);
+				MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.HUDScreen);
 				MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
 				MonoSingleton<GameManager>.Instance.QuitGame(EScreen.MainMenuScreen);
 			});

@@ -5,20 +5,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Eppy;
-using AsmodeeNet.UserInterface;
 using allalor.screenmanager;
-using allalor.audiomanager;
 using allalor.carcassonne.input;
-using allalor.carcassonne.ai;
 using NodeEditorFramework;
 using ProtoBuf.Meta;
 using UnityEngine;
 using UnityEngine.UI;
 using RentaBex.PlayReal.Allalor.Domain.Message;
-using RentaBex.PlayReal.Allalor.Domain.ServerRequest;
 using RentaBex.PlayReal.Plugin.Domain.GameState;
-using PoolManager;
-using Assets.Scripts.Model.Content;
 
 /// <summary>
 /// MonoBehaviour that owns one match: it builds the board and score systems, loads the expansions,
@@ -394,7 +388,7 @@ public class GameInstance : MonoBehaviour
 
 		if (activate == true)
 		{
-			if (MonoSingleton<GameManager>.Instance.GameInfo != null && MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag((int)EGameVersion.NewLun))
+			if (MonoSingleton<GameManager>.Instance.GameInfo != null && MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag((int)EGameVersion.Winter))
 			{
 				AmbientParticulesSysteme.Play();
 			}
@@ -486,7 +480,7 @@ public class GameInstance : MonoBehaviour
 		}
 		// Ginger must sit on the first tile before StartGame, so the opening state already
 		// contains it.
-		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag((int)EGameVersion.GingerBread))
+		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag((int)EGameVersion.Gingerbread))
 		{
 			AutoPlayGingerBread();
 		}
@@ -635,12 +629,12 @@ public class GameInstance : MonoBehaviour
 		WinnerScreen lWinnerScreen = null;
 		if (lWinners.Count == 1)
 		{
-			lWinnerScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.VictoryScreen) as WinnerScreen;
+			lWinnerScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.VictoryPopup) as WinnerScreen;
 			MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.game, AmplitudeScreen.ResultScreen, AmplitudeScreen.VictoryScreen, AmplitudeNavAction.not_applicable, AmplitudeOtherAction.not_applicable);
 		}
 		else
 		{
-			lWinnerScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TieScreen) as WinnerScreen;
+			lWinnerScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TiePopup) as WinnerScreen;
 			MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.game, AmplitudeScreen.ResultScreen, AmplitudeScreen.TieScreen, AmplitudeNavAction.not_applicable, AmplitudeOtherAction.not_applicable);
 		}
 
@@ -693,7 +687,7 @@ public class GameInstance : MonoBehaviour
 
 		AchievementUnlockedScreen lAchievementUnlockedScreen = null;
 
-		lAchievementUnlockedScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.AchievementUnlockedScreen) as AchievementUnlockedScreen;
+		lAchievementUnlockedScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.AchievementUnlockedPopup) as AchievementUnlockedScreen;
 
 		AchievementData lAchievementData = MonoSingleton<AchievementManager>.Instance.GetFirtsNewAchievement;
 

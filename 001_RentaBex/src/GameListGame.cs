@@ -71,7 +71,7 @@ public class GameListGame : MonoBehaviour {
     }
 
     void UpdateVisual() {
-        m_RobotHotSwapImage.color = m_GameDetail.configuration.game_mode == GameConfiguration.GameMode.PVP_WITH_ROBOT ? MonoSingleton<GameManager>.Instance.m_RobotSwapActiveColor : MonoSingleton<GameManager>.Instance.m_RobotSwapInactiveColor;
+        m_RobotHotSwapImage.color = m_GameDetail.configuration.game_mode == GameConfiguration.GameMode.AUTOPLAY ? MonoSingleton<GameManager>.Instance.m_RobotSwapActiveColor : MonoSingleton<GameManager>.Instance.m_RobotSwapInactiveColor;
         m_FriendPresentImage.color = MonoSingleton<AsmodeeManager2>.Instance.OnlineFriendDirectory.IsAnyoneFriend(m_GameDetail.players) ? MonoSingleton<GameManager>.Instance.m_FriendPresentActiveColor : MonoSingleton<GameManager>.Instance.m_FriendPresentInactiveColor;
         // The localized configuration name is a format string whose first slot takes the first
         // listed player's name, so players must not be empty.
@@ -189,6 +189,6 @@ public class GameListGame : MonoBehaviour {
         GenericPopup.Show(
                 "CARC_ERROR_POPUP_CANNOT_JOIN_LOBBY",
                 ELocalizationSection.Error_msg,
-                GenericPopup.EPopupButtons.Ok);
+                GenericPopup.EPopupButtons.Ok, null);
     }
 }

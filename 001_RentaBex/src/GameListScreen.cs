@@ -1,4 +1,3 @@
-using _ASYNC_;
 using com.zenmerix.async;
 using allalor.screenmanager;
 using System.Collections.Generic;
@@ -43,7 +42,7 @@ public class GameListScreen : BaseScreen {
             MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.BackGround);
         // Closes every other screen except the background, loading screen, this list and the
         // offline creation screen.
-        MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.BackGround, EScreen.LoadingScreen, EScreen.GameListScreen, EScreen.CreateOfflineGameScreen });
+        MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.BackGround, EScreen.LoadingScreen, EScreen.GameListScreen, EScreen.PlayerSelectionScreen });
     }
 
     public void LockMasterCanvas(bool aLock) {
@@ -94,8 +93,8 @@ public class GameListScreen : BaseScreen {
 
     public void OnCreateGameClick() {
         if (AsmodeeManager2.IsInitialized && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity && MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn) {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.CreateGamePopup, AmplitudeNavAction.create_match, AmplitudeOtherAction.not_applicable);
-            CreateGamePopup logPop = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.CreateGamePopup, EScreen.None) as CreateGamePopup;
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.CreateMatchPopup, AmplitudeNavAction.create_match, AmplitudeOtherAction.not_applicable);
+            CreateGamePopup logPop = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.CreateMatchPopup, EScreen.None) as CreateGamePopup;
             logPop.OnCreateGameCallback = OnCreateGameCallback;
         } else {
             LostConnection(MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity ? EErrorAsmodee.NotLoggedIn : EErrorAsmodee.NoConnectivity);
@@ -103,21 +102,21 @@ public class GameListScreen : BaseScreen {
     }
     void OnCreateGameCallback(bool aIsPrivate) {
         if (AsmodeeManager2.IsInitialized && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity && MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn) {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.CreateGamePopup, EScreen.ServerBrowserPrivateGame, AmplitudeNavAction.private_game, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.CreateMatchPopup, EScreen.PlayerSelectionScreen, AmplitudeNavAction.private_game, AmplitudeOtherAction.not_applicable);
             GameCreationInfo creation = new GameCreationInfo();
             creation.IsOnlineGame = true;
             creation.IsPrivateGame = aIsPrivate;
-            ShowScreenAndCloseCurrent(EScreen.ServerBrowserCreateGame, true, creation);
+            ShowScreenAndCloseCurrent(EScreen.PlayerSelectionScreen, true, creation);
         } else {
             LostConnection(MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity ? EErrorAsmodee.NotLoggedIn : EErrorAsmodee.NoConnectivity);
         }
     }
 
     public void OnFilterClick() {
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.ServerBrowserFilterScreen, AmplitudeNavAction.create_match, AmplitudeOtherAction.not_applicable);
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.GameFilterScreen, AmplitudeNavAction.create_match, AmplitudeOtherAction.not_applicable);
         // The filter screen gets this screen and the current filter, and later calls Show with the
         // result; this screen is hidden meanwhile.
-        MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.ServerBrowserFilterScreen, EScreen.None, new object[] { this, m_GameFilter });
+        MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.GameFilterScreen, EScreen.None, new object[] { this, m_GameFilter });
         gameObject.SetActive(false);
     }
 
@@ -142,8 +141,8 @@ public class GameListScreen : BaseScreen {
     public void OnProfileClick() {
         if (AsmodeeManager2.IsInitialized && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity && MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn) {
             OnSecureClick(() => {
-                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.PlayerCardScreen, AmplitudeNavAction.profile, AmplitudeOtherAction.not_applicable);
-                ShowScreenAndCloseCurrent(EScreen.PlayerCardScreen, EScreen.GameListScreen);
+                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.ProfileScreen, AmplitudeNavAction.profile, AmplitudeOtherAction.not_applicable);
+                ShowScreenAndCloseCurrent(EScreen.ProfileScreen, EScreen.GameListScreen);
             }
             );
         } else {
@@ -156,8 +155,8 @@ public class GameListScreen : BaseScreen {
     public void OnLeaderboardClick() {
         if (AsmodeeManager2.IsInitialized && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity && MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn) {
             OnSecureClick(() => {
-                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.LeaderboardScreen, AmplitudeNavAction.leaderboard, AmplitudeOtherAction.not_applicable);
-                ShowScreenAndCloseCurrent(EScreen.LeaderboardScreen, EScreen.GameListScreen);
+                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameListScreen, EScreen.LeaderBoard, AmplitudeNavAction.leaderboard, AmplitudeOtherAction.not_applicable);
+                ShowScreenAndCloseCurrent(EScreen.LeaderBoard, EScreen.GameListScreen);
             }
             );
         } else {
@@ -271,9 +270,9 @@ public class GameListScreen : BaseScreen {
                 gameObj.UpdateDisplay(false);
             } else if (m_GameFilter.m_RobotHotSwap != 0 &&
                 ((m_GameFilter.m_RobotHotSwap == 1 &&
-                gameObj.GameDetail.configuration.game_mode == GameConfiguration.GameMode.PVPVE) ||
+                gameObj.GameDetail.configuration.game_mode == GameConfiguration.GameMode.NORMAL) ||
                 (m_GameFilter.m_RobotHotSwap == 2 &&
-                gameObj.GameDetail.configuration.game_mode == GameConfiguration.GameMode.PVP_WITH_ROBOT))) {
+                gameObj.GameDetail.configuration.game_mode == GameConfiguration.GameMode.AUTOPLAY))) {
                 gameObj.UpdateDisplay(false);
             } else if (m_GameFilter.m_RankedGame != 0 && ((m_GameFilter.m_RankedGame == 1 && gameObj.GameDetail.configuration.min_rankscore == 0) ||
                                                          (m_GameFilter.m_RankedGame == 2 && gameObj.GameDetail.configuration.min_rankscore > 0))) {
@@ -281,7 +280,7 @@ public class GameListScreen : BaseScreen {
             } else if (m_GameFilter.m_MinimumKarma != 0 && m_GameFilter.m_MinimumKarma >= gameObj.GameDetail.configuration.min_karma) {
                 gameObj.UpdateDisplay(false);
             } else {
-                uint lConfigData = ((CarcGameConfigurationData)MonoSingleton<GameManager>.Instance.GameInfo.ExtractGameData(gameObj.GameDetail.configuration)).GameVersions;
+                uint lConfigData = (uint)((CarcGameConfigurationData)MonoSingleton<GameManager>.Instance.GameInfo.ExtractGameData(gameObj.GameDetail.configuration)).GameVersions;
                 // Every expansion bit in the filter must also be set in the match; for example
                 // filter 0b101 against match 0b100 gives 0b100, so the row is hidden.
                 if (m_GameFilter.m_GameExpansion.FlagValue != 0 && (m_GameFilter.m_GameExpansion.FlagValue & lConfigData) != m_GameFilter.m_GameExpansion.FlagValue) {

@@ -73,7 +73,7 @@ public class GameManager : MonoSingleton<GameManager>
 	public MeepleColorData[] SpecialMeepleColorData;
 	public MeepleColorData[] SpecialMeepleTransparentColorData;
     
-	public EPlayerClockTimeFormat m_DefaultPlayerClockFormat = EPlayerClockTimeFormat.DefaultTime;
+	public EPlayerClockTimeFormat m_DefaultPlayerClockFormat = EPlayerClockTimeFormat.TwoHighestDivisible;
 
     #region var_FX
     public PoolCreator PoolCreatorGame;
@@ -113,6 +113,27 @@ public class GameManager : MonoSingleton<GameManager>
 
     public ExpansionDataMap ExpansionDataMap;
     public CarcaTimer m_CarcaTimer;
+
+    /// <summary>
+    /// While true, screens ignore clicks (a tab animation is running).
+    /// </summary>
+    public bool BlockAllInputs { get; set; }
+
+    /// <summary>
+    /// Classic and every version the store data marks as bought.
+    /// </summary>
+    public List<EGameVersion> GetGameVersionsOwned()
+    {
+        List<EGameVersion> vOwned = new List<EGameVersion>() { EGameVersion.Classic };
+        for (EGameVersion vVersion = EGameVersion.Classic + 1; vVersion < EGameVersion.Last; vVersion++)
+        {
+            if (MonoSingleton<IglooSaveGameManager>.Instance.DataIAPStore.IsBuy(vVersion))
+            {
+                vOwned.Add(vVersion);
+            }
+        }
+        return vOwned;
+    }
     #region GameAPI
 
     public bool GamePaused
@@ -153,7 +174,7 @@ public class GameManager : MonoSingleton<GameManager>
         MonoSingleton<GenericEventManager>.Instance.AddListener(EGlobalEvent.OnUserIsConnected, OnUserIsConnected);
         MonoSingleton<GenericEventManager>.Instance.AddListener(EGlobalEvent.OnConnectionToServerLostEvent, OnDisconnectedFromServerEvent);
         MonoSingleton<GenericEventManager>.Instance.AddListener(EGlobalEvent.OnCantReconnectToServerEvent, OnReconnectedToServerError);
-        MonoSingleton<GenericEventManager>.Instance.AddListener<EErrorNordadex>(EGlobalEvent.OnNordadexError, OnReconnectedToServerNordadexError);
+        MonoSingleton<GenericEventManager>.Instance.AddListener<EErrorAsmodee>(EGlobalEvent.OnNordadexError, OnReconnectedToServerNordadexError);
         MonoSingleton<GenericEventManager>.Instance.AddListener<long>(EGlobalEvent.OnGameAborted, OnGameAbortedEvent);
         MonoSingleton<GenericEventManager>.Instance.AddListener<ErrorRequest>(EGlobalEvent.OnUnknowGame, OnUnknowGame);
         MonoSingleton<GenericEventManager>.Instance.AddListener<ErrorRequest>(EGlobalEvent.OnNotYourTurn, OnNotYourTurn);
@@ -204,7 +225,7 @@ public class GameManager : MonoSingleton<GameManager>
         {
             if (GameInfo.IsOnline)
             {
-                MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+                MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
             }
 
             // Stopping every coroutine also cancels any Wait_StartGame or pending resume on this
@@ -263,15 +284,15 @@ public class GameManager : MonoSingleton<GameManager>
             return;
         }
 
-        bool needReload = MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails == null || MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails.game_id != aGameId;
-        bool isOnlineGame = MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails != null && MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails.configuration.game_mode == GameConfiguration.GameMode.online;
-        bool isLoggedIn = MonoSingleton<NordadexManager2>.Instance.IsLoggedIn;
+        bool needReload = MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails == null || MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails.game_id != aGameId;
+        bool isOnlineGame = MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails.configuration.game_mode == GameConfiguration.GameMode.online;
+        bool isLoggedIn = MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn;
 
         // Reloads from scratch whenever the running game can't simply be reconnected: no game or
         // info, not online, not in an online game, called after an error, a different game id
         // requested, or an online-mode game with no login. Otherwise only the in-game workflow
         // reconnects.
-        if (Game == null || GameInfo == null || !GameInfo.IsOnline || !MonoSingleton<NordadexManager2>.Instance.IsInOnlineGame || isAfterError || needReload || (isOnlineGame && !isLoggedIn))
+        if (Game == null || GameInfo == null || !GameInfo.IsOnline || !MonoSingleton<AsmodeeManager2>.Instance.IsInOnlineGame || isAfterError || needReload || (isOnlineGame && !isLoggedIn))
         {
             IsLoadingGame = true;
 			
@@ -285,7 +306,7 @@ public class GameManager : MonoSingleton<GameManager>
 
 			if (Game != null)
 			{
-				MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+				MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
 				StopAllCoroutines();
 				StartCoroutine(DoQuitGameBeforeResumeOnline(aGameId));
 			}
@@ -296,7 +317,7 @@ public class GameManager : MonoSingleton<GameManager>
         }
         else
         {
-			MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow.Reconnect();
+			MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.Reconnect();
         }
     }
 
@@ -324,8 +345,8 @@ public class GameManager : MonoSingleton<GameManager>
             MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.LoadingScreen, EScreen.None, null, true);
         }
         
-        if (ApplicationManager.useDebugLog && MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails != null)
-            Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " ROBIN_RESUME GameManager::Wait_RequestOnlineGameData current" + MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails.game_id);
+        if (ApplicationManager.useDebugLog && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null)
+            Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " ROBIN_RESUME GameManager::Wait_RequestOnlineGameData current" + MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails.game_id);
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " ROBIN_RESUME GameManager::Wait_RequestOnlineGameData request" + aGameId);
         // Fixed one-second wait before the request is sent; it applies on both resume paths.
@@ -339,7 +360,7 @@ public class GameManager : MonoSingleton<GameManager>
         m_WaitServerAnswer = true;
         m_GameIDNeedUpdate = aGameId;
         MonoSingleton<GenericEventManager>.Instance.AddListener(EGlobalEvent.OnReceiveUserGameList, OnReceiveAUserGameEvent);
-		MonoSingleton<NordadexManager2>.Instance.OnlineGameList.UpdateGameData(aGameId);
+		MonoSingleton<AsmodeeManager2>.Instance.OnlineGameList.UpdateGameData(aGameId);
     }
 
     private void OnReceiveAUserGameEvent()
@@ -347,14 +368,14 @@ public class GameManager : MonoSingleton<GameManager>
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + "  GameManager::OnReceiveAUserGameEvent");
 
-        if (ApplicationManager.useDebugLog && MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails != null)
-            Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " ROBIN_RESUME GameManager::OnReceiveAUserGameEvent current" + MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails.game_id);
+        if (ApplicationManager.useDebugLog && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null)
+            Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " ROBIN_RESUME GameManager::OnReceiveAUserGameEvent current" + MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails.game_id);
         StatusReport aGameStatus = null;
-        for (int vI = 0; vI < MonoSingleton<NordadexManager2>.Instance.OnlineGameList.InProgressGames.Count; vI++)
+        for (int vI = 0; vI < MonoSingleton<AsmodeeManager2>.Instance.OnlineGameList.InProgressGames.Count; vI++)
         {
-            if (MonoSingleton<NordadexManager2>.Instance.OnlineGameList.InProgressGames[vI].game_id == m_GameIDNeedUpdate)
+            if (MonoSingleton<AsmodeeManager2>.Instance.OnlineGameList.InProgressGames[vI].game_id == m_GameIDNeedUpdate)
             {
-                aGameStatus = MonoSingleton<NordadexManager2>.Instance.OnlineGameList.InProgressGames[vI];
+                aGameStatus = MonoSingleton<AsmodeeManager2>.Instance.OnlineGameList.InProgressGames[vI];
                 break;
             }                        
         }
@@ -365,12 +386,12 @@ public class GameManager : MonoSingleton<GameManager>
         // with the id already cleared.
         if(aGameStatus == null && m_NbReceiveGameUpdate <= 0)
         {
-            if (ApplicationManager.useDebugLog && MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails != null)
+            if (ApplicationManager.useDebugLog && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null)
                 Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " ROBIN_RESUME GameManager::OnReceiveAUserGameEvent back to main menu, not receive update from: " + m_NbReceiveGameUpdate);
-            List<EScreen> vLDontDestroy = new List<EScreen>() { EScreen.EndGameScreen };
+            List<EScreen> vLDontDestroy = new List<EScreen>() { EScreen.ScoreboardScreen };
             MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vLDontDestroy);
             MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen_Online, EScreen.None, false);
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
             IsLoadingGame = false;
         }
 
@@ -379,7 +400,7 @@ public class GameManager : MonoSingleton<GameManager>
         // fires on the third empty answer.
         if(aGameStatus == null && m_NbReceiveGameUpdate > 0)
         {
-            if (ApplicationManager.useDebugLog && MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails != null)
+            if (ApplicationManager.useDebugLog && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null)
                 Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " ROBIN_RESUME GameManager::OnReceiveAUserGameEvent wait next update from: " + m_NbReceiveGameUpdate);
             m_NbReceiveGameUpdate--;
             return;
@@ -402,10 +423,10 @@ public class GameManager : MonoSingleton<GameManager>
             {
                 if(ApplicationManager.useDebugLog)
                     Debug.LogWarning(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager :: OnReceiveAUserGameEvent WARNING! Cannot load this game because the current status is: " + aGameStatus.status.ToString());
-                List<EScreen> vLDontDestroy = new List<EScreen>() { EScreen.EndGameScreen };
+                List<EScreen> vLDontDestroy = new List<EScreen>() { EScreen.ScoreboardScreen };
                 MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vLDontDestroy);
                 MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-                MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen_Online, EScreen.None, false);
+                MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
                 IsLoadingGame = false;   
             }
             else
@@ -413,7 +434,7 @@ public class GameManager : MonoSingleton<GameManager>
                 // Game info must be rebuilt from the server report before switching to in-game and
                 // loading the scene, which reads that info.
                 GameInfo.ResetWithGameDetails(aGameStatus);
-                MonoSingleton<NordadexManager2>.Instance.SwitchToInGame(aGameStatus);
+                MonoSingleton<AsmodeeManager2>.Instance.SwitchToInGame(aGameStatus);
                 Internal_LoadGame();
             }
         }
@@ -432,10 +453,10 @@ public class GameManager : MonoSingleton<GameManager>
         MonoSingleton<GenericEventManager>.Instance.RemoveListener(EGlobalEvent.OnReceiveUserGameList, OnReceiveAUserGameEvent);
         StopAllCoroutines();
 
-        List<EScreen> vLDontDestroy = new List<EScreen>(){ EScreen.EndGameScreen };
+        List<EScreen> vLDontDestroy = new List<EScreen>(){ EScreen.ScoreboardScreen };
         MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vLDontDestroy);
         MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen_Online, EScreen.None, false);
+        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
 
         m_NbReceiveGameUpdate = MAX_RECEIVE_GAME_UPDATE;
         m_GameIDNeedUpdate = -1;
@@ -443,7 +464,7 @@ public class GameManager : MonoSingleton<GameManager>
 
         if (MonoSingleton<ScreenManager>.Instance.GetScreen(EScreen.GenericPopup) == null)
         {
-            ConnectionPopupManager.Instance.ShowErrorPopup(EErrorNordadex.Connectivity_NoConnection, null);
+            ConnectionPopupManager.Instance.ShowErrorPopup(EErrorAsmodee.Connectivity_NoConnection, null);
         }
         IsLoadingGame = false; 
     }
@@ -498,7 +519,7 @@ public class GameManager : MonoSingleton<GameManager>
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + " GameManager::QuitGame to " + aScreenToLoad);
 
-        MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+        MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
 
         StopAllCoroutines();
         
@@ -531,7 +552,7 @@ public class GameManager : MonoSingleton<GameManager>
 
         if (Game != null)
         {
-            yield return Game.QuitGame(aMessageEndOfGame: false);
+            yield return Game.QuitGame(false);
         }
         else
         {
@@ -607,7 +628,7 @@ public class GameManager : MonoSingleton<GameManager>
                     m_ErrorReloadPopupDisplayed = true;
                     // A known game id (> 0) means the match can be reloaded; without one the game
                     // returns to the main menu.
-                    if (MonoSingleton<NordadexManager2>.IsInstantiated && MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow != null && MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow.GameDetails != null && MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow.GameDetails.game_id > 0)
+                    if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow != null && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.GameDetails != null && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.GameDetails.game_id > 0)
                     {
                         vMessage = "CARC_ERROR_GENERIC_RELOAD";
                         vBTNCallback = (GenericPopup.EPopupResult result) => {
@@ -619,13 +640,13 @@ public class GameManager : MonoSingleton<GameManager>
                                 MonoSingleton<AmplitudeManager>.Instance.MatchStop(AmplitudeEndGameReason.quit);
                             }
 
-                            if (MonoSingleton<NordadexManager2>.IsInstantiated && MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow != null && MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow.GameDetails != null && MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow.GameDetails.game_id > 0)
+                            if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow != null && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.GameDetails != null && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.GameDetails.game_id > 0)
                             {
-                                ResumeOnlineGame(MonoSingleton<NordadexManager2>.Instance.OnlineInGameWorkflow.GameDetails.game_id, true);
+                                ResumeOnlineGame(MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.GameDetails.game_id, true);
                             }
                             else
                             {
-                                MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+                                MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
                                 QuitGame(EScreen.MainMenuScreen);
                             }
                             m_ErrorReloadPopupDisplayed = false;
@@ -643,7 +664,7 @@ public class GameManager : MonoSingleton<GameManager>
                                 MonoSingleton<AmplitudeManager>.Instance.MatchStop(AmplitudeEndGameReason.quit);
                             }
 
-                            MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+                            MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
                             QuitGame(EScreen.MainMenuScreen);
                             m_ErrorReloadPopupDisplayed = false;
                         };
@@ -690,9 +711,9 @@ public class GameManager : MonoSingleton<GameManager>
 		}
         else
         {
-			MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>(){ EScreen.EndGameScreen });
+			MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>(){ EScreen.ScoreboardScreen });
 			MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-		 	MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen_Online, EScreen.None, false);
+		 	MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
 		}
 	}
 
@@ -703,9 +724,9 @@ public class GameManager : MonoSingleton<GameManager>
     {
         // The online clock only ticks while connected and logged in, with a running game that
         // isn't over; time spent disconnected isn't taken from the clock.
-        if (GameInfo != null && GameInfo.IsOnline && NordadexManager2.IsInitialized
-            && MonoSingleton<NordadexManager2>.Instance.ConnectionManager.HasConnectivity
-            && MonoSingleton<NordadexManager2>.Instance.OnlineAccount != null
+        if (GameInfo != null && GameInfo.IsOnline && AsmodeeManager2.IsInitialized
+            && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity
+            && MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount != null
             && Game != null
             && Game.GameFlow != null && !Game.GameFlow.IsGameOver())
         {
@@ -721,7 +742,7 @@ public class GameManager : MonoSingleton<GameManager>
             // online game info.
             if (m_WaitServerAnswer || m_GameIDNeedUpdate >= 0 || (GameInfo != null && GameInfo.IsOnline))
             {
-                if (!MonoSingleton<NordadexManager2>.Instance.ConnectionManager.HasConnectivity || !MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+                if (!MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity || !MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
                 {
                     AbortResumeOnline();
                 }
@@ -755,7 +776,7 @@ public class GameManager : MonoSingleton<GameManager>
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::Internal_LoadGame ");
         IsLoadingGame = true;
 
-        MonoSingleton<NordadexManager2>.Instance.OnlineLobbyWorkflow.ExitLobby();
+        MonoSingleton<AsmodeeManager2>.Instance.OnlineLobbyWorkflow.ExitLobby();
 
         BaseScreen vLoadingScreen = MonoSingleton<ScreenManager>.Instance.GetScreen(EScreen.LoadingScreen);
         if (vLoadingScreen == null)
@@ -764,7 +785,7 @@ public class GameManager : MonoSingleton<GameManager>
         }
         MonoSingleton<GameSceneManager>.Instance.ChangeSceneWithoutTransition(EScene.GameScene);
 
-        MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.LoadingScreen, EScreen.EndGameScreen });
+        MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.LoadingScreen, EScreen.ScoreboardScreen });
 
         // Enable as loading
         StartCoroutine(Wait_StartGame());
@@ -817,7 +838,7 @@ public class GameManager : MonoSingleton<GameManager>
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::Internal_LoadTuto ");
         IsLoadingGame = true;
 
-        MonoSingleton<NordadexManager2>.Instance.OnlineLobbyWorkflow.ExitLobby();
+        MonoSingleton<AsmodeeManager2>.Instance.OnlineLobbyWorkflow.ExitLobby();
 
         BaseScreen vLoadingScreen = MonoSingleton<ScreenManager>.Instance.GetScreen(EScreen.LoadingScreen);
         if (vLoadingScreen == null)
@@ -837,7 +858,7 @@ public class GameManager : MonoSingleton<GameManager>
             MonoSingleton<GameSceneManager>.Instance.ChangeSceneWithoutTransition(EScene.LHTutoScene);
         }
 
-        MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.LoadingScreen, EScreen.EndGameScreen });
+        MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.LoadingScreen, EScreen.ScoreboardScreen });
 
         UnPauseGame();
         // Done
@@ -847,7 +868,7 @@ public class GameManager : MonoSingleton<GameManager>
     public bool DoesGameVersionHaveTutorial(EGameVersion aVersion)
     {
         // CARC_BLANK always counts as having a tutorial, even without a configuration entry.
-        if(aVersion == EGameVersion.CARC_BLANK)
+        if(aVersion == EGameVersion.Classic)
         {
             return true;
         }
@@ -884,7 +905,7 @@ public class GameManager : MonoSingleton<GameManager>
             if (ApplicationManager.useDebugLog && MonoSingleton<ApplicationManager>.Instance.Configuration.UseDebugLogDeep)
                 Debug.Log("GameManager::ValidateInvitation versionCheckSuccessful:" + versionCheckSuccessful + " hasLatestVersion:" + hasLatestVersion);
             ShowNeedToUpdatePopup();
-            MonoSingleton<NordadexManager2>.Instance.OnlineInvitationWorkflow.DeclineGameInvite(aGameDetails.game_id);
+            MonoSingleton<AsmodeeManager2>.Instance.OnlineInvitationWorkflow.DeclineGameInvite(aGameDetails.game_id);
         }
         else
         {
@@ -954,10 +975,10 @@ public class GameManager : MonoSingleton<GameManager>
 
             if (MonoSingleton<GameManager>.Instance.GameInfo.IsOnline)
             {
-                MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+                MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
             }
 
-			ConnectionPopupManager.Instance.ShowErrorPopup( EErrorNordadex.Connectivity_NoConnection, null);
+			ConnectionPopupManager.Instance.ShowErrorPopup( EErrorAsmodee.Connectivity_NoConnection, null);
 		}
 	}
 
@@ -983,7 +1004,7 @@ public class GameManager : MonoSingleton<GameManager>
     /// Purchase success handler. It does nothing if the content is already recorded as bought, so
     /// duplicate store callbacks don't repeat the save, the popup or the event.
     /// </summary>
-    public void BuyNewContentSucess(EGameVersion aNewContent, bool aDisplayContent)
+    public void BuyNewContentSucess(EGameVersion aNewContent, bool aDisplayContent = true, bool isUnlockWithSSF = false)
     {
         if (ApplicationManager.useDebugLog)
             Debug.Log("<color=grey>GameManager::BuyNewContentSucess: " + aNewContent + "Display unlock: " + aDisplayContent + "</color>");
@@ -1079,9 +1100,9 @@ public class GameManager : MonoSingleton<GameManager>
             {
                 if(MonoSingleton<GameManager>.Instance.GameInfo.IsOnline)
                 {
-                    if(MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails != null)
+                    if(MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null)
                     {
-                        vMsg += MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails.game_id.ToString();
+                        vMsg += MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails.game_id.ToString();
                     }
                     else
                     {
@@ -1127,15 +1148,15 @@ public class GameManager : MonoSingleton<GameManager>
     {
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::OnReconnectedToServerError ");
-        MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+        MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
         QuitGame(EScreen.MainMenuScreen);
     }
 
-    private void OnReconnectedToServerNordadexError(EErrorNordadex aError)
+    private void OnReconnectedToServerNordadexError(EErrorAsmodee aError)
     {
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::OnReconnectedToServerNordadexError ");
-        if (aError == EErrorNordadex.GameServer_ConnectionFailed)
+        if (aError == EErrorAsmodee.GameServer_ConnectionFailed)
         {
             OnReconnectedToServerError();
         }
@@ -1146,10 +1167,10 @@ public class GameManager : MonoSingleton<GameManager>
         // The lobby is entered only when no game is running.
         if (Game == null)
         {
-            MonoSingleton<NordadexManager2>.Instance.OnlineLobbyWorkflow.EnterLobby();
+            MonoSingleton<AsmodeeManager2>.Instance.OnlineLobbyWorkflow.EnterLobby();
         }
 
-        Amplitude.Instance.SetaUserId(MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id.ToString());
+        Amplitude.Instance.SetaUserId(MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id.ToString());
     }
 
     private void OnUnknowGame(ErrorRequest aRequest)
@@ -1158,16 +1179,16 @@ public class GameManager : MonoSingleton<GameManager>
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::OnUnknowGame " + aRequest.code);
 		// Several error events may share this signature, so each handler acts only on its own
 		// code.
-		if(aRequest.code != ErrorCode.unknown_gid)
+		if(aRequest.code != ErrorCode.UNKNOW_GAME)
 		{
 			return;
 		}
 		
 		if (Game != null)
         {
-			List<EScreen> vListToDestroy = new List<EScreen>(){ EScreen.EndGameScreen, EScreen.PauseScreen };
+			List<EScreen> vListToDestroy = new List<EScreen>(){ EScreen.ScoreboardScreen, EScreen.PauseScreen };
             MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vListToDestroy);
-            MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+            MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
             QuitGame(EScreen.MainMenuScreen);
         }
     }
@@ -1176,7 +1197,7 @@ public class GameManager : MonoSingleton<GameManager>
     {
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::OnNotYourTurn " + aRequest.code);
-        if(aRequest.code != ErrorCode.not_your_turn)
+        if(aRequest.code != ErrorCode.NOT_YOUR_TURN)
         {
             return;
         }
@@ -1187,7 +1208,7 @@ public class GameManager : MonoSingleton<GameManager>
     {
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::OnWrongState " + aRequest.code);
-		if(aRequest.code != ErrorCode.wrong_state)
+		if(aRequest.code != ErrorCode.WRONG_STATE)
 		{
 			return;
 		}
@@ -1200,11 +1221,11 @@ public class GameManager : MonoSingleton<GameManager>
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameManager::OnGameAbortedEvent " + aGameID);
 		// Only an abort of the game currently loaded online quits it; aborts of other games are
 		// ignored.
-		if(MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails != null && MonoSingleton<NordadexManager2>.Instance.CurrentGameDetails.game_id == aGameID)
+		if(MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails.game_id == aGameID)
 		{
-			List<EScreen> vListToDestroy = new List<EScreen>(){ EScreen.EndGameScreen, EScreen.PauseScreen };
+			List<EScreen> vListToDestroy = new List<EScreen>(){ EScreen.ScoreboardScreen, EScreen.PauseScreen };
             MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vListToDestroy);
-            MonoSingleton<NordadexManager2>.Instance.LeaveRoomOrGame();
+            MonoSingleton<AsmodeeManager2>.Instance.LeaveRoomOrGame();
             QuitGame(EScreen.MainMenuScreen);
 		}
 	}
@@ -1221,9 +1242,9 @@ public class GameManager : MonoSingleton<GameManager>
         // The listed screens are the ones kept.
         if(MonoSingleton<ScreenManager>.Instance.ScreenExist(EScreen.MatchmakingLobbyScreen))
         {
-            List<EScreen> vListToDestroy = new List<EScreen>() {EScreen.EndGameScreen, EScreen.MainMenuScreen, EScreen.WaitingInvitationScreen, EScreen.InvitePopup};
+            List<EScreen> vListToDestroy = new List<EScreen>() {EScreen.ScoreboardScreen, EScreen.MainMenuScreen, EScreen.WaitingScreen, EScreen.InvitePopup};
             MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vListToDestroy);
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen_Online);
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen);
         }
 
         MonoSingleton<GameManager>.Instance.GameInfo.Reset("GameManager");
@@ -1231,7 +1252,7 @@ public class GameManager : MonoSingleton<GameManager>
 
         // The popup is reopened with its last flag set to true, showing the decline for a game
         // still in the list.
-        StatusReport invite = MonoSingleton<NordadexManager2>.Instance.OnlineGameList.GameList.Find(x => x.game_id == aInvitationAnsweredRequest.game_id);
+        StatusReport invite = MonoSingleton<AsmodeeManager2>.Instance.OnlineGameList.GameList.Find(x => x.game_id == aInvitationAnsweredRequest.game_id);
         if(invite != null)
         {
             InvitationPopup popup = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.InvitePopup) as InvitationPopup;
@@ -1256,7 +1277,7 @@ public class GameManager : MonoSingleton<GameManager>
 
     private void WriteDebugInfo()
     {
-        NordadexPlayer vPlayer = this.GameInfo.CurrentPlayer;
+        AsmodeePlayer vPlayer = this.GameInfo.CurrentPlayer;
         if(vPlayer != null && vPlayer.Agent is AIAgent)
         {
             if((vPlayer.Agent as AIAgent).SelectedAction != null)

@@ -98,7 +98,7 @@ public class GameOverviewScreen : GameCreationBaseScreen
 	{
 		OnSecureClick(delegate
 		{
-			MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.LoadingLocalGame, AmplitudeScreen.LoadingLocalGame, AmplitudeNavAction.ok, AmplitudeOtherAction.not_applicable);
+			MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.LoadingScreen, AmplitudeScreen.LoadingLocalGame, AmplitudeNavAction.ok, AmplitudeOtherAction.not_applicable);
 			if (m_InitInfo.IsOnlineGame)
 			{
 				GameConfiguration.GameMode aGameMode = (m_IsAutoPlayActivated ? GameConfiguration.GameMode.AUTOPLAY : GameConfiguration.GameMode.NORMAL);
@@ -282,7 +282,7 @@ public class GameOverviewScreen : GameCreationBaseScreen
 	private void RegisterLobbyEvents()
 	{
 		MonoSingleton<GenericEventManager>.Instance.AddListener(EGlobalEvent.OnLobbyCreated, OnLobbyCreated);
-		MonoSingleton<GenericEventManager>.Instance.AddListener<EErrorAsmodee>(EGlobalEvent.OnAsmodeeError, OnLobbyCreationError);
+		MonoSingleton<GenericEventManager>.Instance.AddListener<EErrorAsmodee>(EGlobalEvent.OnNordadexError, OnLobbyCreationError);
 	}
 
 	private void UnregisterLobbyEvents()
@@ -290,16 +290,16 @@ public class GameOverviewScreen : GameCreationBaseScreen
 		if (MonoSingleton<GenericEventManager>.IsInstantiated)
 		{
 			MonoSingleton<GenericEventManager>.Instance.RemoveListener(EGlobalEvent.OnLobbyCreated, OnLobbyCreated);
-			MonoSingleton<GenericEventManager>.Instance.RemoveListener<EErrorAsmodee>(EGlobalEvent.OnAsmodeeError, OnLobbyCreationError);
+			MonoSingleton<GenericEventManager>.Instance.RemoveListener<EErrorAsmodee>(EGlobalEvent.OnNordadexError, OnLobbyCreationError);
 		}
 	}
 
 	private void OnLobbyCreated()
 	{
-		MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, Screen, EScreen.LobbyScreen, AmplitudeNavAction.ok, AmplitudeOtherAction.not_applicable);
+		MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, Screen, EScreen.MatchmakingLobbyScreen, AmplitudeNavAction.ok, AmplitudeOtherAction.not_applicable);
 		// Both success and error drop the listeners, so each creation attempt gets one reply.
 		UnregisterLobbyEvents();
-		ShowScreenAndCloseCurrent(EScreen.LobbyScreen, false, null, true);
+		ShowScreenAndCloseCurrent(EScreen.MatchmakingLobbyScreen, false, null, true);
 	}
 
 	private void OnLobbyCreationError(EErrorAsmodee aErrorCode)

@@ -51,7 +51,7 @@ public class GameplayOptionsScreen : GameCreationBaseScreen
 	public void OnWithFieldInfoClick()
 	{
 		SetAmplitude(AmplitudeNavAction.create_game_option_no_field_info);
-		MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.PlayWithFieldPopup, EScreen.None, null, true);
+		MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.Popup_FieldExplanation, EScreen.None, null, true);
 		// The seen flag is set on any opening, including a manual info click, and saved at once.
 		MonoSingleton<IglooSaveGameManager>.Instance.DataGamePrefs.m_HasSeenPlayWithFieldPopupOnce = true;
 		SaveGamePrefs();
@@ -73,7 +73,7 @@ public class GameplayOptionsScreen : GameCreationBaseScreen
 	public void OnDeadTileInfoClick()
 	{
 		SetAmplitude(AmplitudeNavAction.create_game_option_no_dead_tile_info);
-		TooltipScreen tooltipScreen = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.TooltipScreen, EScreen.None, null, true) as TooltipScreen;
+		TooltipScreen tooltipScreen = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.TooltipPopup, EScreen.None, null, true) as TooltipScreen;
 		tooltipScreen.SetInfo(this, ((Component)m_DeadTileOptionSlider).transform, m_ToolTipOffset, LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, "CARC_HUD_CREATE_GAME_GAMEPLAY_OPTIONS_DEAD_TILES"), LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, "CARC_HUD_CREATE_GAME_GAMEPLAY_OPTIONS_DEAD_TILES_MESSAGE"));
 	}
 
@@ -93,7 +93,7 @@ public class GameplayOptionsScreen : GameCreationBaseScreen
 	public void OnRemaningTileInfoClick()
 	{
 		SetAmplitude(AmplitudeNavAction.create_game_option_remaning_tile_info);
-		TooltipScreen tooltipScreen = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.TooltipScreen, EScreen.None, null, true) as TooltipScreen;
+		TooltipScreen tooltipScreen = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.TooltipPopup, EScreen.None, null, true) as TooltipScreen;
 		tooltipScreen.SetInfo(this, ((Component)m_RemainingTilesOptionSlider).transform, m_ToolTipOffset, LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, "CARC_HUD_CREATE_GAME_GAMEPLAY_OPTIONS_REMAINING_TILES_LIST"), LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, "CARC_HUD_CREATE_GAME_GAMEPLAY_OPTIONS_REMAINING_TILES_MESSAGE"));
 	}
 

@@ -1,4 +1,3 @@
-using AsmodeeNet.Foundation;
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using allalor.carcassonne;
 using allalor.carcassonne.input;
 using LorvaTor.TutorialModule;
@@ -125,7 +124,7 @@ public class HumanAgent : CarcAgent
         // A connection whose rotation flag is NONE has no legal orientation, so the tap is
         // dropped. GetTileConnection returns null when the spot is not in the list, and this line
         // then reads a null reference.
-        if (m_TileConnectionPlayed.m_Rotation == ETileEdge.NONE)
+        if (m_TileConnectionPlayed.m_Rotation == ETileEdgeFlag.None)
         {
             return;
         }

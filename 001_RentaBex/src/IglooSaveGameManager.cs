@@ -178,15 +178,15 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
     {
         m_SettingData.m_MusicVolume = 1.0f;
         m_SettingData.m_SFXVolume = 1.0f;
-        m_SettingData.m_AnimationSpeed = (int)EAnimationSpeed.Slow;
+        m_SettingData.m_AnimationSpeed = (int)SettingScreen.EAnimationSpeed.NORMAL;
         m_SettingData.m_MeepleBounce = true;
         m_SettingData.m_Notification = true;
         m_SettingData.m_Quality = 0;
         m_SettingData.m_HasManualChangedQuality = false;
         m_SettingData.m_FTUE = false;
         m_SettingData.m_InGameAutoZoom = true;
-        m_SettingData.m_MeepleOutline = (int)EImageEffect.OFF;
-        m_SettingData.m_AnimationSpeed = (int)EAnimationSpeed.Slow;
+        m_SettingData.m_MeepleOutline = (int)SettingScreen.EMeepleOutline.DISABLED;
+        m_SettingData.m_AnimationSpeed = (int)SettingScreen.EAnimationSpeed.NORMAL;
 
         // Only French, Italian, German and Spanish system languages map to their own language.
         // Every other system language, including unknown ones, falls back to English, so -1 is
@@ -329,13 +329,13 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
             m_LoginStorageFile.Save();
         }
         // Both are filled out. Log into new account. Reset data only if log into new account.
-        else if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        else if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             // A stored id of 0 means this install had no account before, so a first login keeps
             // the offline profile and achievements.
             var wasLoggedInBefore = m_LoginData.m_WWW_Id != 0;
 
-            var isSameAccount = m_LoginData.m_WWW_Id == MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id;
+            var isSameAccount = m_LoginData.m_WWW_Id == MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id;
 
             // Only reset profile and achievements data if this install was previously logged into
             // an Nordadex account and is now logged in with a different Nordadex account.
@@ -354,7 +354,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
             m_LoginData.m_ObfuscatedPassword = string.IsNullOrEmpty(aPassword) ? string.Empty : ObfuscationUtils.ObfuscateString(aPassword);
             // Falls back to 0 when there is no account or connected player, which makes the next
             // login count as a first login.
-            m_LoginData.m_WWW_Id = MonoSingleton<NordadexManager2>.Instance.OnlineAccount != null && MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer != null ? MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id : 0;
+            m_LoginData.m_WWW_Id = MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount != null && MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer != null ? MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id : 0;
             m_LoginStorageFile.Save();
         }
         // If this happens, we've got a huge problem! Let's make sure we log into an online account before
@@ -438,7 +438,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
         // is then only sent by a later full post such as SaveProfileCloudData.
         m_ProfileStorageFile.Save();
 
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostSingleData(SaveGameCloud.SaveGameCloudKey.PROFILE_GAME_PLAYED, m_ProfileData.m_GamePlayed);
             m_SaveGameCloud.PostSingleData(SaveGameCloud.SaveGameCloudKey.PROFILE_GAME_WON, m_ProfileData.m_GameWon);
@@ -451,7 +451,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
         m_ProfileData.m_LifeTimePts += aLifeTimePts;
         m_ProfileStorageFile.Save();
 
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostSingleData(SaveGameCloud.SaveGameCloudKey.PROFILE_LIFE_TIME_PTS, m_ProfileData.m_LifeTimePts);
         }
@@ -462,7 +462,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
         ++m_ProfileData.m_TotalRoads;
         m_ProfileStorageFile.Save();
 
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostSingleData(SaveGameCloud.SaveGameCloudKey.PROFILE_TOTAL_ROADS, m_ProfileData.m_TotalRoads);
         }
@@ -473,7 +473,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
         ++m_ProfileData.m_TotalCastles;
         m_ProfileStorageFile.Save();
 
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostSingleData(SaveGameCloud.SaveGameCloudKey.PROFILE_TOTAL_CASTLES, m_ProfileData.m_TotalCastles);
         }
@@ -484,7 +484,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
         ++m_ProfileData.m_TotalAbbeys;
         m_ProfileStorageFile.Save();
 
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostSingleData(SaveGameCloud.SaveGameCloudKey.PROFILE_TOTAL_ABBEYS, m_ProfileData.m_TotalAbbeys);
         }
@@ -501,7 +501,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
 
         m_ProfileData.m_FavoriteColor = aColorsIndex;
         m_ProfileStorageFile.Save();
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostSingleData(SaveGameCloud.SaveGameCloudKey.PROFILE_FAVORIT_COLOR, m_ProfileData.m_FavoriteColor);
         }
@@ -520,7 +520,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
 
     public void SaveProfileCloudData()
     {
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostProfileData();
         }
@@ -528,7 +528,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
 
     public void PostSingleDataToCloud(SaveGameCloud.SaveGameCloudKey aCloudKey, int aData)
     {
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             m_SaveGameCloud.PostSingleData(aCloudKey, aData);
         }
@@ -771,7 +771,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
     /// </summary>
     public void PostCloudDataCallback(bool aSuccess)
     {
-        if (!MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (!MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             return;
         }
@@ -787,7 +787,7 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager>
     /// </summary>
     public void SaveAchievementCloudData()
     {
-        if (!MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (!MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             return;
         }

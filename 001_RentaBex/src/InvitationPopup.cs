@@ -286,8 +286,8 @@ public class InvitationPopup : BaseScreen
         {
             MonoSingleton<GameManager>.Instance.GameInfo.ResetWithGameDetails(lStatusReport);
             MonoSingleton<AsmodeeManager2>.Instance.OnlineInvitationWorkflow.RejoinGameRoom(lStatusReport);
-            MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.EMainMenu, EScreen.EMainHUD });
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.EOnlineGameLoading, isAdditive: true);
+            MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.MainMenuScreen, EScreen.HUDScreen });
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.LoadingScreen, isAdditive: true);
         }
 
         MonoSingleton<ScreenManager>.Instance.RemoveScreen(this);

@@ -56,7 +56,7 @@ public class InviteFriendElement : MonoBehaviour
         // A friend already seated in the game starts out unavailable.
         m_Available = (MonoSingleton<GameManager>.Instance.GameInfo.GetPlayerWithWWWId(aPlayer.w_w_w_id) == null);
 
-        m_OnlineDot.color = (m_Player.Presence == AsmodeePlayer.PlayerPresence.Offline ? MonoSingleton<GameManager>.Instance.m_DotOfflineColor : MonoSingleton<GameManager>.Instance.m_DotOnlineColor);
+        m_OnlineDot.color = (m_Player.Presence == EPlayerPresence.Absent ? MonoSingleton<GameManager>.Instance.m_DotOfflineColor : MonoSingleton<GameManager>.Instance.m_DotOnlineColor);
 
         UpdateAnim();
     }

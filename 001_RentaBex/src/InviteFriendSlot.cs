@@ -78,7 +78,7 @@ public class InviteFriendSlot : MonoBehaviour
             m_playerAvatarLoader = new PlayerAvatarLoader();
             m_playerAvatarLoader.Init(m_Player.WWWPlayerID, m_Avatar);
 
-            m_OnlineDot.color = (m_Player.Presence == AsmodeePlayer.PlayerPresence.Offline ? MonoSingleton<GameManager>.Instance.m_DotOfflineColor : MonoSingleton<GameManager>.Instance.m_DotOnlineColor);
+            m_OnlineDot.color = (m_Player.Presence == EPlayerPresence.Absent ? MonoSingleton<GameManager>.Instance.m_DotOfflineColor : MonoSingleton<GameManager>.Instance.m_DotOnlineColor);
         }
         else
         {

@@ -1,4 +1,4 @@
-using RentaBex.Common.Plugin.Network.OnlineRankData;
+using static RentaBex.Common.Plugin.Network.OnlineRankData;
 using TMPro;
 using UnityEngine.UI;
 using UnityEngine;

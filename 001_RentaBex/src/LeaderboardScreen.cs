@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using RentaBex.BasicRestClient;
 using RentaBex.Common.Plugin.Network;
 
 /// <summary>
@@ -33,7 +32,7 @@ public class LeaderboardScreen : allalor.screenmanager.BaseScreen
   
         // Ranks are requested only once here; a player who logs in while this screen is already
         // open gets no leaderboard until it is reopened.
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             GetUserRankData();
         }       
@@ -49,25 +48,25 @@ public class LeaderboardScreen : allalor.screenmanager.BaseScreen
         LockInputs();
         if (CanComeBackToLastScreen())
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.LeaderboardScreen, GetLastScreen(), AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.LeaderBoard, GetLastScreen(), AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
             ShowLastScreenAndCloseCurrent();
         }
         else
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.LeaderboardScreen, EScreen.MainMenuScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.LeaderBoard, EScreen.MainMenuScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
             ShowScreenAndCloseCurrent(EScreen.MainMenuScreen);
         }
     }
 
     public void OnFriendsLabelClick()
     {
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.LeaderboardScreen, AmplitudeNavAction.leaderboard_friends_filter_tab, AmplitudeOtherAction.not_applicable);
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.LeaderBoard, AmplitudeNavAction.leaderboard_friends_filter_tab, AmplitudeOtherAction.not_applicable);
         ShowFriendsOnly();
     }
 
     public void OnGeneralLabelClick()
     {
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.LeaderboardScreen, AmplitudeNavAction.leaderboard_general_filter_tab, AmplitudeOtherAction.not_applicable);
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.LeaderBoard, AmplitudeNavAction.leaderboard_general_filter_tab, AmplitudeOtherAction.not_applicable);
         ShowAllEntry();
     }
 
@@ -105,7 +104,7 @@ public class LeaderboardScreen : allalor.screenmanager.BaseScreen
             LeaderboardPlayerInfo playerInfo = player.GetComponent<LeaderboardPlayerInfo>();
             m_PlayerInfoList.Add(playerInfo);
 
-            NordadexPlayer friend = MonoSingleton<NordadexManager2>.Instance.OnlineFriendDirectory.GetFriend(m_OnlineRankData.m_Players[i].m_wwwID);
+            AsmodeePlayer friend = MonoSingleton<AsmodeeManager2>.Instance.OnlineFriendDirectory.GetFriend(m_OnlineRankData.m_Players[i].m_wwwID);
             if(friend != null)
             {
                 playerInfo.m_IsFriend = true;
@@ -142,7 +141,7 @@ public class LeaderboardScreen : allalor.screenmanager.BaseScreen
 
             // Friend status is worked out once, when the row is built; the filter buttons only
             // read m_IsFriend afterwards.
-            NordadexPlayer friend = MonoSingleton<NordadexManager2>.Instance.OnlineFriendDirectory.GetFriend(m_OnlineRankData.m_Players[i].m_wwwID);
+            AsmodeePlayer friend = MonoSingleton<AsmodeeManager2>.Instance.OnlineFriendDirectory.GetFriend(m_OnlineRankData.m_Players[i].m_wwwID);
             if (friend != null)
             {
                 playerInfo.m_IsFriend = true;
@@ -179,7 +178,7 @@ public class LeaderboardScreen : allalor.screenmanager.BaseScreen
     /// </summary>
     private void GetUserRankData()
     {
-        RestAPIManager.LeaderboardRestAPIModule.GetUserRank(MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id, rank =>
+        RestAPIManager.LeaderboardRestAPIModule.GetUserRank(MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id, rank =>
         {
             m_Me = rank;
          
@@ -210,9 +209,9 @@ public class LeaderboardScreen : allalor.screenmanager.BaseScreen
 
     public void OnLeaderboardInfoClick()
     {
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.LeaderboardScreen, AmplitudeNavAction.leaderboard_info, AmplitudeOtherAction.not_applicable);
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.LeaderBoard, AmplitudeNavAction.leaderboard_info, AmplitudeOtherAction.not_applicable);
 
-        var screen = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.TooltipScreen) as TooltipScreen;
+        var screen = MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.TooltipPopup) as TooltipScreen;
 
         string txt = LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, ELocalizationSections.UI_HUD.CARC_UI_LEADERBOARD_RANK_INFO_BUTTON_TEXT.ToString());
         // m_Me is null until the rank request returns, so the tooltip then shows the full 20
@@ -231,7 +230,7 @@ public class LeaderboardScreen : allalor.screenmanager.BaseScreen
     }
     #endregion
 
-    public override void LostConnection(EErrorNordadex error)
+    public override void LostConnection(EErrorAsmodee error)
     {
         base.LostConnection(error);
 

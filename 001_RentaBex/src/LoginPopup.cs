@@ -39,7 +39,7 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
     /// </summary>
     public static void ShowLoginPopup(System.Action<bool> callback)
     {
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
             callback(true);
             return;
@@ -52,9 +52,9 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
 
     void Start()
     {
-        if(NordadexManager2.IsInitialized && !string.IsNullOrEmpty(MonoSingleton<NordadexManager2>.Instance.ConnectionManager.LastLoggedUser))
+        if(AsmodeeManager2.IsInitialized && !string.IsNullOrEmpty(MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.LastLoggedUser))
         {
-            Input_UserName.text = MonoSingleton<NordadexManager2>.Instance.ConnectionManager.LastLoggedUser;
+            Input_UserName.text = MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.LastLoggedUser;
         }
 
         SetState(STATE.INPUT);
@@ -114,9 +114,9 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
             // reply cannot change the state again.
             case STATE.LOG_IN:
                 {
-                    if (NordadexManager2.IsInitialized && MonoSingleton<NordadexManager2>.Instance.ConnectionManager.IsLoggingIn)
+                    if (AsmodeeManager2.IsInitialized && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.IsLoggingIn)
                     {
-                        MonoSingleton<NordadexManager2>.Instance.ConnectionManager.CancelLogProcess(false , false);
+                        MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.CancelLogProcess(false , false);
                     }
                 }
                 break;
@@ -143,14 +143,14 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
                 break;
             case STATE.LOG_IN:
                 {
-                    MonoSingleton<NordadexManager2>.Instance.ConnectionManager.LogIn(Input_UserName.text, Input_Password.text, () => 
+                    MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.LogIn(Input_UserName.text, Input_Password.text, () => 
                         {
                             SetState(STATE.SUCCESS);
                         }, (error) =>
                         {
                             // Wrong credentials send the player back to input; any other error
                             // closes the popup.
-                            if (error == EErrorNordadex.RestAPI_UserConnectionFailed)
+                            if (error == EErrorAsmodee.RestAPI_UserConnectionFailed)
                             {
                                 SetState(STATE.INPUT);
                             }
@@ -171,7 +171,7 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
                 break;
             case STATE.CONNECTION_LOST:
                 {
-                    ConnectionPopupManager.Instance.ShowErrorPopup(EErrorNordadex.Connectivity_NoConnection, () =>
+                    ConnectionPopupManager.Instance.ShowErrorPopup(EErrorAsmodee.Connectivity_NoConnection, () =>
                         {
                             SetState(STATE.CLOSE);
                         });
@@ -261,7 +261,7 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
         }
         // The reset page is opened only after the connectivity check succeeds; if it fails nothing
         // happens.
-        MonoSingleton<NordadexManager2>.Instance.ConnectionManager.CheckConnectivity(result =>
+        MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.CheckConnectivity(result =>
          {
              if (result)
              {
@@ -326,11 +326,11 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
         }
     }
 
-    public override void LostConnection(EErrorNordadex error)
+    public override void LostConnection(EErrorAsmodee error)
     {
         base.LostConnection(error);
         // Only a complete loss of connection switches the popup to the error state.
-        if (error == EErrorNordadex.Connectivity_NoConnection)
+        if (error == EErrorAsmodee.Connectivity_NoConnection)
         {
             SetState(STATE.CONNECTION_LOST);
         }

@@ -1,13 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using DatabaseManager;
 using allalor.screenmanager;
 using System.Collections.Generic;
 using System.Collections;
-using allalor.fsm;
 using allalor.carcassonne.input;
-using com.zenmerix.client;
 
 public class MainMenuScreen : BaseScreen
 {
@@ -68,7 +65,7 @@ public class MainMenuScreen : BaseScreen
         GameManager.Instance.GameInfo.Reset("GameManager");
 
 
-        NordadexManager2.Instance.OnlineLobbyWorkflow.EnterLobby();
+        AsmodeeManager2.Instance.OnlineLobbyWorkflow.EnterLobby();
 
         SoundManager.Instance.PlayMenuMusic();
 
@@ -117,7 +114,7 @@ public class MainMenuScreen : BaseScreen
 
         // Already logged in when the menu opens, so no connect event will arrive; the avatar and
         // counts are loaded here.
-        if(NordadexManager2.Instance.IsLoggedIn)
+        if(AsmodeeManager2.Instance.IsLoggedIn)
         {
             UserConnected();
         }
@@ -140,17 +137,17 @@ public class MainMenuScreen : BaseScreen
         // Auto login runs every frame, but only when a saved password can be used, no login or
         // logout is running, connectivity is at its best level and no login or register popup is
         // open, so it cannot race a manual login.
-        if (NordadexManager2.IsInitialized
+        if (AsmodeeManager2.IsInitialized
            && ScreenManager.Instance != null
-           && !NordadexManager2.Instance.ConnectionManager.IsLoggedIn
-           && NordadexManager2.Instance.ConnectionManager.CanAutoConnectWithPassword
-           && !NordadexManager2.Instance.ConnectionManager.IsLoggingIn
-           && !NordadexManager2.Instance.ConnectionManager.IsLoggingOut
-              && NordadexManager2.Instance.ConnectionManager.ConnectivityQuality == ConnectivityManager.QUALITY.BEST
+           && !AsmodeeManager2.Instance.ConnectionManager.IsLoggedIn
+           && AsmodeeManager2.Instance.ConnectionManager.CanAutoConnectWithPassword
+           && !AsmodeeManager2.Instance.ConnectionManager.IsLoggingIn
+           && !AsmodeeManager2.Instance.ConnectionManager.IsLoggingOut
+              && AsmodeeManager2.Instance.ConnectionManager.ConnectivityQuality == ConnectivityManager.QUALITY.BEST
            && !ScreenManager.Instance.ScreenExist(EScreen.LoginPopup)
            && !ScreenManager.Instance.ScreenExist(EScreen.RegisterPopup))
         {
-            NordadexManager2.Instance.ConnectionManager.LogIn();
+            AsmodeeManager2.Instance.ConnectionManager.LogIn();
         }
     }
 
@@ -248,9 +245,9 @@ public class MainMenuScreen : BaseScreen
     {
         m_PlayerAvatar.InitMyAvatar(true);
 
-        if (NordadexManager2.Instance.IsLoggedIn)
+        if (AsmodeeManager2.Instance.IsLoggedIn)
         {
-            NordadexManager2.Instance.OnlineGameList.UpdateAllGameData();
+            AsmodeeManager2.Instance.OnlineGameList.UpdateAllGameData();
             SetPlayerOnlineCount(m_PlayerConnectedCount);
         }
     }
@@ -274,7 +271,7 @@ public class MainMenuScreen : BaseScreen
 
     void CheckOnlineGameStatus()
     {
-        List<com.zenmerix.async.StatusReport> inprogressGames = NordadexManager2.Instance.OnlineGameList.InProgressGames;
+        List<com.zenmerix.async.StatusReport> inprogressGames = AsmodeeManager2.Instance.OnlineGameList.InProgressGames;
 
         bool isDisplayed = false;
         for (int i = 0; i < inprogressGames.Count; ++i)
@@ -283,7 +280,7 @@ public class MainMenuScreen : BaseScreen
             {
                 // A game needs attention when the logged-in player is in it and is its active
                 // player; the first such game is enough to show the notification.
-                if (inprogressGames[i].players[j].w_w_w_id == NordadexManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id && inprogressGames[i].active_player == inprogressGames[i].players[j].id)
+                if (inprogressGames[i].players[j].w_w_w_id == AsmodeeManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id && inprogressGames[i].active_player == inprogressGames[i].players[j].id)
                 {
                     isDisplayed = true;
                     // First match in the session jumps straight to the board screen as if Resume
@@ -309,7 +306,7 @@ public class MainMenuScreen : BaseScreen
 
     }
 
-    public override void LostConnection(EErrorNordadex error)
+    public override void LostConnection(EErrorAsmodee error)
     {
         base.LostConnection(error);
     }
@@ -318,9 +315,9 @@ public class MainMenuScreen : BaseScreen
     {
         OnSecureClick(() =>
         {
-            AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.BoardScreenMobile, AmplitudeNavAction.resume);
+            AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.ResumeGameScreen, AmplitudeNavAction.resume);
             ScreenManager.Instance.RemoveScreen(EScreen.NewDLCScreen);
-            ShowScreenAndCloseCurrent(EScreen.BoardScreenMobile);
+            ShowScreenAndCloseCurrent(EScreen.ResumeGameScreen);
         });
     }
 
@@ -328,11 +325,11 @@ public class MainMenuScreen : BaseScreen
     {
         OnSecureClick(() =>
         {
-            AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.MenuOptionsScreen, AmplitudeNavAction.local);
+            AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.PlayerSelectionScreen, AmplitudeNavAction.local);
             ScreenManager.Instance.RemoveScreen(EScreen.NewDLCScreen);
             var gameCreationInfo = new GameCreationInfo();
 
-            ShowScreenAndCloseCurrent(EScreen.MenuOptionsScreen, true, gameCreationInfo);
+            ShowScreenAndCloseCurrent(EScreen.PlayerSelectionScreen, true, gameCreationInfo);
         });
 
 
@@ -357,19 +354,19 @@ public class MainMenuScreen : BaseScreen
             return;
         }
 
-        if (!NordadexManager2.IsInitialized || !NordadexManager2.Instance.ConnectionManager.HasConnectivity)
+        if (!AsmodeeManager2.IsInitialized || !AsmodeeManager2.Instance.ConnectionManager.HasConnectivity)
         {
-            ConnectionPopupManager.Instance.ShowErrorPopup(EErrorNordadex.Connectivity_NoConnection, () =>
+            ConnectionPopupManager.Instance.ShowErrorPopup(EErrorAsmodee.Connectivity_NoConnection, () =>
             {
                 UnlockInputs();
-                LostConnection(EErrorNordadex.Connectivity_NoConnection);
+                LostConnection(EErrorAsmodee.Connectivity_NoConnection);
             });
             return;
         }
 
         // While reconnecting, a connection popup is shown instead of the login popup; cancelling
         // it is treated as a lost connection.
-        if (!NordadexManager2.Instance.ConnectionManager.IsReconnecting)
+        if (!AsmodeeManager2.Instance.ConnectionManager.IsReconnecting)
         {
             LoginPopup.ShowLoginPopup(
                 (success) =>
@@ -394,7 +391,7 @@ public class MainMenuScreen : BaseScreen
             ConnectionPopupManager.Instance.ShowConnectionPopup(GenericPopup.EPopupButtons.Cancel, () =>
             {
                 UnlockInputs();
-                LostConnection(EErrorNordadex.GameServer_ConnectionFailed);
+                LostConnection(EErrorAsmodee.GameServer_ConnectionFailed);
             });
         }
 
@@ -411,7 +408,7 @@ public class MainMenuScreen : BaseScreen
                 AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.QuitConfirmationPopup, AmplitudeScreen.not_applicable, AmplitudeNavAction.yes, AmplitudeOtherAction.not_applicable);
                 // The online client is disposed before Application.Quit so the connection is
                 // closed first.
-                NordadexManager2.Instance.Dispose();
+                AsmodeeManager2.Instance.Dispose();
                 Application.Quit();
             }
             else
@@ -439,29 +436,29 @@ public class MainMenuScreen : BaseScreen
             return;
         }
 
-        if (!NordadexManager2.IsInitialized || !NordadexManager2.Instance.ConnectionManager.HasConnectivity)
+        if (!AsmodeeManager2.IsInitialized || !AsmodeeManager2.Instance.ConnectionManager.HasConnectivity)
         {
-            ConnectionPopupManager.Instance.ShowErrorPopup(EErrorNordadex.Connectivity_NoConnection, () =>
+            ConnectionPopupManager.Instance.ShowErrorPopup(EErrorAsmodee.Connectivity_NoConnection, () =>
             {
                 UnlockInputs();
-                LostConnection(EErrorNordadex.Connectivity_NoConnection);
+                LostConnection(EErrorAsmodee.Connectivity_NoConnection);
             });
             return;
         }
 
-        if (!NordadexManager2.Instance.ConnectionManager.IsReconnecting)
+        if (!AsmodeeManager2.Instance.ConnectionManager.IsReconnecting)
         {
             LoginPopup.ShowLoginPopup(
                 (success) =>
                 {
                     if (success)
                     {
-                        AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.ChatScreen, AmplitudeNavAction.chat);
+                        AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.ChatInMenu, AmplitudeNavAction.chat);
                         // The chat screen is attached as a MatchmakingLobbyScreen and put into
                         // chat mode, so the ChatScreen prefab must carry that component. This
                         // screen is removed directly instead of going through
                         // ShowScreenAndCloseCurrent.
-                        var matchmakingLobbyScreen = ScreenManager.Instance.AttachScreen(EScreen.ChatScreen, EScreen.MainMenuScreen) as MatchmakingLobbyScreen;
+                        var matchmakingLobbyScreen = ScreenManager.Instance.AttachScreen(EScreen.ChatInMenu, EScreen.MainMenuScreen) as MatchmakingLobbyScreen;
                         matchmakingLobbyScreen.SetIsChat();
                         ScreenManager.Instance.RemoveScreen(EScreen.NewDLCScreen);
                         ScreenManager.Instance.RemoveScreen(this);
@@ -479,7 +476,7 @@ public class MainMenuScreen : BaseScreen
             ConnectionPopupManager.Instance.ShowConnectionPopup(GenericPopup.EPopupButtons.Cancel, () =>
             {
                 UnlockInputs();
-                LostConnection(EErrorNordadex.GameServer_ConnectionFailed);
+                LostConnection(EErrorAsmodee.GameServer_ConnectionFailed);
             });
         }
 
@@ -489,9 +486,9 @@ public class MainMenuScreen : BaseScreen
 	{
         OnSecureClick(() =>
         {
-            AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.OptionsScreen, AmplitudeNavAction.options);
+            AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.OptionScreen, AmplitudeNavAction.options);
             ScreenManager.Instance.RemoveScreen(EScreen.NewDLCScreen);
-            ShowScreenAndCloseCurrent(EScreen.OptionsScreen);
+            ShowScreenAndCloseCurrent(EScreen.OptionScreen);
         });
     }
 
@@ -499,17 +496,17 @@ public class MainMenuScreen : BaseScreen
     {
         OnSecureClick(() =>
         {
-            if (!NordadexManager2.IsInitialized || !NordadexManager2.Instance.ConnectionManager.HasConnectivity)
+            if (!AsmodeeManager2.IsInitialized || !AsmodeeManager2.Instance.ConnectionManager.HasConnectivity)
             {
-                ConnectionPopupManager.Instance.ShowErrorPopup(EErrorNordadex.Connectivity_NoConnection, () =>
+                ConnectionPopupManager.Instance.ShowErrorPopup(EErrorAsmodee.Connectivity_NoConnection, () =>
                 {
                     UnlockInputs();
-                    LostConnection(EErrorNordadex.Connectivity_NoConnection);
+                    LostConnection(EErrorAsmodee.Connectivity_NoConnection);
                 });
                 return;
             }
 
-            if (!NordadexManager2.Instance.ConnectionManager.IsReconnecting)
+            if (!AsmodeeManager2.Instance.ConnectionManager.IsReconnecting)
             {
                 LoginPopup.ShowLoginPopup(
                     (success) =>
@@ -533,7 +530,7 @@ public class MainMenuScreen : BaseScreen
                 ConnectionPopupManager.Instance.ShowConnectionPopup(GenericPopup.EPopupButtons.Cancel, () =>
                 {
                     UnlockInputs();
-                    LostConnection(EErrorNordadex.GameServer_ConnectionFailed);
+                    LostConnection(EErrorAsmodee.GameServer_ConnectionFailed);
                 });
             }
         });
@@ -545,19 +542,19 @@ public class MainMenuScreen : BaseScreen
     /// </summary>
     public void OnDOWClick()
     {
-        AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.MoreGamesScreen, AmplitudeNavAction.more_games);
-        ScreenManager.Instance.AttachScreen(EScreen.MoreGamesScreen);
+        AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.CrossPromoScreen, AmplitudeNavAction.more_games);
+        ScreenManager.Instance.AttachScreen(EScreen.CrossPromoScreen);
     }
 
     public void OnShopClick()
     {
         OnSecureClick(() =>
         {
-            if (!NordadexManager2.IsInitialized || !NordadexManager2.Instance.ConnectionManager.HasConnectivity)
+            if (!AsmodeeManager2.IsInitialized || !AsmodeeManager2.Instance.ConnectionManager.HasConnectivity)
             {
                 // Without connectivity the shop only unlocks inputs and does not go to the
                 // lost-connection flow, unlike online, chat and profile.
-                ConnectionPopupManager.Instance.ShowErrorPopup(EErrorNordadex.Connectivity_NoConnection, () =>
+                ConnectionPopupManager.Instance.ShowErrorPopup(EErrorAsmodee.Connectivity_NoConnection, () =>
                 {
                     UnlockInputs();
                 });
@@ -580,7 +577,7 @@ public class MainMenuScreen : BaseScreen
         int count = IglooSaveGameManager.Instance.LocalSaveGameCount;
         if (aIncludeOnlineGames)
         {
-            count += NordadexManager2.Instance.OnlineGameList.GameList.Count;
+            count += AsmodeeManager2.Instance.OnlineGameList.GameList.Count;
         }
 
         return count;
@@ -596,7 +593,7 @@ public class MainMenuScreen : BaseScreen
 
         int count = -1;
         ELocalizationSections.UI_HUD lKey;
-        if (!NordadexManager2.Instance.IsLoggedIn)
+        if (!AsmodeeManager2.Instance.IsLoggedIn)
         {
             lKey = ELocalizationSections.UI_HUD.CARC_UI_MAIN_MENU_ONLINE_BUTTON_SUBTEXT;
             // -1 marks "not logged in", so logging in or out always changes the cached value and
@@ -605,7 +602,7 @@ public class MainMenuScreen : BaseScreen
         }
         else
         {
-            count = NordadexManager2.Instance.OnlineServerInfo.ConnectedPlayersCount;
+            count = AsmodeeManager2.Instance.OnlineServerInfo.ConnectedPlayersCount;
             // Counts of 0 and 1 both take the singular key.
             if (count < 2)
             {

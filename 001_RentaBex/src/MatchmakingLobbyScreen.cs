@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using allalor.screenmanager;
 
 public class MatchmakingLobbyScreen : BaseScreen
 {
@@ -195,10 +196,10 @@ public class MatchmakingLobbyScreen : BaseScreen
         // The background screen is attached if missing, because it is one of the screens kept when
         // all others are removed.
         if(!MonoSingleton<ScreenManager>.Instance.ScreenExist(EScreen.BackGround))
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.BackGround, EScreen.HUD, null, true);
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.BackGround, EScreen.HUDScreen, null, true);
         MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.BackGround,
-			EScreen.GenericErrorPopup, EScreen.MatchmakingLobbyScreen,
-			EScreen.PopupScreen,
+			EScreen.GenericPopup, EScreen.MatchmakingLobbyScreen,
+			EScreen.GenericPopup,
 			EScreen.CountdownPopup
 		});
     }
@@ -518,7 +519,7 @@ public class MatchmakingLobbyScreen : BaseScreen
 
         CountdownPopup.SCountdownPopupConfig lConfig;
         lConfig.mClosureCallback = OnCountdownCompleted;
-        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.CountdownPopup, EScreen.HUD, lConfig, true);
+        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.CountdownPopup, EScreen.HUDScreen, lConfig, true);
     }
 
     void OnCountdownCompleted()

@@ -1,4 +1,3 @@
-using Prime;
 
 public abstract class OnlineBaseGameRoom
 {

@@ -8,7 +8,6 @@ using RentaBex.PlayReal.Plugin.Domain.GameState;
 using RentaBex.Common.Plugin.Utils;
 using RentaBex.Common.Plugin.Utils.Extensions;
 
-using com.zenmerix.battlecry.carcassonne.integration;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;
@@ -414,7 +413,7 @@ public class OnlineInGameWorkflow
 		// PRESENT.
 		if (MonoSingleton<GameManager>.Instance.GameInfo.IsOnline && !playerReplacedRequest.become_robot)
 		{
-			MonoSingleton<GameManager>.Instance.GameInfo.UpdatePlayerPresence(MonoSingleton<GameManager>.Instance.GameInfo.GetPlayerByLocalId(playerReplacedRequest.player_id), playerReplacedRequest.become_robot ? EPlayerPresence.NOT_PRESENT : EPlayerPresence.PRESENT);
+			MonoSingleton<GameManager>.Instance.GameInfo.UpdatePlayerPresence(MonoSingleton<GameManager>.Instance.GameInfo.GetPlayerByLocalId(playerReplacedRequest.player_id), playerReplacedRequest.become_robot ? EPlayerPresence.Absent : EPlayerPresence.Present);
 		}
 
 		// The local player's own agent is never swapped. Otherwise the agent changes only when its

@@ -93,7 +93,7 @@ public class OnlineLobby
         if (chatHistory.game_id != 0)
             return;
 
-        Chat.ReceiveHistory(chatHistory);
+        Chat.ReceiveHistory(chatHistory, false);
     }
     private void DispatchReceivedMessage(OnlineChat.OnGameChatMessageData messageData)
     {

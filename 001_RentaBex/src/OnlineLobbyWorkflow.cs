@@ -1,6 +1,5 @@
 using System;
 using RentaBex.Common.Plugin.Manager.Event;
-using RentaBex.Net.Serialize;
 using com.zenmerix.@async;
 
 /// <summary>

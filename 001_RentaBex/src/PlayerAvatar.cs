@@ -114,7 +114,7 @@ public class PlayerAvatar : MonoBehaviour
         }
     }
 
-    public void InitAvatar(Player aPlayer, bool aUseOnlineDot)
+    public void InitAvatar(Player aPlayer, bool aUseOnlineDot = false)
     {
         m_Player = aPlayer;
         ActiveOnlineDot(aUseOnlineDot);

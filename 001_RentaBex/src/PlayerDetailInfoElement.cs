@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 using UnityEngine.UI;
-using ASMODEE.Net;
 using TMPro;
 
 /// <summary>
@@ -119,7 +118,7 @@ public class PlayerDetailInfoElement : MonoBehaviour
             m_KarmaObj[i].GetComponent<Image>().color = llKarmaColor;
             m_KarmaObj_Top[i].GetComponent<Image>().color = llKarmaColor;
         }
-        m_OnlineDot.color = m_Player.Presence == N_OnlineDirectory.Presence.Offline ? MonoSingleton<GameManager>.Instance.m_DotOfflineColor : MonoSingleton<GameManager>.Instance.m_DotOnlineColor;
+        m_OnlineDot.color = m_Player.Presence == EPlayerPresence.Absent ? MonoSingleton<GameManager>.Instance.m_DotOfflineColor : MonoSingleton<GameManager>.Instance.m_DotOnlineColor;
 
         // One loader is reused across SetPlayer calls and is cleaned only in OnDestroy.
         if (m_playerAvatarLoader == null)

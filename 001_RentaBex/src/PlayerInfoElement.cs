@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using ASMODEE.Net;
 using TMPro;
 
 /// <summary>

@@ -52,18 +52,18 @@ public class ProfileScreen : BaseScreen
 
 		// Without an initialized manager there is no connectivity check to run, so the
 		// lost-connection popup is shown straight away.
-		if (!NordadexManager2.IsInitialized)
+		if (!AsmodeeManager2.IsInitialized)
         {
 			if (!m_PopupLostConnectionDisplayed)
 			{
-				LostConnection(EErrorNordadex.Connectivity_NoConnection);
+				LostConnection(EErrorAsmodee.Connectivity_NoConnection);
 			}
 		}
         else
         {
 			// The callback may arrive after Start has already drawn local stats; the cloud data
 			// then overwrites them.
-			MonoSingleton<NordadexManager2>.Instance.ConnectionManager.CheckConnectivity(delegate (bool result)
+			MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.CheckConnectivity(delegate (bool result)
 			{
 				if (ApplicationManager.useDebugLog && UnityEngine.Debug.isDebugBuild)
 				{
@@ -72,16 +72,16 @@ public class ProfileScreen : BaseScreen
 
 				// The listener is only registered on a live connection; OnDestroy removes it
 				// unconditionally, which is harmless when it was never added.
-				if (result && NordadexManager2.IsInstantiated && MonoSingleton<NordadexManager2>.Instance.OnlineAccount != null)
+				if (result && AsmodeeManager2.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount != null)
 				{
 					RestAPIManager.GameDataRestAPIModule.GetSelfGameData(OnGetGameDataSuccess);
 
 					MonoSingleton<GenericEventManager>.Instance.AddListener<com.zenmerix.Player>(EGlobalEvent.OnDOWPlayerChanged, OnUpdatePlayerInfo);
-					MonoSingleton<NordadexManager2>.Instance.OnlineAccount.UpdateFromServer();
+					MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.UpdateFromServer();
 				}
 				else if (!m_PopupLostConnectionDisplayed)
 				{
-					LostConnection(EErrorNordadex.Connectivity_NoConnection);
+					LostConnection(EErrorAsmodee.Connectivity_NoConnection);
 				}
 			});
 		}
@@ -127,7 +127,7 @@ public class ProfileScreen : BaseScreen
 			EScreen.BackGround,
 			EScreen.Avatar,
 			EScreen.ProfileScreen,
-			EScreen.Connexion
+			EScreen.LoginPopup
 		});
 	}
 
@@ -138,7 +138,7 @@ public class ProfileScreen : BaseScreen
 	{
 		base.Update();
 
-        if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+        if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
         {
 			m_OnlineDotImage.color = MonoSingleton<GameManager>.Instance.m_DotOnlineColor;
 		}
@@ -154,7 +154,7 @@ public class ProfileScreen : BaseScreen
 	/// </summary>
 	private void OnAchievementUnlockedList(List<RentaBex.Common.Plugin.Network.AwardStructure> aAwardList)
 	{
-		MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.AlertConnexion);
+		MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.WaitingScreen);
 
 		OnSecureClick(() =>
 		{
@@ -170,7 +170,7 @@ public class ProfileScreen : BaseScreen
 		// instantiation checks.
 		if (ScreenManager.IsInstantiated)
         {
-			MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.AlertConnexion);	
+			MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.WaitingScreen);	
 		}
 
 		if (GenericEventManager.IsInstantiated)
@@ -204,8 +204,8 @@ public class ProfileScreen : BaseScreen
 			}
 			else
             {
-				MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ProfileScreen, EScreen.MenuScreen3, AmplitudeNavAction.back);
-				ShowScreenAndCloseCurrent(EScreen.MenuScreen3, false, null, false);
+				MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ProfileScreen, EScreen.MainMenuScreen, AmplitudeNavAction.back);
+				ShowScreenAndCloseCurrent(EScreen.MainMenuScreen, false, null, false);
 			}
 		});
 	}
@@ -225,7 +225,7 @@ public class ProfileScreen : BaseScreen
         {
 			// Achievements not ready yet: show the connection alert and retry; the alert is
 			// removed in OnAchievementUnlockedList or OnDestroy.
-			MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.AlertConnexion);
+			MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.WaitingScreen);
 			MonoSingleton<AchievementManager>.Instance.RetryGetAchievement(OnAchievementUnlockedList);
 		}
 	}
@@ -238,7 +238,7 @@ public class ProfileScreen : BaseScreen
 
 			// When not logged in there is nothing to log out of, so the menu is shown directly
 			// without a confirmation.
-			if (NordadexManager2.IsInitialized && MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+			if (AsmodeeManager2.IsInitialized && MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
 			{
 				GenericPopup.Show("CARC_UI_PROFILE_SCREEN_LOGOUT_BUTTON_POPUP",
 												ELocalizationSection.UI_HUD,
@@ -252,9 +252,9 @@ public class ProfileScreen : BaseScreen
 						MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.LogoutConfirmationPopup, EScreen.ProfileScreen, AmplitudeNavAction.yes);
 						// Both failure callbacks only unlock inputs, leaving the player on this
 						// screen to try again.
-						MonoSingleton<NordadexManager2>.Instance.ConnectionManager.LogOut(LogoutCompleted, (EErrorNordadex x) => UnlockInputs(), () => UnlockInputs());
+						MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.LogOut(LogoutCompleted, (EErrorAsmodee x) => UnlockInputs(), () => UnlockInputs());
 
-						MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.Connexion);
+						MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.LoginPopup);
 					}
 					else
 					{
@@ -319,8 +319,8 @@ public class ProfileScreen : BaseScreen
 
 		// Read before the login check, so OnlineAccount must be non-null even on the offline
 		// branch.
-		com.zenmerix.Player connectedPlayer = MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer;
-		if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+		com.zenmerix.Player connectedPlayer = MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer;
+		if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
 		{
 			CleanupPlayerAvatarLoader();
 			if (m_playerAvatarLoader == null) {
@@ -391,10 +391,10 @@ public class ProfileScreen : BaseScreen
 			Debug.Log("ProfileScreen::UpdateInfoBySaveCloud");
 		}
 
-		com.zenmerix.Player connectedPlayer = MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer;
+		com.zenmerix.Player connectedPlayer = MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer;
 		string lperson = "N/A";
 
-		if (MonoSingleton<NordadexManager2>.Instance.IsLoggedIn)
+		if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
 		{
 			CleanupPlayerAvatarLoader();
 			if (m_playerAvatarLoader == null) {
@@ -458,7 +458,7 @@ public class ProfileScreen : BaseScreen
 
 	private void LogoutCompleted()
 	{
-		ShowScreenAndCloseCurrent(EScreen.MenuScreen3, false, null, false);
+		ShowScreenAndCloseCurrent(EScreen.MainMenuScreen, false, null, false);
 	}
 	#endregion
 
@@ -473,7 +473,7 @@ public class ProfileScreen : BaseScreen
 
         // Ignores change events for other players so the profile only refreshes for the logged-in
         // account.
-        if (MonoSingleton<NordadexManager2>.IsInstantiated && MonoSingleton<NordadexManager2>.Instance.OnlineAccount != null && aPlayer.w_w_w_id == MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id)
+        if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount != null && aPlayer.w_w_w_id == MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id)
         {
             UpdateInfo();
         }
@@ -489,7 +489,7 @@ public class ProfileScreen : BaseScreen
 		UpdateInfoBySaveCloud(aGameData);
 	}
 
-	public override void LostConnection(EErrorNordadex error)
+	public override void LostConnection(EErrorAsmodee error)
 	{
 		base.LostConnection(error);
 
@@ -502,11 +502,11 @@ public class ProfileScreen : BaseScreen
 			// the main menu.
 			MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>
 			{
-				EScreen.Connexion,
+				EScreen.LoginPopup,
 				EScreen.BackGround
 			});
 
-			MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MenuScreen3);
+			MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
 		});
 	}
 

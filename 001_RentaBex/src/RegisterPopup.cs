@@ -1,15 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using AsmodeeNet.Network.RestApi;
-using AsmodeeNet.Foundation.UnityGUI;
 using allalor.screenmanager;
 using Allalor;
-using AsmodeeNet.Network;
-using AsmodeeNet.Network.DataObjects;
 using RentaBex.Common.Domain;
-using AsmodeeNet.Foundation;
-using EError = AsmodeeNet.Foundation.EError;
 using RentaBex.Common.Plugin.Network;
 using RentaBex.Common.Plugin.Domain;
 using ACCOUNT_CREATION_ERROR = RentaBex.Common.Plugin.Network.AccountRestAPIModule.ACCOUNT_CREATION_ERROR;
@@ -79,7 +73,7 @@ public class RegisterPopup : GenericPopup
         }
         else
         {
-            RegisterPopup popup = ScreenManager.Instance.AttachScreen(EScreen.AsmodeeRegister, EScreen.UI_Hud) as RegisterPopup;
+            RegisterPopup popup = ScreenManager.Instance.AttachScreen(EScreen.RegisterPopup, EScreen.HUDScreen) as RegisterPopup;
             popup.OnRegisterCallback = callback;
         }
     }

@@ -228,11 +228,11 @@ public class ResumeListGame : MonoBehaviour
         if (IsOnline)
         {
             // robot hotswap
-            if(m_StatusReport.configuration.game_mode == GameConfiguration.GameMode.RobotSwapActive)
+            if(m_StatusReport.configuration.game_mode == GameConfiguration.GameMode.AUTOPLAY)
             {
                 m_RobotHotSwapImage.color = MonoSingleton<GameManager>.Instance.m_RobotSwapActiveColor;
             }
-            else if (m_StatusReport.configuration.game_mode == GameConfiguration.GameMode.RobotSwapInactive)
+            else if (m_StatusReport.configuration.game_mode == GameConfiguration.GameMode.NORMAL)
             {
                 m_RobotHotSwapImage.color = MonoSingleton<GameManager>.Instance.m_RobotSwapInactiveColor;
             }
@@ -288,7 +288,7 @@ public class ResumeListGame : MonoBehaviour
             m_CreatedTimeText.SetNewKey("CARC_UI_CREATE_DATE",
                 new object[] { datetime.Day.ToString("00"), datetime.Month.ToString("00"), datetime.Year, datetime.Hour, datetime.Minute.ToString("00") }, ELocalizationSections.ESections.UI_HUD);
 
-            if (m_StatusReport.status == com.zenmerix.async.GameStatus.PENDING)
+            if (m_StatusReport.status == com.zenmerix.async.GameStatus.PROPOSAL)
             {
                 // A pending lobby shows confirmed players against invited players, for example "2
                 // / 4".
@@ -339,11 +339,11 @@ public class ResumeListGame : MonoBehaviour
         bool inGame = MonoSingleton<GameManager>.Instance.Game != null;
         if(inGame)
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.game, EScreen.ResumeList, AmplitudeScreen.LoadingOnlineResumeGame, AmplitudeNavAction.join, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.game, EScreen.ResumeGameScreen, AmplitudeScreen.LoadingOnlineResumeGame, AmplitudeNavAction.join, AmplitudeOtherAction.not_applicable);
         }
         else
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ResumeList, AmplitudeScreen.LoadingOnlineResumeGame, AmplitudeNavAction.join, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ResumeGameScreen, AmplitudeScreen.LoadingOnlineResumeGame, AmplitudeNavAction.join, AmplitudeOtherAction.not_applicable);
         }
         if (ApplicationManager.useDebugLog && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null)
         {
@@ -359,7 +359,7 @@ public class ResumeListGame : MonoBehaviour
         // Nothing is joined without a connection; the user gets the connectivity popup instead.
         if (AsmodeeManager2.IsInitialized && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity == true)
         {
-            if(StatusReport.status == com.zenmerix.async.GameStatus.PENDING)
+            if(StatusReport.status == com.zenmerix.async.GameStatus.PROPOSAL)
             {
                 // GameInfo is reset and then filled from the report before the lobby screens open,
                 // because those screens read it.
@@ -372,15 +372,15 @@ public class ResumeListGame : MonoBehaviour
                 if (!StatusReport.invitation.confirmation.Exists(x => x.player_id == StatusReport.GetLocalIdForWWWId(MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id)))
                     MonoSingleton<AsmodeeManager2>.Instance.OnlineInvitationWorkflow.AcceptGameInvite(StatusReport.game_id);
                 MonoSingleton<AsmodeeManager2>.Instance.OnlineInvitationWorkflow.RejoinGameRoom(StatusReport);
-                MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new System.Collections.Generic.List<EScreen> { EScreen.LoadingLocalGame, EScreen.LoadingScreen });
-                MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.BattleLobbyScreen, EScreen.OverlayLobby);
+                MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveAllScreen(new System.Collections.Generic.List<EScreen> { EScreen.LoadingScreen, EScreen.LoadingScreen });
+                MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.MainMenuScreen);
 
             }
             else
             {
                 // A running match resumes straight into the game, and the resume list is closed.
                 MonoSingleton<GameManager>.Instance.ResumeOnlineGame(m_StatusReport.game_id,false);
-                MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveScreen(EScreen.ResumeList);
+                MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveScreen(EScreen.ResumeGameScreen);
             }
 
         }
@@ -411,14 +411,14 @@ public class ResumeListGame : MonoBehaviour
 
         if(inGame)
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.game, EScreen.ResumeList, AmplitudeScreen.LoadingLocalResumeGame, AmplitudeNavAction.play, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.game, EScreen.ResumeGameScreen, AmplitudeScreen.LoadingLocalResumeGame, AmplitudeNavAction.play, AmplitudeOtherAction.not_applicable);
         }
         else
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ResumeList, AmplitudeScreen.LoadingLocalResumeGame, AmplitudeNavAction.play, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ResumeGameScreen, AmplitudeScreen.LoadingLocalResumeGame, AmplitudeNavAction.play, AmplitudeOtherAction.not_applicable);
         }
         MonoSingleton<GameManager>.Instance.ResumeLocalGame(m_LocalGameInfo);
-        MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveScreen(EScreen.ResumeList);
+        MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.RemoveScreen(EScreen.ResumeGameScreen);
     }
 
     /// <summary>
@@ -431,18 +431,18 @@ public class ResumeListGame : MonoBehaviour
         m_ArrowToolTip.SetBool("IsOpen", m_Stat.gameObject.activeSelf);
         if(m_Stat.isActiveAndEnabled)
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.ResumeList, AmplitudeNavAction.resume_game_display_game_info, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.ResumeGameScreen, AmplitudeNavAction.resume_game_display_game_info, AmplitudeOtherAction.not_applicable);
         }
         else
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.ResumeList, AmplitudeNavAction.resume_game_hide_game_info, AmplitudeOtherAction.not_applicable);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.not_applicable, EScreen.ResumeGameScreen, AmplitudeNavAction.resume_game_hide_game_info, AmplitudeOtherAction.not_applicable);
         }
     }
 
     
     public void OnDeleteClick()
     {
-        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ResumeList, AmplitudeScreen.DeleteSaveGameConfirmationPopup, AmplitudeNavAction.delete_icon, AmplitudeOtherAction.not_applicable);
+        MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.ResumeGameScreen, AmplitudeScreen.DeleteSaveGameConfirmationPopup, AmplitudeNavAction.delete_icon, AmplitudeOtherAction.not_applicable);
         GenericPopup.Show(
                         ELocalizationSections.UI_HUD.CARC_UI_RESUME_GAME_DELETE_MESSAGE.ToString(),
                         ELocalizationSection.UI_HUD,
@@ -453,7 +453,7 @@ public class ResumeListGame : MonoBehaviour
                         {
                             if (result == GenericPopup.EPopupResult.Yes)
                             {
-                                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.DeleteSaveGameConfirmationPopup, EScreen.ResumeList, AmplitudeNavAction.delete, AmplitudeOtherAction.not_applicable);
+                                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.DeleteSaveGameConfirmationPopup, EScreen.ResumeGameScreen, AmplitudeNavAction.delete, AmplitudeOtherAction.not_applicable);
                                 // The popup is only useful for local saves; with no file name,
                                 // confirming logs the analytics event and deletes nothing.
                                 if (string.IsNullOrEmpty(m_SaveGameFileName) == false)
@@ -468,7 +468,7 @@ public class ResumeListGame : MonoBehaviour
                             }
                             else
                             {
-                                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.DeleteSaveGameConfirmationPopup, EScreen.ResumeList, AmplitudeNavAction.cancel, AmplitudeOtherAction.not_applicable);
+                                MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.DeleteSaveGameConfirmationPopup, EScreen.ResumeGameScreen, AmplitudeNavAction.cancel, AmplitudeOtherAction.not_applicable);
                             }
                         }
                         );
@@ -493,7 +493,7 @@ public class ResumeListGame : MonoBehaviour
 
         // The lobby countdown runs on unscaled time, so pausing or slowing Time.timeScale does not
         // stop it. It can go below zero; nothing clamps it.
-        if(m_StatusReport != null && m_StatusReport.status == com.zenmerix.async.GameStatus.PENDING)
+        if(m_StatusReport != null && m_StatusReport.status == com.zenmerix.async.GameStatus.PROPOSAL)
         {
             m_LobbyTimeLeft = m_LobbyTimeLeft.Subtract(System.TimeSpan.FromSeconds(Time.unscaledDeltaTime));
             m_LobbyClockText.text = TimeSpanUtil.GetTimeText(m_LobbyTimeLeft, EPlayerClockTimeFormat.TwoHighestDivisible);

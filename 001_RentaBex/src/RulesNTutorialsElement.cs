@@ -40,8 +40,8 @@ public class RulesNTutorialsElement : MonoBehaviour
         // RulesScreen is opened as a confirm-type screen, with this screen removed first;
         // m_JustCloseScreen asks it to close rather than navigate back here.
         infoTabOpenned.m_JustCloseScreen = true;
-        MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.RulesAndTutorialsScreen);
-        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.RulesScreen, EScreen.ConfirmScreen, infoTabOpenned);
+        MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.RulesNTutorialsScreen);
+        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.RulesScreen, EScreen.RulesNTutorialsScreen, infoTabOpenned);
     }
 
     public void OnTutorialClick()
@@ -55,12 +55,12 @@ public class RulesNTutorialsElement : MonoBehaviour
                           {
                               if (result == GenericPopup.EPopupResult.Yes)
                               {
-                                  MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.MenuTutorial, AmplitudeNavAction.yes, AmplitudeOtherAction.not_applicable);
+                                  MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.TutrorialScreen, AmplitudeNavAction.yes, AmplitudeOtherAction.not_applicable);
                                   MonoSingleton<GameManager>.Instance.LoadTuto(m_Expansion);
                               }
                               else
                               {
-                                  MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.ExpansionScreen, AmplitudeNavAction.no, AmplitudeOtherAction.not_applicable);
+                                  MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.RulesNTutorialsScreen, AmplitudeNavAction.no, AmplitudeOtherAction.not_applicable);
                               }
                           }
                         );

@@ -49,7 +49,7 @@ public class RulesNTutorialsScreen : BaseScreen
 
             // Versions that cannot be bought or are hidden on the store are dropped, except
             // EGV_VANILLA, which always stays.
-            if ((lData.CanBePurchased == false || lData.VisibleOnStore == false) && lVersion != EGameVersion.EGV_VANILLA)
+            if ((lData.CanBePurchased == false || lData.VisibleOnStore == false) && lVersion != EGameVersion.Classic)
             {
                 continue;
             }
@@ -75,8 +75,8 @@ public class RulesNTutorialsScreen : BaseScreen
     {
         OnSecureClick(() =>
         {
-            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.RulesAndTutorialsScreen, EScreen.ExpansionScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
-            ShowScreenAndCloseCurrent(EScreen.ExpansionScreen);
+            MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.RulesNTutorialsScreen, EScreen.OptionScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
+            ShowScreenAndCloseCurrent(EScreen.OptionScreen);
         });
     }
     #endregion

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// Rules screen. Every rule element for every expansion is built once in SetInfos, and changing
 /// tabs only toggles which list is active.
 /// </summary>
-public class RulesScreen : allalor.screenmanager.BaseScreen
+public partial class RulesScreen : allalor.screenmanager.BaseScreen
 {
 
     [SerializeField]
@@ -154,7 +154,7 @@ public class RulesScreen : allalor.screenmanager.BaseScreen
                           GenericPopup.EPopupButtons.YesNo,
                           delegate (GenericPopup.EPopupResult result)
                           {
-                              if (result == GenericPopup.EPopupResult.YES)
+                              if (result == GenericPopup.EPopupResult.Yes)
                               {
                                   MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.RulesScreen, AmplitudeNavAction.yes);
                               

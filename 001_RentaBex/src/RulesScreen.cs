@@ -5,10 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using TMPro;
-using ArabicSupport;
 
 using allalor.screenmanager;
-using allalor.popupmanager;
 
 /// <summary>
 /// Maps a rules tab to its game version and to the localization key shown on the tab; the key is
@@ -36,7 +34,7 @@ public class RuleScreenInfos
 /// Tab indices in m_DisplayTabs follow the order of m_ExpansionsPerTab, yet the code also uses
 /// (int)ERulesType as a tab index. Both orders must match the enum.
 /// </summary>
-public class RulesScreen : BaseScreen
+public partial class RulesScreen : BaseScreen
 {
     #region Attributes
     [SerializeField]
@@ -182,7 +180,7 @@ public class RulesScreen : BaseScreen
             m_CurrentlySelectedExpansion = lTab;
             // The base-2020/2021 tab uses width 10 and the others 6. Find returns null if the
             // key's type is missing from m_ExpansionsPerTab, which would throw here.
-            m_DisplayTabs.SetRectWidth(m_ExpansionsPerTab.Find(x => x.m_Expansion == lTab).m_GameExpansion == EGameVersion.EGV_BASE_APRIL_2020 ? float.Parse("10", System.Globalization.CultureInfo.InvariantCulture) : float.Parse("6", System.Globalization.CultureInfo.InvariantCulture));
+            m_DisplayTabs.SetRectWidth(m_ExpansionsPerTab.Find(x => x.m_Expansion == lTab).m_GameExpansion == EGameVersion.Classic ? float.Parse("10", System.Globalization.CultureInfo.InvariantCulture) : float.Parse("6", System.Globalization.CultureInfo.InvariantCulture));
         }        
     }
 
@@ -247,105 +245,6 @@ public class RulesScreen : BaseScreen
     }
     #endregion
     #region Private Functions
-
-    /// <summary>
-    /// Several versions share one rulebook (both Base versions, both Annals versions, and 2020 with
-    /// 2021). Versions with no rulebook return Count.
-    /// </summary>
-    public static ERulesType ConvertGameVersionToRuleType(EGameVersion aGV)
-    {
-        switch(aGV)
-        {
-            case EGameVersion.EGV_VANILLA:
-                return ERulesType.Base;
-            case EGameVersion.EGV_BASE_SEPTEMBER_2018:
-                return ERulesType.Base;
-            case EGameVersion.EGV_PRELUDE_CARCASSONNE:
-                return ERulesType.Prelude_Carcassonne;
-            case EGameVersion.EGV_BAZAAR:
-                return ERulesType.Bazaar;
-            case EGameVersion.EGV_BESIEGERS:
-                return ERulesType.Besiegers;
-            case EGameVersion.EGV_BRIDGES_CASTLES_BAZAARS:
-                return ERulesType.Bridges_Castles_Bazaars;
-            case EGameVersion.EGV_CASTLE_POINTS:
-                return ERulesType.Castle_Points_Discs;
-            case EGameVersion.EGV_COUNT_KINGS_ROBBERS:
-                return ERulesType.Count_Kings_And_Robbers;
-            case EGameVersion.EGV_CULTISTS:
-                return ERulesType.Cultist;
-            case EGameVersion.EGV_ESTATES:
-                return ERulesType.Estates;
-            case EGameVersion.EGV_FIRST_PARKS:
-                return ERulesType.The_First_Parks;
-            case EGameVersion.EGV_GQ11:
-                return ERulesType.GQ11;
-            case EGameVersion.EGV_MESSAGES_MESSENGERS:
-                return ERulesType.Messages_And_Messengers;
-            case EGameVersion.EGV_METROPOLIS:
-                return ERulesType.Metropolis;
-            case EGameVersion.EGV_MILLS_MARKETS:
-                return ERulesType.Mills_Markets_Discs;
-            case EGameVersion.EGV_ORIENTALIS_AITA:
-                return ERulesType.Orientalis_Expeditions;
-            case EGameVersion.EGV_PRINCESS_DRAGON:
-                return ERulesType.Princess_Dragons;
-            case EGameVersion.EGV_ROBBERS_BAZAAR:
-                return ERulesType.Robbers_And_Bazaar;
-            case EGameVersion.EGV_RP_BUILDERS_BIG_PEOPLE:
-                return ERulesType.Builders_And_Big_People;
-            case EGameVersion.EGV_RP_GQ11:
-                return ERulesType.Romantic_Period_GQ11;
-            case EGameVersion.EGV_SACRED_SPRINGS:
-                return ERulesType.Sacred_Springs;
-            case EGameVersion.EGV_SWAMMERDAM:
-                return ERulesType.Swammerdam;
-            case EGameVersion.EGV_TOULOUSE:
-                return ERulesType.Toulouse;
-            case EGameVersion.EGV_TRADERS_BUILDERS:
-                return ERulesType.Traders_And_Builders;
-            case EGameVersion.EGV_TOURISTS:
-                return ERulesType.Tourists;
-            case EGameVersion.EGV_TUNNELS_TROLLS:
-                return ERulesType.Tunnels_And_Trolls;
-            case EGameVersion.EGV_TIN_KNIGHTS:
-                return ERulesType.Tin_Knights;
-            case EGameVersion.EGV_WATER_DRAGON_PRINCESS:
-                return ERulesType.Water_Dragon_Princess;
-            case EGameVersion.EGV_YEAR_OF_THE_DRAGON:
-                return ERulesType.Year_Of_The_Dragon;
-            case EGameVersion.EGV_GREAT_PLAY_SET:
-                return ERulesType.Great_Playset;
-            case EGameVersion.EGV_CATHEDRAL_ROBBERS:
-                return ERulesType.Cathedral_And_Robbers;
-            case EGameVersion.EGV_FISHERMEN_BROOK:
-                return ERulesType.Fishermen_Brook;
-            case EGameVersion.EGV_LITTLE_BUILDINGS:
-                return ERulesType.Little_Buildings;
-            case EGameVersion.EGV_ABBOT_MESSAGES:
-                return ERulesType.Abbot_And_Messages;
-            case EGameVersion.EGV_BOLLARDI_TOWN_WALL_GATE_HOUSES:
-                return ERulesType.Bollardi_Town_Wall_Gatehouses;
-            case EGameVersion.EGV_HILLS_SHEEPS:
-                return ERulesType.Hills_And_Sheep;
-            case EGameVersion.EGV_SEASIDE:
-                return ERulesType.Seaside;
-            case EGameVersion.EGV_ANNALS:
-            case EGameVersion.EGV_ANNALS_2018:
-                return ERulesType.Annals;
-            case EGameVersion.EGV_SIEGE_QUARTER_CROP_CIRCLES:
-                return ERulesType.Siege_Quarter_Crop_Circles;
-            case EGameVersion.EGV_MERCHANTS_MONASTERIES_PAINTERS:
-                return ERulesType.Merchants_Monasteries_Painters;
-            case EGameVersion.EGV_NATIVE_AMERICANS_BOLLARDI_2018:
-                return ERulesType.Native_Americans_Bollardi;
-            case EGameVersion.EGV_BASE_APRIL_2020:
-            case EGameVersion.EGV_BASE_2021:
-                return ERulesType.Base_2021;
-            default:
-                return ERulesType.Count;
-        }
-    }
 
     /// <summary>
     /// The key is expected to look like "SECTION/RULE_TITLE_X"; a key without a '/' throws. Unknown

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Carcassonne.Services;
 
 /// <summary>
 /// Syncs profile counters and achievement progress with the online game-data store: local values

@@ -77,10 +77,10 @@ public class ScoreboardScreen : BaseScreen
         {
 			// && binds tighter than ||, so each line is one "category present but not in play"
 			// test. These guards must match those in Initialize and DisplayStats.
-			if (m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Garden && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Autumn) ||
-				m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Resource && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Trader) ||
-				m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Fairy && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Fairy_Magician) ||
-				m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Ginger && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.PalaisRoyal) ||
+			if (m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Garden && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Abbot) ||
+				m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Resource && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) ||
+				m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Fairy && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon) ||
+				m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Ginger && !MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Gingerbread) ||
                 (m_ScoreboardStatsColomnInfo[Counter].m_ScroreType == EScoreType.Field && !MonoSingleton<GameManager>.Instance.GameInfo.IsOptionEnabled(EGameOption.Fields))
             )
  
@@ -96,7 +96,7 @@ public class ScoreboardScreen : BaseScreen
             Sprite icon;
             // The winter icon is used only when Winter is in play and the slot defines one.
             // Otherwise the classic icon is used.
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Winter) && m_ScoreboardStatsColomnInfo[Counter].m_WinterIcon != null)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Winter) && m_ScoreboardStatsColomnInfo[Counter].m_WinterIcon != null)
             {
                 icon = m_ScoreboardStatsColomnInfo[Counter].m_WinterIcon;
             }
@@ -144,20 +144,20 @@ public class ScoreboardScreen : BaseScreen
         {
             m_Data[EScoreType.Road][index].text = "0";
             m_Data[EScoreType.Abbey][index].text = "0";
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Autumn))
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Abbot))
             {
                 m_Data[EScoreType.Garden][index].text = "0";
             }
             m_Data[EScoreType.Castle][index].text = "0";
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Trader))
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders))
             {
                 m_Data[EScoreType.Resource][index].text = "0";
             }
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Fairy_Magician))
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
             {
                 m_Data[EScoreType.Fairy][index].text = "0";
             }
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.PalaisRoyal))
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Gingerbread))
             {
                 m_Data[EScoreType.Ginger][index].text = "0";
             }
@@ -225,15 +225,15 @@ public class ScoreboardScreen : BaseScreen
         // it.
         totalNumStatsToDisplay = 3;
         
-        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Autumn))
+        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Abbot))
             totalNumStatsToDisplay++;
         if (MonoSingleton<GameManager>.Instance.GameInfo.IsOptionEnabled(EGameOption.Fields))
             totalNumStatsToDisplay++;
-        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Trader))
+        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders))
             totalNumStatsToDisplay++;
-        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Fairy_Magician))
+        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
             totalNumStatsToDisplay++;
-        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.PalaisRoyal))
+        if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Gingerbread))
             totalNumStatsToDisplay++;
 
         StartCoroutine(DisplayStats(aOrderedPlayerList, aScoreSystem, winningPlayers));
@@ -253,20 +253,20 @@ public class ScoreboardScreen : BaseScreen
 		//Display all score
 		yield return DelayDisplayStatsForeScoreType(EScoreType.Road, data);
 		yield return DelayDisplayStatsForeScoreType(EScoreType.Abbey, data);
-		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Autumn))
+		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Abbot))
 		{
 			yield return DelayDisplayStatsForeScoreType(EScoreType.Garden, data);
 		}
 		yield return DelayDisplayStatsForeScoreType(EScoreType.Castle, data);
-		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Trader))
+		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders))
 		{
 			yield return DelayDisplayStatsForeScoreType(EScoreType.Resource, data);
 		}
-		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.Fairy_Magician))
+		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
 		{
 			yield return DelayDisplayStatsForeScoreType(EScoreType.Fairy, data);
 		}
-		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(GameVersion.PalaisRoyal))
+		if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Gingerbread))
 		{
 			yield return DelayDisplayStatsForeScoreType(EScoreType.Ginger, data);
 		}

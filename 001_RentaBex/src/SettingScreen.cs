@@ -138,10 +138,10 @@ public class SettingScreen : BaseScreen
 	    // last.
 	    OnSecureClick(() =>
 			          {
-				          AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.SETTING_SCREEN, EScreen.MENU_SCREEN, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
+				          AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.SettingScreen, EScreen.OptionScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
 						  AmplitudeManager.Instance.SettingChange(m_MusicSlider.value, m_SFXSlider.value, m_AnimationSpeed, m_Notification, m_Language, m_Quality, m_MeepleBounce, m_InGameAutoZoom, m_MeepleOutline);
                           MonoSingleton<IglooSaveGameManager>.Instance.SaveSettings(m_MusicSlider.value, m_SFXSlider.value, m_AnimationSpeed, m_Notification, m_Language, m_Quality, m_MeepleBounce, m_InGameAutoZoom, m_MeepleOutline);
-                          ShowScreenAndCloseCurrent(EScreen.MENU_SCREEN);});
+                          ShowScreenAndCloseCurrent(EScreen.OptionScreen);});
     }
 
     public void OnSelectLanguage(int aLanguage)
@@ -262,7 +262,7 @@ public class SettingScreen : BaseScreen
     {
 	    // Each tooltip attaches the shared tooltip screen, anchors it to the option's object plus
 	    // an offset, and fills it with localized title and text.
-	    TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TOOLTIP_SCREEN) as TooltipScreen;
+	    TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TooltipPopup) as TooltipScreen;
 
 		tooltipScreen.SetInfo(
 			this, m_NotifTooltipObj.transform, 
@@ -316,7 +316,7 @@ public class SettingScreen : BaseScreen
 
     public void OnAutoZoomTooltipClick ()
 	{
-		TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen (EScreen.TOOLTIP_SCREEN) as TooltipScreen;
+		TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen (EScreen.TooltipPopup) as TooltipScreen;
 
 		tooltipScreen.SetInfo (
             this, m_AutoZoomTooltipObj.transform,
@@ -327,7 +327,7 @@ public class SettingScreen : BaseScreen
 
     public void OnMeepleBounceTooltipClick ()
 	{
-		TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen (EScreen.TOOLTIP_SCREEN) as TooltipScreen;
+		TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen (EScreen.TooltipPopup) as TooltipScreen;
 
 		tooltipScreen.SetInfo (
             this, m_MeepleBounceTooltipObj.transform,
@@ -338,7 +338,7 @@ public class SettingScreen : BaseScreen
 
     public void OnMeepleOutlineTooltipClick ()
 	{
-		TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen (EScreen.TOOLTIP_SCREEN) as TooltipScreen;
+		TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen (EScreen.TooltipPopup) as TooltipScreen;
 
 		tooltipScreen.SetInfo (
             this, m_MeepleOutlineTooltipObj.transform,
@@ -350,7 +350,7 @@ public class SettingScreen : BaseScreen
 
     public void OnAnimSpeedTooltipClick()
     {
-	    TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TOOLTIP_SCREEN) as TooltipScreen;
+	    TooltipScreen tooltipScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TooltipPopup) as TooltipScreen;
 
 		tooltipScreen.SetInfo(
 			this, m_AnimSpeedTooltipObj.transform,

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
 using TMPro;
-using allalor.Igloo.PoolManager;
 using allalor.screenmanager;
 using UnityEngine.Purchasing;
 
@@ -89,7 +88,7 @@ public class ShopScreen : BaseScreen
 
         // Keeps only the background, profile, shop and index screens; the background is attached
         // first so it survives this removal.
-        MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.BackGround, EScreen.ProfileScreen, EScreen.ShopScreen, EScreen.IndexScreen });
+        MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.BackGround, EScreen.ProfileScreen, EScreen.ShopScreen, EScreen.MainMenuScreen });
     }
 
     protected override void OnDestroy()
@@ -178,7 +177,7 @@ public class ShopScreen : BaseScreen
         // in the same frame cancels the overlay instead of showing it.
         if (m_NeedToHideLoadingConnection && m_LoadingConnectionIsDisplay)
         {
-            MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.LoadingConnectionScreen);
+            MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.WaitingScreen);
             m_NeedToHideLoadingConnection = false;
             m_LoadingConnectionIsDisplay = false;
             // Clears the pending buy so the show branch below cannot reattach the overlay this
@@ -193,7 +192,7 @@ public class ShopScreen : BaseScreen
             if (m_DelayDisplayLoadingConnection < 0f)
             {
                 m_LoadingConnectionIsDisplay = true;
-                MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.LoadingConnectionScreen);
+                MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.WaitingScreen);
             }
             else
                 m_DelayDisplayLoadingConnection -= Time.deltaTime;
@@ -335,7 +334,7 @@ public class ShopScreen : BaseScreen
             {
                 if (result == GenericPopup.EPopupResult.Yes)
                 {
-                    MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.IngameMenu, AmplitudeNavAction.yes, AmplitudeOtherAction.not_applicable);
+                    MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.TutrorialScreen, AmplitudeNavAction.yes, AmplitudeOtherAction.not_applicable);
                     MonoSingleton<GameManager>.Instance.LoadTuto(m_SelectedExpansion);
                 }
                 else

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using allalor.Igloo;
-using Allalor.Exports.assetspack;
 
 #region Public Methods
 

@@ -545,10 +545,10 @@ public class Tile : MonoBehaviour
             adjacent.Clear();
 
             // If the section is a bridge we need to change a little bit since it's a weird section type wise !
-            if (MaskFlag.HasFlag(current.m_TileSectionType, (int)(ETileSectionType.Road | ETileSectionType.BridgeIn)))
+            if (MaskFlag.HasFlag(current.m_TileSectionType, (int)(ETileSectionType.Road | ETileSectionType.Bridge)))
             {
                 int currentSectionTypes = current.m_TileSectionType;
-                MaskFlag.RemoveFlag(ref currentSectionTypes, (int)(ETileSectionType.Road | ETileSectionType.BridgeIn));
+                MaskFlag.RemoveFlag(ref currentSectionTypes, (int)(ETileSectionType.Road | ETileSectionType.Bridge));
 
                 if (MaskFlag.HasAllFlags(old.m_TileSectionType, currentSectionTypes))
                 {
@@ -645,13 +645,13 @@ public class Tile : MonoBehaviour
                 }
 
                 // Remove Resource From Castle
-                if (MaskFlag.HasFlag(section.m_TileSectionType, (int)ETileSectionType.TradersResourceWine) && RegionToRemove is CastleRegion) {
+                if (MaskFlag.HasFlag(section.m_TileSectionType, (int)ETileSectionType.CastleWine) && RegionToRemove is CastleRegion) {
                     (RegionToRemove as CastleRegion).DecrementCastleResource(ETradersResources.Wine);
                 }
-                if (MaskFlag.HasFlag(section.m_TileSectionType, (int)ETileSectionType.TradersResourceGrain) && RegionToRemove is CastleRegion) {
+                if (MaskFlag.HasFlag(section.m_TileSectionType, (int)ETileSectionType.CastleGrain) && RegionToRemove is CastleRegion) {
                     (RegionToRemove as CastleRegion).DecrementCastleResource(ETradersResources.Grain);
                 }
-                if (MaskFlag.HasFlag(section.m_TileSectionType, (int)ETileSectionType.TradersResourceCloth) && RegionToRemove is CastleRegion) {
+                if (MaskFlag.HasFlag(section.m_TileSectionType, (int)ETileSectionType.CastleCloth) && RegionToRemove is CastleRegion) {
                     (RegionToRemove as CastleRegion).DecrementCastleResource(ETradersResources.Cloth);
                 }
 
@@ -675,7 +675,7 @@ public class Tile : MonoBehaviour
                 }
 
                 // Garden
-                if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag((int)EGameVersion.Gardener))
+                if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag((int)EGameVersion.Abbot))
                 {
                     GetAdjacent8Tiles(aTileData, aBoard, EMeepleSlotType.Garden, adjacent);
                     for (int i = 0; i < adjacent.Count; ++i)
@@ -906,13 +906,13 @@ public class Tile : MonoBehaviour
                 }
 
                 // Add Resources on Castle if needed  Aug v3
-                if (MaskFlag.HasFlag(RegionCurrentSection.m_TileSectionType, (int)ETileSectionType.TradersResourceWine)) {
+                if (MaskFlag.HasFlag(RegionCurrentSection.m_TileSectionType, (int)ETileSectionType.CastleWine)) {
                     (tmp_region as CastleRegion).IncrementCastleResource(ETradersResources.Wine);
                 }
-                if (MaskFlag.HasFlag(RegionCurrentSection.m_TileSectionType, (int)ETileSectionType.TradersResourceGrain)) {
+                if (MaskFlag.HasFlag(RegionCurrentSection.m_TileSectionType, (int)ETileSectionType.CastleGrain)) {
                     (tmp_region as CastleRegion).IncrementCastleResource(ETradersResources.Grain);
                 }
-                if (MaskFlag.HasFlag(RegionCurrentSection.m_TileSectionType, (int)ETileSectionType.TradersResourceCloth)) {
+                if (MaskFlag.HasFlag(RegionCurrentSection.m_TileSectionType, (int)ETileSectionType.CastleCloth)) {
                     (tmp_region as CastleRegion).IncrementCastleResource(ETradersResources.Cloth);
                 }
 
@@ -2348,10 +2348,10 @@ public class Tile : MonoBehaviour
         List<TileSection> adjacent = FastPoolUtil.GetListTileSection();
 
         // If the section is a bridge we need to change a little bit since it's a weird section type wise !
-        if (MaskFlag.HasFlag(aCurSection.m_TileSectionType, (int)(ETileSectionType.Road | ETileSectionType.BridgeIn)))
+        if (MaskFlag.HasFlag(aCurSection.m_TileSectionType, (int)(ETileSectionType.Road | ETileSectionType.Bridge)))
         {
             int currentSectionTypes = aCurSection.m_TileSectionType;
-            MaskFlag.RemoveFlag(ref currentSectionTypes, (int)(ETileSectionType.Road | ETileSectionType.BridgeIn));
+            MaskFlag.RemoveFlag(ref currentSectionTypes, (int)(ETileSectionType.Road | ETileSectionType.Bridge));
 
             if (MaskFlag.HasAllFlags(aPreviousSection.m_TileSectionType, currentSectionTypes))
             {
@@ -2406,10 +2406,10 @@ public class Tile : MonoBehaviour
             adjacent.Clear();
 
             // If the section is a bridge we need to change a little bit since it's a weird section type wise !
-            if (MaskFlag.HasFlag(current.m_TileSectionType, (int)(ETileSectionType.Road | ETileSectionType.BridgeIn)))
+            if (MaskFlag.HasFlag(current.m_TileSectionType, (int)(ETileSectionType.Road | ETileSectionType.Bridge)))
             {
                 int currentSectionTypes = current.m_TileSectionType;
-                MaskFlag.RemoveFlag(ref currentSectionTypes, (int)(ETileSectionType.Road | ETileSectionType.BridgeIn));
+                MaskFlag.RemoveFlag(ref currentSectionTypes, (int)(ETileSectionType.Road | ETileSectionType.Bridge));
 
                 if (MaskFlag.HasAllFlags(old.m_TileSectionType, currentSectionTypes))
                 {

@@ -15,9 +15,9 @@ public class TypeOfPlayerInfoElement : MonoBehaviour
     public Sprite m_AiExpertImg;
     public Animator m_Animator;
 
-    public Action<NordadexPlayer> OnCallback { get; set; }
+    public Action<AsmodeePlayer> OnCallback { get; set; }
 
-    NordadexPlayer m_Player = null;
+    AsmodeePlayer m_Player = null;
 
     private PlayerAvatarLoader m_playerAvatarLoader = null;
 
@@ -38,7 +38,7 @@ public class TypeOfPlayerInfoElement : MonoBehaviour
         }
     }
 
-    public void SetPlayer(NordadexPlayer aPlayer)
+    public void SetPlayer(AsmodeePlayer aPlayer)
     {
         // Any previous avatar load is cleaned before a new one starts, so a late callback cannot
         // overwrite this player's picture.

@@ -29,13 +29,13 @@ public class VictoryScreen : WinnerScreen
             {
                 Player.Reset();
             }
-            else if ( MonoSingleton<NordadexManager2>.IsInstantiated && MonoSingleton<NordadexManager2>.Instance.OnlineAccount != null )
+            else if ( MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount != null )
             {
                 // When the winner is the connected account, its DOWPlayer is attached first so the
                 // avatar can be built from it.
-                if ( aWinners[0].WWWPlayerID == MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id )
+                if ( aWinners[0].WWWPlayerID == MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id )
                 {
-                    aWinners[0].SetDOWPlayer( MonoSingleton<NordadexManager2>.Instance.OnlineAccount.ConnectedPlayer );
+                    aWinners[0].SetDOWPlayer( MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer );
                     Player.InitAvatar( aWinners[0].DOWPlayer, false );
                 }
                 else

@@ -22,17 +22,17 @@ public class VirtualJoystick : MonoBehaviour
   [HideInInspector]
   public int m_FingerIndex = -1;
 
-  private StateMachine m_StateMachine = new StateMachine();
+  private StateMachineGame m_StateMachine = new StateMachineGame();
   private Vector2 m_PressedCursorPos;
   private Vector2 m_InitialPos;
 
   private void Awake()
   {
     m_InitialPos = m_Origin.anchoredPosition;
-    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.PRESSED  , StateMachine.TypeActionState.OnEnter, EnterPressed);
-    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.PRESSED  , StateMachine.TypeActionState.Update, UpdatePressed);
-    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.RELEASED , StateMachine.TypeActionState.OnEnter, EnterReleased);
-    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.RELEASED , StateMachine.TypeActionState.Update, UpdateReleased);
+    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.PRESSED  , StateMachineGame.TypeActionState.OnEnter, EnterPressed);
+    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.PRESSED  , StateMachineGame.TypeActionState.Update, UpdatePressed);
+    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.RELEASED , StateMachineGame.TypeActionState.OnEnter, EnterReleased);
+    m_StateMachine.AddState(VIRTUALJOYSTICK_STATE.RELEASED , StateMachineGame.TypeActionState.Update, UpdateReleased);
     m_StateMachine.SetState(VIRTUALJOYSTICK_STATE.RELEASED);
   }
 

@@ -1,7 +1,6 @@
 #region Using Statements
 using System.Collections.Generic;
 using System.Linq;
-using ServerDTO;
 using UnityEngine;
 using Eppy;
 
@@ -472,7 +471,7 @@ namespace NodeEditorFramework
         /// </summary>
         public Dictionary<ETradersResources, CarcPlayer> UpdateDominantPlayerByResource(Board aBoard)
         {
-            if (!MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(MaskFlag.Traders))
+            if (!MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders))
             {
                 return new Dictionary<ETradersResources, CarcPlayer>();
             }
@@ -516,7 +515,7 @@ namespace NodeEditorFramework
         public float CalculateFairyScoreBonus(CarcPlayer player)
         {
             float fairyScoreBounus = 0;
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(MaskFlag.Dragon))
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
             {
                 CarcPlayer currentPlayer = (CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer;
                 MeepleData finary = Board.m_Fairy;
@@ -546,7 +545,7 @@ namespace NodeEditorFramework
         public float CalculateFairyPotentielBonus(CarcPlayer player)
         {
             float potentielBonus = 0;
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(MaskFlag.Dragon))
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
             {
                 CarcPlayer currentPlayer = (CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer;
                 MeepleData MF = Board.m_Fairy;
@@ -1300,11 +1299,11 @@ namespace NodeEditorFramework
                     playerClosedPoint += CalculateScore(v, aPlayer);
                     potentielOnboard += CalculatePotentiel(v, aPlayer);
                     attackAncoreChance += CalculateAttackAnchorChanceByAction(v, aPlayer);
-                    if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(MaskFlag.Dragon))
+                    if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon))
                     {
                         meepleValueVsDragon += CalculateMeepleValueVsDragon(aBoard, v, aPlayer);
                     }
-                    if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(MaskFlag.Cherf) && !canPlaceGinger)
+                    if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Gingerbread) && !canPlaceGinger)
                     {
                         bool bGingerMeeple = aBoard.CurrentTileData.SpecialTileType == ETileSpecialType.Ginger;
                         bool bGingerSlot = aBoard.CanPlaceGingerMeeple(false);
@@ -1316,7 +1315,7 @@ namespace NodeEditorFramework
                 MTTC = CalculateMttcByAction(allActionRegion, aPlayer);
                 
                 playerClosedPoint += CalculateScoreForResources(aPlayer, aDominantResources)*WeighOfGetResources;
-                if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(MaskFlag.Traders))
+                if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders))
                 {
                     potentielOnboard += CaluculatePotentielForResources(aBoard, aPlayer, aDominantResources)* WeighOfGetResources;
                 }

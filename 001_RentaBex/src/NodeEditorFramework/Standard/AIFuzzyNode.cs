@@ -443,7 +443,7 @@ namespace NodeEditorFramework.Standard {
         /// Only rated when a dragon is on the board or the current tile is a volcano.
         /// </summary>
         private void EvaluateDistanceFromDragon() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.WienFact)) {
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon)) {
                 if (AICanvasProxy.Board.m_Dragon != null ||
                     AICanvasProxy.Board.CurrentTileData.SpecialTileType == ETileSpecialType.Volcano) {
                     Fuzzify(AICanvasProxy.BoardDataByAction.MeeplesValueVsDragonPos[AICanvasProxy.AIPlayer]);
@@ -461,7 +461,7 @@ namespace NodeEditorFramework.Standard {
         /// dragon. Results are recorded per opponent.
         /// </summary>
         private void EvaluateDistanceFromDragonOthers(Dictionary<AsmodeePlayer, float> othersRatio) {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.WienFact)) {
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon)) {
                 foreach (CarcPlayer player in othersRatio.Keys) {
                     customWeight = othersRatio[player];
                     Fuzzify(CalculateDistanceFromDragonRatio(player));
@@ -472,7 +472,7 @@ namespace NodeEditorFramework.Standard {
         }
 
         private void EvaluateDistanceFromDragonLeaders() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.WienFact)) {
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon)) {
                 var boardData = AICanvasProxy.BoardDataByAction;
                 var othersRatio = boardData._WeightLeadersScoreByPlayer;
                 EvaluateDistanceFromDragonOthers(othersRatio);
@@ -480,7 +480,7 @@ namespace NodeEditorFramework.Standard {
         }
 
         private void EvaluateDistanceFromDragonLoosers() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.WienFact)) {
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon)) {
                 var boardData = AICanvasProxy.BoardDataByAction;
                 var othersRatio = boardData._WeightLoosersScoreByPlayer;
                 EvaluateDistanceFromDragonOthers(othersRatio);
@@ -488,7 +488,7 @@ namespace NodeEditorFramework.Standard {
         }
 
         private void EvaluateDistanceFromDragonOthers() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.WienFact)) {
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon)) {
                 var boardData = AICanvasProxy.BoardDataByAction;
                 var othersRatio = boardData._WeightNeutralScoreByPlayer;
                 EvaluateDistanceFromDragonOthers(othersRatio);
@@ -496,7 +496,7 @@ namespace NodeEditorFramework.Standard {
         }
 
         private void EvaluatePlayFairy() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.WienFact)) {
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.PrincessAndDragon)) {
                 var action = AICanvasProxy.CurrentAction;
                 if (action.MeepleData != null && action.MeepleData.MeepleType == EMeepleType.Fairy) {
                     Fuzzify(1);
@@ -551,19 +551,19 @@ namespace NodeEditorFramework.Standard {
         }
 
         private void EvaluateCollectCloth() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.TradersBuilders) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) == false)
                 return;
             EvaluateCollectGoods(ETradersResources.Cloth);
         }
 
         private void EvaluateCollectGrain() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.TradersBuilders) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) == false)
                 return;
             EvaluateCollectGoods(ETradersResources.Grain);
         }
 
         private void EvaluateCollectWine() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.TradersBuilders) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) == false)
                 return;
             EvaluateCollectGoods(ETradersResources.Wine);
         }
@@ -574,7 +574,7 @@ namespace NodeEditorFramework.Standard {
         /// at 1. For example, 2 held plus 1 collected, out of 6 needed, gives 0.5.
         /// </summary>
         private void EvaluateCollectGoods(ETradersResources resource) {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.TradersBuilders) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) == false)
                 return;
             var numOfResource = AICanvasProxy.AIPlayer.NumberOfEachResource[resource];
             var numToBeDominant = AICanvasProxy.ResourceNeededToBeDominat(resource, AICanvasProxy.Board);
@@ -1023,7 +1023,7 @@ namespace NodeEditorFramework.Standard {
         /// chance before the action of at least 0.05, or after it of at least 0.15.
         /// </summary>
         private void EvaluateChanceToCloseOwnCathedral() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.River2) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.River) == false)
                 return;
             var allcastleRegion = AICanvasProxy.AllRootRegions;
             foreach (Region castleRegion in allcastleRegion) {
@@ -1044,7 +1044,7 @@ namespace NodeEditorFramework.Standard {
         }
 
         private void EvaluateChanceToCloseOthersCathedral() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.River2) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.River) == false)
                 return;
             var allcastleRegion = AICanvasProxy.Board.BoardState.GetAllRootRegions(ERegion.Castle);
             foreach (CastleRegion castleRegion in allcastleRegion) {
@@ -1077,7 +1077,7 @@ namespace NodeEditorFramework.Standard {
         /// chances are below the thresholds and nothing is rated.
         /// </summary>
         private void EvaluateChanceToCloseOwnInn() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.River2) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.River) == false)
                 return;
             var allFeatureChanged = new List<Region>();
             allFeatureChanged.AddRange(AICanvasProxy.NewlyExpendedRoadRegion);
@@ -1101,7 +1101,7 @@ namespace NodeEditorFramework.Standard {
         }
 
         private void EvaluateChanceToCloseOthersInn() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.River2) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.River) == false)
                 return;
             var allFeatureChanged = new List<Region>();
             allFeatureChanged.AddRange(AICanvasProxy.NewlyExpendedRoadRegion);
@@ -1130,7 +1130,7 @@ namespace NodeEditorFramework.Standard {
         /// division when those counts are integers.
         /// </summary>
         private void EvaluateTakeBackAbbot() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.Abbots) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Abbot) == false)
                 return;
             if (AICanvasProxy.IsLastsTurns)
                 return;
@@ -1153,7 +1153,7 @@ namespace NodeEditorFramework.Standard {
         /// places it on the low side of typical peaks.
         /// </summary>
         private void EvaluatePlayAbbeyMeeple() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.Abbots) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.Abbot) == false)
                 return;
             MeepleSlot aIMeepleSlot = AICanvasProxy.CurrentAction.MeepleSlot;
             if (aIMeepleSlot != null) {
@@ -1174,7 +1174,7 @@ namespace NodeEditorFramework.Standard {
         /// is always 0, so the outcome depends only on where 0 falls among the peaks.
         /// </summary>
         private void EvaluatePlayBigMeeple() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.River2) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.River) == false)
                 return;
             var score = 0f; //on ne gere pas les attaques
             AIPossibleAction action = AICanvasProxy.CurrentAction;
@@ -1201,7 +1201,7 @@ namespace NodeEditorFramework.Standard {
         /// example, a field touching 3 closed castles gives 3.
         /// </summary>
         private void EvaluatePlayPigMeeple() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.TradersBuilders) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) == false)
                 return;
             var score = 0.5f;
             var slot = AICanvasProxy.CurrentAction.MeepleSlot;
@@ -1223,7 +1223,7 @@ namespace NodeEditorFramework.Standard {
         /// only when the AI has no double turn pending and is not itself placing a builder.
         /// </summary>
         private void EvaluatePlayOnBuilderRegion() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.TradersBuilders) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) == false)
                 return;
             if (TheLastsTurns())
                 return;
@@ -1247,7 +1247,7 @@ namespace NodeEditorFramework.Standard {
         /// that holds a builder.
         /// </summary>
         private void EvaluatePlayBuilderMeeple() {
-            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(Carcassonne.CarcGameVersion.TradersBuilders) == false)
+            if (MonoSingleton<GameManager>.Instance.GameInfo.GameVersions.HasFlag(EGameVersion.TradersAndBuilders) == false)
                 return;
             //faut garder a l'esprit que l'on ne gere pas si le builder aura un double tour,
             //tres chercher a fair et pas beaucours de specificier pur le bot

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Allalor.Igloo.CheatManager.Unity;
-using Allalor.Igloo.PoolManager;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;

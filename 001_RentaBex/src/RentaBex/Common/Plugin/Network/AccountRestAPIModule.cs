@@ -66,11 +66,11 @@ namespace RentaBex.Common.Plugin.Network
             logParams.Remove("email");
             logParams.Add("uri", RestAPI.GetApiUri(url));
 
-            GalterixLogger.Info("LoginRestAPIModule.sender", "Creating account", logParams);
+            AsmoLogger.Info("LoginRestAPIModule.sender", "Creating account", logParams);
 
             return RestAPI.RequestCallPost(RestAPI.PublicAccessToken, url, true, postData, forceExperimentalApi, (data) =>
             {
-                GalterixLogger.Info("LoginRestAPIModule.receiver", "Account created", logParams);
+                AsmoLogger.Info("LoginRestAPIModule.receiver", "Account created", logParams);
 
                 ApiResponseUser dataUser = new ApiResponseUser(data.user_id, data.login_name);
 

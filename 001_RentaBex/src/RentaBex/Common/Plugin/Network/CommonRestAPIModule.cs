@@ -414,7 +414,7 @@ namespace RentaBex.Common.Plugin.Network
             // the app-level public connection.
             bool isPrivate = parameters.Contains("refresh_token") || parameters.Contains("password");
             logParams.Add("uri", this.RestAPI.GetApiUri("/main/v2/oauth/token"));
-            GalterixLogger.Info("CommonRestAPI.sender", "Authenticating", logParams);
+            AsmoLogger.Info("CommonRestAPI.sender", "Authenticating", logParams);
 
             return RestAPI.RequestCallPost(
                 string.Empty,
@@ -430,7 +430,7 @@ namespace RentaBex.Common.Plugin.Network
 
                     logParams.Add("expires_in", _authenticationTokens.expires_in);
                     logParams.Add("scope", _authenticationTokens.scope);
-                    GalterixLogger.Info("CommonRestAPI.receiver", "Authentication successful", logParams);
+                    AsmoLogger.Info("CommonRestAPI.receiver", "Authentication successful", logParams);
 
                     if (isPrivate)
                     {
@@ -475,7 +475,7 @@ namespace RentaBex.Common.Plugin.Network
                     // The response may be null on connectivity errors, in which case a null
                     // description is logged.
                     logParams.Add("error_description", dataError.response?.error_description);
-                    GalterixLogger.Error("CommonRestAPI.receiver","Authentication failed" , logParams);
+                    AsmoLogger.Error("CommonRestAPI.receiver","Authentication failed" , logParams);
 
                     if (isPrivate)
                     {

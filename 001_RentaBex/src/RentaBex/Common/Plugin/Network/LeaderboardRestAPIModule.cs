@@ -55,7 +55,7 @@ namespace RentaBex.Common.Plugin.Network
 	    public void GetMyRank(System.Action<OnlineRankData.PlayerRank> onSuccess, System.Action<RequestError> onFailure = null)
 	    {
 		    // Assumes a connected player exists; this reads its id without a check.
-		    var wwwId = NordadexManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id;
+		    var wwwId = AsmodeeManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id;
 		    GetUserRank(wwwId, onSuccess, onFailure);
 	    }
 

@@ -2,9 +2,8 @@ using UnityEngine;
 using System;
 using com.zenmerix;
 using com.zenmerix.async;
-using FullSerializer;
 
-public class NordadexPlayer
+public class AsmodeePlayer
 {
 	private GameClock 				m_Clock 							= null;
 
@@ -23,10 +22,10 @@ public class NordadexPlayer
 	/// Online, each player other than the already known local one starts Absent. No handler can be
 	/// attached yet, so setting Presence here raises no event.
 	/// </summary>
-	public NordadexPlayer(ECreatePlayerType aCreatePlayerType, int aLocalPlayerId, int aWWWPlayerId, string aName )
+	public AsmodeePlayer(ECreatePlayerType aCreatePlayerType, int aLocalPlayerId, int aWWWPlayerId, string aName )
 	{
 		if( ApplicationManager.useDebugLog )
-			Debug.Log( Time.frameCount + "" + GameManager.Instance.GetGameID() + " DEBUG NordadexPlayer::NordadexPlayer Type:" + aCreatePlayerType + " player:" + aName );
+			Debug.Log( Time.frameCount + "" + GameManager.Instance.GetGameID() + " DEBUG AsmodeePlayer::AsmodeePlayer Type:" + aCreatePlayerType + " player:" + aName );
 
 		LocalPlayerID 						= aLocalPlayerId;
 		WWWPlayerID 						= aWWWPlayerId;
@@ -44,7 +43,7 @@ public class NordadexPlayer
 		m_CreatedPlayerType					= aCreatePlayerType;
 	}
 
-	public NordadexPlayer( com.zenmerix.Player aPlayer )
+	public AsmodeePlayer( com.zenmerix.Player aPlayer )
 	{
 		SetDOWPlayer( aPlayer );
 	}
@@ -162,11 +161,11 @@ public class NordadexPlayer
 			}
 			m_CreatedPlayerType						= ECreatePlayerType.Human;
 
-			if ( NordadexManager2.IsInstantiated && 
-				 NordadexManager2.Instance.OnlineAccount != null &&
-				 NordadexManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == aPlayer.w_w_w_id ) {
-				// the NordadexManager2 must be the only entity to manage the online player
-				NordadexManager2.Instance.OnlineAccount.Update(aPlayer);
+			if ( AsmodeeManager2.IsInstantiated && 
+				 AsmodeeManager2.Instance.OnlineAccount != null &&
+				 AsmodeeManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == aPlayer.w_w_w_id ) {
+				// the AsmodeeManager2 must be the only entity to manage the online player
+				AsmodeeManager2.Instance.OnlineAccount.Update(aPlayer);
 			}
 		}
 		else
@@ -200,10 +199,10 @@ public class NordadexPlayer
 	{
 		if( GameManager.Instance.GameInfo.IsOnline )
 		{
-			if ( NordadexManager2.IsInstantiated && 
-				 NordadexManager2.Instance.OnlineAccount != null )
+			if ( AsmodeeManager2.IsInstantiated && 
+				 AsmodeeManager2.Instance.OnlineAccount != null )
 			{
-				return NordadexManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == WWWPlayerID;
+				return AsmodeeManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == WWWPlayerID;
 			}
 		}
 		else
@@ -219,10 +218,10 @@ public class NordadexPlayer
 	{
 		if( GameManager.Instance.GameInfo.IsOnline)
 		{
-			if ( NordadexManager2.IsInstantiated && 
-				 NordadexManager2.Instance.OnlineAccount != null )
+			if ( AsmodeeManager2.IsInstantiated && 
+				 AsmodeeManager2.Instance.OnlineAccount != null )
 			{
-				return NordadexManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == WWWPlayerID;
+				return AsmodeeManager2.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id == WWWPlayerID;
 			}
 		}
 		else
@@ -266,7 +265,7 @@ public class NordadexPlayer
 			return string.Empty;
 
 		if( aFormat == EPlayerClockTimeFormat.None )
-			aFormat = NordadexManager2.Instance.defaultPlayerClockFormat;
+			aFormat = AsmodeeManager2.Instance.defaultPlayerClockFormat;
 
 		return TimeSpanUtil.GetTimeText( TimeSpan.FromMilliseconds( m_Clock.remaining ), aFormat );
 	}

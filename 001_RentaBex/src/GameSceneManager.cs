@@ -1,0 +1,77 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Changes scene: destroys the root objects of the last scene and builds those of the next one in
+/// code, since there are no scene files.
+/// </summary>
+public class GameSceneManager : MonoSingleton<GameSceneManager>
+{
+    private readonly List<GameObject> m_SceneObjects = new List<GameObject>();
+
+    public EScene CurrentScene { get; private set; }
+
+    public bool IsChangingScene { get; private set; }
+
+    protected override void Init()
+    {
+        CurrentScene = EScene.InitialScene;
+    }
+
+    public void ChangeSceneWithoutTransition(EScene aScene)
+    {
+        StartCoroutine(ChangeSceneWithoutTransitionAsync(aScene));
+    }
+
+    public IEnumerator ChangeSceneWithoutTransitionAsync(EScene aScene)
+    {
+        if (ApplicationManager.useDebugLog)
+            Debug.Log("GameSceneManager::ChangeSceneWithoutTransitionAsync " + CurrentScene + " -> " + aScene);
+
+        IsChangingScene = true;
+        UnloadCurrentScene();
+        // Destroy takes effect at the end of the frame, so the new scene starts on a clean one.
+        yield return null;
+
+        CurrentScene = aScene;
+        BuildScene(aScene);
+        yield return null;
+        IsChangingScene = false;
+    }
+
+    private void UnloadCurrentScene()
+    {
+        for (int i = 0; i < m_SceneObjects.Count; i++)
+        {
+            if (m_SceneObjects[i] != null)
+            {
+                Destroy(m_SceneObjects[i]);
+            }
+        }
+        m_SceneObjects.Clear();
+    }
+
+    /// <summary>
+    /// Creates a root object that belongs to the current scene and goes away with it.
+    /// </summary>
+    public GameObject CreateSceneObject(string aName)
+    {
+        GameObject vObject = new GameObject(aName);
+        m_SceneObjects.Add(vObject);
+        return vObject;
+    }
+
+    private void BuildScene(EScene aScene)
+    {
+        switch (aScene)
+        {
+            case EScene.InitialScene:
+            case EScene.MenuScene:
+                // The menu is made of screens only; the ScreenManager attaches them.
+                break;
+            default:
+                throw new System.NotImplementedException("GameSceneManager::BuildScene " + aScene);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NodeEditorFramework.Standard
+{
+    /// <summary>
+    /// The agent value an AI variable node reads.
+    /// </summary>
+    public enum EAIAgentVariable
+    {
+        None = 0,
+    }
+}

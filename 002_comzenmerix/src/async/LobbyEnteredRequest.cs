@@ -1,0 +1,9 @@
+using System;
+namespace com.zenmerix.async
+{
+    /// <summary>The player is now in the lobby.</summary>
+    [Serializable, ProtoBuf.ProtoContract(Name = @"LobbyEnteredRequest")]
+    public class LobbyEnteredRequest
+    {
+    }
+}

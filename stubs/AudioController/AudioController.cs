@@ -1,0 +1,6 @@
+// Stand-in for the outside audio library's AudioController: a component with no sound device behind it.
+using UnityEngine;
+
+public class AudioController : MonoBehaviour
+{
+}
