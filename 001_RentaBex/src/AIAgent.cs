@@ -466,6 +466,7 @@ public class AIAgent : CarcAgent
             return;
         }
         int AILvl = (int)this.AILevel;
+        AiCanvasData.FillByLevel(GameManager.Instance.Game.AICanvasByType);
         var AiCanvasList = GameManager.Instance.Game.AICanvasByType[AILvl];
 
         int DiffList = AiCanvasList.AiCanvas.Count;

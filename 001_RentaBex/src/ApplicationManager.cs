@@ -15,6 +15,11 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
     /// </summary>
     public static bool useDebugLog = false;
 
+    /// <summary>
+    /// Set once the application quits: managers are no longer created on demand.
+    /// </summary>
+    public static bool IsQuitting;
+
     public ApplicationConfiguration Configuration = new ApplicationConfiguration();
 
     private bool m_IsAppBoot = true;
@@ -38,6 +43,7 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 
     protected override void Init()
     {
+        IsQuitting = false;
         useDebugLog = Configuration.UseDebugLog;
         StartCoroutine(Boot());
     }
@@ -50,6 +56,7 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         // Managers other managers listen to come first; AvatarSpriteManager hooks AsmodeeManager2.
         InstantiateManagers();
         AreManagersInstantiated = true;
+        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.LoadingScreen);
         yield return null;
 
         LorvaTor.Localization.LocalizationInterface.Initialize();
@@ -63,6 +70,7 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 
         yield return StartCoroutine(MonoSingleton<GameSceneManager>.Instance.ChangeSceneWithoutTransitionAsync(EScene.MenuScene));
         MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
+        MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.LoadingScreen);
 
         // The first menu still sees the boot (version check on entry), so the flag drops a frame
         // after it has started.

@@ -68,9 +68,17 @@ public class CarcGameState : GameState
         return null;
     }
 
-    /// <summary> Starts the game set up in GameInfo (see CarcGameInfo.StartGame). </summary>
+    /// <summary>
+    /// Starts the new game set up in GameInfo (see CarcGameInfo.StartGame) with a new draw order:
+    /// the tiles of its expansions shuffled. A local game's turns go in seat order.
+    /// </summary>
     public void SendStartGame(bool aSendLoadGame = true)
     {
+        GameInfo.TileOrder = TileManager.MakeDrawOrder(GameInfo.GameVersions);
+        if (!GameInfo.IsOnline || NextPlayers.Count == 0)
+        {
+            NextPlayers = GameInfo.GetLocalPlayerIdList();
+        }
         GameInfo.StartGame(aSendLoadGame);
     }
 

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Table of ExpansionData by game version, set in GameManager's data.
+/// Table of ExpansionData by game version (an asset that GameManager points at).
 /// </summary>
-[Serializable]
-public class ExpansionDataMap
+public class ExpansionDataMap : ScriptableObject
 {
     public List<ExpansionData> m_Expansions = new List<ExpansionData>();
 

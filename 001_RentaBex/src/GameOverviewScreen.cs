@@ -222,6 +222,7 @@ public class GameOverviewScreen : GameCreationBaseScreen
 		MonoSingleton<GameManager>.Instance.ResetLocalGameInfo();
 		MonoSingleton<GameManager>.Instance.GameInfo.CarcGameState.MakeEventVersion();
 		MonoSingleton<GameManager>.Instance.GameInfo.CarcGameState.StartColorAssignment();
+		MonoSingleton<GameManager>.Instance.GameInfo.CarcGameState.SendStartGame(false);
 		int playerCount = MonoSingleton<GameManager>.Instance.GameInfo.PlayerCount;
 		string saveGameName = string.Empty;
 		// A save name is only built when an online account object exists; a logged-out account

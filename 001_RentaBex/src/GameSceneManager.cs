@@ -70,6 +70,11 @@ public class GameSceneManager : MonoSingleton<GameSceneManager>
             case EScene.MenuScene:
                 // The menu is made of screens only; the ScreenManager attaches them.
                 break;
+            case EScene.GameScene:
+                // The game's board, score and flow hang on GameInstance; the camera rig is its own root.
+                CreateSceneObject("CameraTarget").AddComponent<CameraTarget>();
+                CreateSceneObject("GameInstance").AddComponent<GameInstance>();
+                break;
             default:
                 throw new System.NotImplementedException("GameSceneManager::BuildScene " + aScene);
         }

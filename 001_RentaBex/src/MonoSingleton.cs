@@ -8,7 +8,6 @@ using UnityEngine;
 public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
     private static T s_Instance;
-    private static bool s_IsQuitting;
 
     private bool m_IsInitialized;
 
@@ -21,7 +20,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         get
         {
-            if (s_Instance == null && !s_IsQuitting)
+            if (s_Instance == null && !ApplicationManager.IsQuitting)
             {
                 s_Instance = FindObjectOfType<T>();
                 if (s_Instance == null)
@@ -87,7 +86,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
 
     protected virtual void OnApplicationQuit()
     {
-        s_IsQuitting = true;
+        ApplicationManager.IsQuitting = true;
     }
 
     protected virtual void OnDestroy()

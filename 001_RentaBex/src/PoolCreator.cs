@@ -165,6 +165,16 @@ public class PoolCreator : MonoBehaviour
             case EPooledObject.ETileFairyShield:
                 aObject.AddComponent<TileFXPositionHelper>();
                 break;
+            case EPooledObject.ERuleTextElement:
+            case EPooledObject.ERuleTitleElement:
+            case EPooledObject.ECreditTitle:
+            case EPooledObject.ECreditSubTitle:
+            case EPooledObject.ECreditName:
+                aObject.AddComponent<AutoLocalizationTMP>();
+                break;
+            case EPooledObject.ERuleImageElement:
+                aObject.AddComponent<UnityEngine.UI.Image>();
+                break;
         }
     }
 }

@@ -1,10 +1,15 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
 /// Owns the tile objects of a game: it makes one instance per physical tile of each expansion's
-/// TileMap, finds them by key, and counts the tiles left per tile type for the HUD.
+/// TileMap, finds them by key, and counts the tiles left per tile type for the HUD. Without a
+/// TileMap asset, an expansion's tiles are built from Resources/Tiles.json: each tile type has a
+/// count and a 7x7 grid of letters (see its Legend); every cell is its own TileSection, and each
+/// feature of the grid gets one meeple slot, on its cell with the most section types.
 /// </summary>
 public class TileManager : MonoSingleton<TileManager>
 {
@@ -21,6 +26,11 @@ public class TileManager : MonoSingleton<TileManager>
     private readonly Dictionary<ETileType, int> m_TilesLeft = new Dictionary<ETileType, int>();
     private Transform m_TileRoot;
     private Transform m_UITileRoot;
+    private readonly List<TileMap> m_BuiltMaps = new List<TileMap>();
+    private static JObject s_TileSets;
+
+    /// <summary> Keys of the tiles built from data: the expansion times this, plus the copy's index. </summary>
+    public const int KEYS_PER_VERSION = 1000;
 
     #region Loading
 
@@ -28,6 +38,13 @@ public class TileManager : MonoSingleton<TileManager>
     public IEnumerator LoadTileMapTilesInstances(EGameVersion aGameVersion)
     {
         TileMap lMap = _TileMaps.Find(x => x != null && x._SelectionGameVersion == aGameVersion);
+        if (lMap == null && GetTileSetData(aGameVersion) != null)
+        {
+            lMap = BuildTileMap(aGameVersion);
+            m_BuiltMaps.Add(lMap);
+            _TileMaps.Add(lMap);
+            yield break;
+        }
         if (lMap == null)
         {
             Debug.LogWarning("TileManager::LoadTileMapTilesInstances no tile map for " + aGameVersion);
@@ -73,6 +90,218 @@ public class TileManager : MonoSingleton<TileManager>
         yield return null;
     }
 
+    private static JObject TileSets
+    {
+        get
+        {
+            if (s_TileSets == null)
+            {
+                TextAsset lAsset = Resources.Load<TextAsset>("Tiles");
+                s_TileSets = lAsset != null ? JObject.Parse(lAsset.text) : new JObject();
+            }
+            return s_TileSets;
+        }
+    }
+
+    private static JToken GetTileSetData(EGameVersion aGameVersion)
+    {
+        JToken lSets = TileSets["TileSets"];
+        if (lSets == null)
+        {
+            return null;
+        }
+        foreach (JToken lSet in lSets)
+        {
+            if ((string)lSet["GameVersion"] == aGameVersion.ToString())
+            {
+                return lSet;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The keys of every tile of the expansions in aGameVersions, in a new random draw order. River
+    /// tiles are drawn first; the board puts the starting and end tiles in their places.
+    /// </summary>
+    public static List<int> MakeDrawOrder(MaskFlag aGameVersions)
+    {
+        List<int> lRiver = new List<int>();
+        List<int> lOthers = new List<int>();
+        foreach (EGameVersion lVersion in Enum.GetValues(typeof(EGameVersion)))
+        {
+            JToken lSet = lVersion == EGameVersion.Last || !aGameVersions.HasFlag(lVersion) ? null : GetTileSetData(lVersion);
+            if (lSet == null)
+            {
+                continue;
+            }
+            int lCount = 0;
+            foreach (JToken lTile in lSet["Tiles"])
+            {
+                lCount += (int)lTile["Count"];
+            }
+            for (int i = 0; i < lCount; ++i)
+            {
+                (lVersion == EGameVersion.River ? lRiver : lOthers).Add((int)lVersion * KEYS_PER_VERSION + i);
+            }
+        }
+        lRiver.Shuffle();
+        lOthers.Shuffle();
+        lRiver.AddRange(lOthers);
+        return lRiver;
+    }
+
+    /// <summary> Makes the tile instances of one expansion from its data, and the map that lists them. </summary>
+    private TileMap BuildTileMap(EGameVersion aGameVersion)
+    {
+        TileMap lMap = ScriptableObject.CreateInstance<TileMap>();
+        lMap._SelectionGameVersion = aGameVersion;
+        lMap._Tiles = new List<Tile>();
+        JObject lLegend = (JObject)TileSets["Legend"];
+        JObject lSlotMeeples = (JObject)TileSets["SlotMeeples"];
+        int lKey = (int)aGameVersion * KEYS_PER_VERSION;
+        foreach (JToken lTileData in GetTileSetData(aGameVersion)["Tiles"])
+        {
+            int lCount = (int)lTileData["Count"];
+            for (int i = 0; i < lCount; ++i, ++lKey)
+            {
+                Tile lTile = BuildTile(lTileData, lLegend, lSlotMeeples, aGameVersion, lKey, i);
+                lMap._Tiles.Add(lTile);
+                m_TileInstances.Add(lKey, lTile);
+            }
+        }
+        return lMap;
+    }
+
+    private Tile BuildTile(JToken aData, JObject aLegend, JObject aSlotMeeples, EGameVersion aGameVersion, int aKey, int aCopy)
+    {
+        GameObject lObject = new GameObject((string)aData["Name"] + "_" + aKey);
+        lObject.SetActive(false);
+        lObject.transform.SetParent(GetTileRoot(), false);
+        new GameObject("Hover").AddComponent<Animation>().transform.SetParent(lObject.transform, false);
+        Tile lTile = lObject.AddComponent<Tile>();
+
+        TileData lData = new TileData();
+        lData.m_Key = aKey;
+        lData.m_Name = (string)aData["Name"];
+        lData.GameVersion = aGameVersion;
+        lData.TileType = (ETileType)Enum.Parse(typeof(ETileType), (string)aData["Type"]);
+        lData.SpecialTileType = aData["Special"] != null ? (ETileSpecialType)Enum.Parse(typeof(ETileSpecialType), (string)aData["Special"]) : ETileSpecialType.None;
+        lData.IsStartingTile = aCopy < (int?)aData["StartCount"];
+        lData.IsEndTile = aCopy < (int?)aData["EndCount"];
+        JArray lRows = (JArray)aData["Grid"];
+        for (int y = 0; y < TileData.GRID_SIZE; ++y)
+        {
+            lData.m_TileGrid[y] = new TileLine();
+            string lRow = (string)lRows[y];
+            for (int x = 0; x < TileData.GRID_SIZE; ++x)
+            {
+                int lMask = 0;
+                foreach (JToken lType in aLegend[lRow[x].ToString()])
+                {
+                    lMask |= 1 << (int)Enum.Parse(typeof(ETileSectionType), (string)lType);
+                }
+                lData.m_TileGrid[y].m_TileLine[x] = new TileSection(lMask);
+            }
+        }
+        lTile.m_TileData = lData;
+        AddFeatureSlots(lTile, aSlotMeeples);
+        if (aData["Slots"] != null)
+        {
+            foreach (JToken lSlot in aData["Slots"])
+            {
+                AddSlot(lTile, new Vector2((int)lSlot["X"], (int)lSlot["Y"]), (string)lSlot["Type"], aSlotMeeples);
+            }
+        }
+        lData.LinkSections();
+        return lTile;
+    }
+
+    /// <summary> One slot per feature: cells joined side by side that share a section type make one. </summary>
+    private static void AddFeatureSlots(Tile aTile, JObject aSlotMeeples)
+    {
+        TileData lData = aTile.m_TileData;
+        bool[,] lVisited = new bool[TileData.GRID_SIZE, TileData.GRID_SIZE];
+        for (int y = 0; y < TileData.GRID_SIZE; ++y)
+        {
+            for (int x = 0; x < TileData.GRID_SIZE; ++x)
+            {
+                TileSection lFirst = lData.GetLocalSection(x, y);
+                string lSlotType = GetSlotType(lFirst);
+                if (lVisited[x, y] || lSlotType == null)
+                {
+                    continue;
+                }
+                Vector2 lBest = new Vector2(x, y);
+                int lBestBits = 0;
+                Stack<Vector2> lNext = new Stack<Vector2>();
+                lNext.Push(lBest);
+                lVisited[x, y] = true;
+                while (lNext.Count > 0)
+                {
+                    Vector2 lCell = lNext.Pop();
+                    TileSection lSection = lData.GetLocalSection((int)lCell.x, (int)lCell.y);
+                    int lBits = CountBits(lSection.m_TileSectionType);
+                    if (lBits > lBestBits)
+                    {
+                        lBest = lCell;
+                        lBestBits = lBits;
+                    }
+                    for (int lDir = 0; lDir < 4; ++lDir)
+                    {
+                        int lX = (int)lCell.x + (lDir == 0 ? 1 : lDir == 1 ? -1 : 0);
+                        int lY = (int)lCell.y + (lDir == 2 ? 1 : lDir == 3 ? -1 : 0);
+                        TileSection lOther = lData.GetLocalSection(lX, lY);
+                        if (lOther != null && !lVisited[lX, lY] && (lOther.m_TileSectionType & lFirst.m_TileSectionType) != 0)
+                        {
+                            lVisited[lX, lY] = true;
+                            lNext.Push(new Vector2(lX, lY));
+                        }
+                    }
+                }
+                AddSlot(aTile, lBest, lSlotType, aSlotMeeples);
+            }
+        }
+    }
+
+    private static string GetSlotType(TileSection aSection)
+    {
+        if (aSection.HasType(ETileSectionType.Castle)) return "Castle";
+        if (aSection.HasType(ETileSectionType.Road)) return "Road";
+        if (aSection.HasType(ETileSectionType.Field)) return "Field";
+        if (aSection.HasType(ETileSectionType.Abbey)) return "Abbey";
+        if (aSection.HasType(ETileSectionType.Garden)) return "Garden";
+        return null;
+    }
+
+    private static int CountBits(int aMask)
+    {
+        int lCount = 0;
+        for (; aMask != 0; aMask &= aMask - 1)
+        {
+            lCount++;
+        }
+        return lCount;
+    }
+
+    private static void AddSlot(Tile aTile, Vector2 aCell, string aSlotType, JObject aSlotMeeples)
+    {
+        GameObject lObject = new GameObject("MeepleSlot_" + aSlotType);
+        lObject.transform.SetParent(aTile.transform, false);
+        MeepleSlot lSlot = lObject.AddComponent<MeepleSlot>();
+        lSlot.m_AssociatedRegion = aCell;
+        lSlot.MeepleSlotType = (EMeepleSlotType)Enum.Parse(typeof(EMeepleSlotType), aSlotType);
+        if (aSlotMeeples[aSlotType] != null)
+        {
+            foreach (JToken lMeeple in aSlotMeeples[aSlotType])
+            {
+                lSlot.MeepleType.AddFlag((int)Enum.Parse(typeof(EMeepleType), (string)lMeeple));
+            }
+        }
+        lSlot.TileRef = aTile;
+        aTile.m_TileData.m_MeepleSlot.Add(lSlot);
+    }
+
     private Transform GetTileRoot()
     {
         if (m_TileRoot == null)
@@ -112,6 +341,8 @@ public class TileManager : MonoSingleton<TileManager>
         }
         m_TileInstances.Clear();
         m_UITileInstances.Clear();
+        _TileMaps.RemoveAll(m_BuiltMaps.Contains);
+        m_BuiltMaps.Clear();
         m_AmountOfTiles.Clear();
         m_TilesLeft.Clear();
     }

@@ -18,6 +18,9 @@ namespace UnityEngine
 
         private static string s_PersistentDataPath;
 
+        /// <summary>Forgets the data folder, so the next start reads GAME_DATA_PATH again.</summary>
+        internal static void ResetDataPath() { s_PersistentDataPath = null; }
+
         public static string productName { get { return "RentaBex"; } }
 
         public static string companyName { get { return "Zenmerix"; } }

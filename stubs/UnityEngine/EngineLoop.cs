@@ -109,6 +109,8 @@ namespace UnityEngine
             s_QuitSent = false;
             Time.Reset();
             Input.Reset();
+            Application.ResetDataPath();
+            PlayerPrefs.Unload();
         }
 
         internal static void Register(MonoBehaviour mb) { s_Behaviours.Add(mb); }

@@ -8,6 +8,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_DontDestroyOnLoad;
+        /// <summary>A prefab asset: kept out of the scene (inactive); its clones are active.</summary>
+        internal bool m_IsPrefabAsset;
         private readonly Transform m_Transform;
         private bool m_ActiveSelf = true;
         private string m_Tag = "Untagged";

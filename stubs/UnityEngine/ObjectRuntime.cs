@@ -461,7 +461,7 @@ namespace UnityEngine
             {
                 t.SetParent(parent, false);
             }
-            clone.SetActive(source.activeSelf);
+            clone.SetActive(source.activeSelf || source.m_IsPrefabAsset);
             return go != null ? (Object)clone : map[comp];
         }
 

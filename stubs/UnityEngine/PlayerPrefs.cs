@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         private static Dictionary<string, object> s_Values;
 
+        /// <summary>Forgets the values read, so the next read loads the file again.</summary>
+        internal static void Unload() { s_Values = null; }
+
         private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
         private static Dictionary<string, object> Values

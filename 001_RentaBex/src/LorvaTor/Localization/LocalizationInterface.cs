@@ -59,10 +59,19 @@ namespace LorvaTor.Localization
         }
 
         /// <summary>
-        /// Takes the language saved in the settings (a SettingScreen.ELanguage index).
+        /// Loads the string tables (Resources/Localization/<language code>.json: section, key, text)
+        /// and takes the language saved in the settings (a SettingScreen.ELanguage index).
         /// </summary>
         public static void Initialize()
         {
+            foreach (UnityEngine.TextAsset vTable in UnityEngine.Resources.LoadAll<UnityEngine.TextAsset>("Localization"))
+            {
+                Dictionary<string, Dictionary<string, string>> vSections = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(vTable.text);
+                foreach (KeyValuePair<string, Dictionary<string, string>> vSection in vSections)
+                {
+                    s_Driver.AddStrings(vTable.name, vSection.Key, vSection.Value);
+                }
+            }
             if (MonoSingleton<IglooSaveGameManager>.IsInstantiated && MonoSingleton<IglooSaveGameManager>.Instance.DataSettings != null)
             {
                 int vLanguage = MonoSingleton<IglooSaveGameManager>.Instance.DataSettings.m_Language;
