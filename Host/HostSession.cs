@@ -15,6 +15,11 @@ public class HostSession
 {
     private const BindingFlags ALL_INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+    /// <summary>
+    /// Frames run after each command, as the time a person takes before the next one.
+    /// </summary>
+    private const float SETTLE_SECONDS = 0.25f;
+
     private readonly TextWriter m_Out;
 
     public HostSession(TextWriter aOut)
@@ -51,7 +56,7 @@ public class HostSession
         try
         {
             m_Out.WriteLine(Run(vWords[0], vArgs));
-            EngineLoop.RunFrame();
+            EngineLoop.RunSeconds(SETTLE_SECONDS);
         }
         catch (Exception e)
         {

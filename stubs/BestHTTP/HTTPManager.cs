@@ -5,7 +5,7 @@ using System.Collections.Concurrent;
 namespace BestHTTP
 {
     /// <summary>
-    /// Requests run on worker threads; their endings wait here until the engine loop calls
+    /// Requests run on worker threads; their endings wait here until HTTPUpdateDelegator calls
     /// <see cref="OnUpdate"/> once per frame, which sets the final state and calls the callback.
     /// </summary>
     public static class HTTPManager

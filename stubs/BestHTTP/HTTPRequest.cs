@@ -100,6 +100,7 @@ namespace BestHTTP
 
         public HTTPRequest Send()
         {
+            HTTPUpdateDelegator.CheckInstance();
             lock (m_Lock)
             {
                 if (m_State == HTTPRequestStates.Queued || m_State == HTTPRequestStates.Processing)

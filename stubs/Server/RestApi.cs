@@ -21,15 +21,15 @@ namespace Server
             aApp.MapGet("/generate_204", () => Results.StatusCode(204));
             aApp.MapGet("/avatars/{name}", (string name) => Results.File(vAvatar, "image/png"));
 
-            aApp.MapPost("/main/v2/oauth/token", async (HttpContext aContext) => Token(await aContext.Request.ReadFormAsync(), aSettings));
+            aApp.MapPost("/main/v2/oauth/token", async (HttpRequest aRequest) => Token(await aRequest.ReadFormAsync(), aSettings));
 
-            aApp.MapPost("/main/v1/user", async (HttpContext aContext) =>
+            aApp.MapPost("/main/v1/user", async (HttpRequest aRequest) =>
             {
-                if (Caller(aContext) < 0)
+                if (Caller(aRequest) < 0)
                 {
                     return Unauthorized();
                 }
-                JsonNode vBody = await ReadJson(aContext);
+                JsonNode vBody = await ReadJson(aRequest);
                 string vLogin = (string)vBody?["login_name"];
                 string vEmail = (string)vBody?["email"];
                 if (string.IsNullOrEmpty(vLogin))
@@ -48,16 +48,16 @@ namespace Server
                 return Data(new Dictionary<string, object> { { "user_id", vAccount.Id }, { "login_name", vAccount.Login } });
             });
 
-            aApp.MapGet("/main/v1/users", (HttpContext aContext) =>
+            aApp.MapGet("/main/v1/users", (HttpRequest aRequest) =>
             {
-                if (Caller(aContext) < 0)
+                if (Caller(aRequest) < 0)
                 {
                     return Unauthorized();
                 }
-                string vLogin = aContext.Request.Query["login"];
+                string vLogin = aRequest.Query["login"];
                 bool vPrefix = vLogin != null && vLogin.EndsWith("%");
                 vLogin = vPrefix ? vLogin.TrimEnd('%') : vLogin;
-                string vEmail = aContext.Request.Query["email"];
+                string vEmail = aRequest.Query["email"];
                 List<object> vUsers = Accounts.All()
                     .Where(a => vLogin != null ? (vPrefix ? a.Login.StartsWith(vLogin, StringComparison.OrdinalIgnoreCase) : string.Equals(a.Login, vLogin, StringComparison.OrdinalIgnoreCase))
                                                : string.Equals(a.Email, vEmail, StringComparison.OrdinalIgnoreCase))
@@ -65,14 +65,14 @@ namespace Server
                 return Data(new Dictionary<string, object> { { "users", vUsers } });
             });
 
-            aApp.MapGet("/main/v1/user/{id:int}", (HttpContext aContext, int id) => WithUser(aContext, id, a => Data(new Dictionary<string, object>
+            aApp.MapGet("/main/v1/user/{id:int}", (HttpRequest aRequest, int id) => WithUser(aRequest, id, a => Data(new Dictionary<string, object>
             {
                 { "user", new Dictionary<string, object> { { "user_id", a.Id }, { "login_name", a.Login }, { "avatar", string.Format("http://{0}:{1}/avatars/{2}.png", aSettings.Host, aSettings.HttpPort, a.Id) } } }
             })));
 
-            aApp.MapPost("/main/v1/user/me/awards", async (HttpContext aContext) => await ChangeAwards(aContext, true));
-            aApp.MapDelete("/main/v1/user/me/awards", async (HttpContext aContext) => await ChangeAwards(aContext, false));
-            aApp.MapGet("/main/v1/user/{id:int}/awards", (HttpContext aContext, int id) => WithUser(aContext, id, a =>
+            aApp.MapPost("/main/v1/user/me/awards", async (HttpRequest aRequest) => await ChangeAwards(aRequest, true));
+            aApp.MapDelete("/main/v1/user/me/awards", async (HttpRequest aRequest) => await ChangeAwards(aRequest, false));
+            aApp.MapGet("/main/v1/user/{id:int}/awards", (HttpRequest aRequest, int id) => WithUser(aRequest, id, a =>
             {
                 List<object> vAwards = new List<object>();
                 lock (a)
@@ -89,10 +89,10 @@ namespace Server
                 return Data(new Dictionary<string, object> { { "awards", vAwards } });
             }));
 
-            aApp.MapGet("/main/v1/user/{id:int}/rank/{game}", (HttpContext aContext, int id) => WithUser(aContext, id, a => Data(Rank(a, aSettings))));
-            aApp.MapGet("/main/v1/game/{game}/rank/{type}", (HttpContext aContext, string type) =>
+            aApp.MapGet("/main/v1/user/{id:int}/rank/{game}", (HttpRequest aRequest, int id) => WithUser(aRequest, id, a => Data(Rank(a, aSettings))));
+            aApp.MapGet("/main/v1/game/{game}/rank/{type}", (HttpRequest aRequest, string type) =>
             {
-                if (Caller(aContext) < 0)
+                if (Caller(aRequest) < 0)
                 {
                     return Unauthorized();
                 }
@@ -101,9 +101,9 @@ namespace Server
                 return Data(new Dictionary<string, object> { { "ranks", vRanks } });
             });
 
-            aApp.MapGet("/main/v1/user/{who}/data/{game}", (HttpContext aContext, string who, string game) =>
+            aApp.MapGet("/main/v1/user/{who}/data/{game}", (HttpRequest aRequest, string who, string game) =>
             {
-                int vCaller = Caller(aContext);
+                int vCaller = Caller(aRequest);
                 int vId;
                 Account vAccount = who == "me" ? Accounts.Find(vCaller) : (int.TryParse(who, out vId) && vCaller >= 0 ? Accounts.Find(vId) : null);
                 if (vAccount == null)
@@ -121,10 +121,10 @@ namespace Server
                 }
                 return Data(vData);
             });
-            aApp.MapPost("/main/v1/user/me/data/{game}", async (HttpContext aContext, string game) =>
+            aApp.MapPost("/main/v1/user/me/data/{game}", async (HttpRequest aRequest, string game) =>
             {
-                Account vAccount = Accounts.Find(Caller(aContext));
-                JsonObject vPosted = (await ReadJson(aContext)) as JsonObject;
+                Account vAccount = Accounts.Find(Caller(aRequest));
+                JsonObject vPosted = (await ReadJson(aRequest)) as JsonObject;
                 if (vAccount == null)
                 {
                     return Unauthorized();
@@ -148,9 +148,9 @@ namespace Server
                 return Data(new Dictionary<string, object>());
             });
 
-            aApp.MapGet("/main/v2/showcase/{kind}/{store}/{lang}", (HttpContext aContext, string kind) =>
+            aApp.MapGet("/main/v2/showcase/{kind}/{store}/{lang}", (HttpRequest aRequest, string kind) =>
             {
-                if (Caller(aContext) < 0)
+                if (Caller(aRequest) < 0)
                 {
                     return Unauthorized();
                 }
@@ -202,10 +202,10 @@ namespace Server
             return Json(vTokens, 200);
         }
 
-        private static async Task<IResult> ChangeAwards(HttpContext aContext, bool aUnlock)
+        private static async Task<IResult> ChangeAwards(HttpRequest aRequest, bool aUnlock)
         {
-            Account vAccount = Accounts.Find(Caller(aContext));
-            JsonNode vBody = await ReadJson(aContext);
+            Account vAccount = Accounts.Find(Caller(aRequest));
+            JsonNode vBody = await ReadJson(aRequest);
             if (vAccount == null)
             {
                 return Unauthorized();
@@ -247,15 +247,15 @@ namespace Server
         }
 
         /// <summary>The caller's user id from its bearer token: 0 for the public token, -1 without a valid token.</summary>
-        private static int Caller(HttpContext aContext)
+        private static int Caller(HttpRequest aRequest)
         {
-            string vHeader = aContext.Request.Headers.Authorization;
+            string vHeader = aRequest.Headers.Authorization;
             return vHeader != null && vHeader.StartsWith("bearer ", StringComparison.OrdinalIgnoreCase) ? Accounts.UserOfAccessToken(vHeader.Substring(7).Trim()) : -1;
         }
 
-        private static IResult WithUser(HttpContext aContext, int aId, Func<Account, IResult> aAnswer)
+        private static IResult WithUser(HttpRequest aRequest, int aId, Func<Account, IResult> aAnswer)
         {
-            if (Caller(aContext) < 0)
+            if (Caller(aRequest) < 0)
             {
                 return Unauthorized();
             }
@@ -263,11 +263,11 @@ namespace Server
             return vAccount != null ? aAnswer(vAccount) : NotFound();
         }
 
-        private static async Task<JsonNode> ReadJson(HttpContext aContext)
+        private static async Task<JsonNode> ReadJson(HttpRequest aRequest)
         {
             try
             {
-                using (StreamReader vReader = new StreamReader(aContext.Request.Body, Encoding.UTF8))
+                using (StreamReader vReader = new StreamReader(aRequest.Body, Encoding.UTF8))
                 {
                     return JsonNode.Parse(await vReader.ReadToEndAsync());
                 }

@@ -33,11 +33,31 @@ namespace Server.Game
             new Thread(RunClocks) { IsBackground = true }.Start();
         }
 
+        /// <summary>Stops listening and drops every client; accounts' friends and games are kept.</summary>
+        public static void Stop()
+        {
+            lock (s_Lock)
+            {
+                s_Listener?.Stop();
+                s_Listener = null;
+                s_Sessions.ForEach(s => s.Close());
+            }
+        }
+
         private static void Accept()
         {
-            while (true)
+            TcpListener vListener = s_Listener;
+            while (vListener == s_Listener)
             {
-                GameSession vSession = new GameSession(s_Listener.AcceptTcpClient());
+                GameSession vSession;
+                try
+                {
+                    vSession = new GameSession(vListener.AcceptTcpClient());
+                }
+                catch (SocketException)
+                {
+                    return;
+                }
                 lock (s_Lock)
                 {
                     s_Sessions.Add(vSession);
@@ -49,7 +69,8 @@ namespace Server.Game
         /// <summary>Every second, runs the clock of each match's active player; one at zero has timed out.</summary>
         private static void RunClocks()
         {
-            while (true)
+            TcpListener vListener = s_Listener;
+            while (vListener == s_Listener)
             {
                 Thread.Sleep(1000);
                 lock (s_Lock)
@@ -109,7 +130,9 @@ namespace Server.Game
 
         private static void Authenticate(GameSession aSession, ClientRequest aRequest)
         {
-            Account vAccount = Accounts.Find(Accounts.UserOfAccessToken(aRequest.token));
+            int vUserId;
+            string vLogin;
+            Account vAccount = Accounts.TryGetUser(aRequest.token, out vUserId, out vLogin) ? Accounts.Find(vUserId) : null;
             if (vAccount == null)
             {
                 aSession.Send(new AsyncConnectionErrorRequest());
