@@ -81,11 +81,13 @@ public class HostSession
             case "show":
                 return "show " + aArgs + ": " + Show(aArgs);
             case "key":
-                KeyCode vKey = (KeyCode)Enum.Parse(typeof(KeyCode), aArgs, true);
-                Input.PressKey(vKey);
-                return "key " + vKey;
+                return "key " + PressKeys(aArgs);
+            case "gui":
+                return Gui(aArgs);
             case "tap":
                 return Tap(aArgs);
+            case "text":
+                return aArgs + ": " + TextOf(aArgs);
             case "wait":
                 EngineLoop.RunSeconds(float.Parse(aArgs, CultureInfo.InvariantCulture));
                 return "waited " + aArgs + " s";
@@ -112,9 +114,9 @@ public class HostSession
     }
 
     /// <summary>
-    /// The attached screen named by its class or its EScreen id, top first.
+    /// The attached screen named by its class or its EScreen id, top first, else the active object of that name.
     /// </summary>
-    private BaseScreen FindScreen(string aName)
+    private object FindScreen(string aName)
     {
         foreach (BaseScreen vScreen in MonoSingleton<ScreenManager>.Instance.AttachedScreens)
         {
@@ -123,7 +125,54 @@ public class HostSession
                 return vScreen;
             }
         }
-        throw new ArgumentException("no screen " + aName);
+        GameObject vObject = GameObject.Find(aName);
+        if (vObject == null)
+        {
+            throw new ArgumentException("no screen " + aName);
+        }
+        return vObject;
+    }
+
+    /// <summary>
+    /// Keys joined by '+': the last one is pressed for one frame while the others are held.
+    /// </summary>
+    private static string PressKeys(string aArgs)
+    {
+        KeyCode[] vKeys = Array.ConvertAll(aArgs.Split('+'), k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true));
+        for (int i = 0; i < vKeys.Length - 1; i++)
+        {
+            Input.SetKeyDown(vKeys[i]);
+        }
+        Input.PressKey(vKeys[vKeys.Length - 1]);
+        if (vKeys.Length > 1)
+        {
+            EngineLoop.RunFrame();
+            for (int i = 0; i < vKeys.Length - 1; i++)
+            {
+                Input.SetKeyUp(vKeys[i]);
+            }
+        }
+        return string.Join("+", vKeys);
+    }
+
+    /// <summary>
+    /// The texts the immediate-mode GUI drew last; "gui <text>[=v1,v2]" presses the first button at or
+    /// after that text, the fields between taking the values.
+    /// </summary>
+    private static string Gui(string aArgs)
+    {
+        if (aArgs.Length > 0)
+        {
+            string[] vParts = aArgs.Split(new[] { '=' }, 2);
+            GUIPass.Press(vParts[0].Trim(), vParts.Length > 1 ? vParts[1].Split(',') : new string[0]);
+            EngineLoop.RunFrame();
+            if (!GUIPass.Pressed)
+            {
+                throw new ArgumentException("no button at " + vParts[0].Trim());
+            }
+            return "pressed " + aArgs;
+        }
+        return "gui: " + string.Join(" | ", GUIPass.Texts);
     }
 
     /// <summary>
@@ -203,6 +252,26 @@ public class HostSession
             }
         }
         throw new ArgumentException("no method " + aArgs);
+    }
+
+    /// <summary>
+    /// What a screen shows at a field path: a label's or an input field's text, else the field's value.
+    /// </summary>
+    private string TextOf(string aPath)
+    {
+        string[] vParts = aPath.Split('/');
+        object vTarget = FindScreen(vParts[0]);
+        for (int i = 1; i < vParts.Length && vTarget != null; i++)
+        {
+            FieldInfo vField = FindField(vTarget.GetType(), vParts[i]);
+            if (vField == null)
+            {
+                throw new ArgumentException("no field " + vParts[i] + " on " + vTarget.GetType().Name);
+            }
+            vTarget = vField.GetValue(vTarget);
+        }
+        PropertyInfo vText = vTarget != null ? vTarget.GetType().GetProperty("text", typeof(string)) : null;
+        return vText != null ? (string)vText.GetValue(vTarget) : System.Convert.ToString(vTarget, CultureInfo.InvariantCulture);
     }
 
     private string Set(string aArgs)

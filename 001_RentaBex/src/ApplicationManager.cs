@@ -97,6 +97,8 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         Touch(MonoSingleton<CarcaStore_GogManager>.Instance);
         Touch(MonoSingleton<AchievementManager>.Instance);
         Touch(MonoSingleton<GameManager>.Instance);
+        // The scene's cheat manager is the game's own kind, which the game flow casts to.
+        Touch(new GameObject("CarcCheatManager").AddComponent<CarcCheatManager>());
     }
 
     private static void Touch(MonoBehaviour aManager)

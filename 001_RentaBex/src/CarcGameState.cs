@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
 using RentaBex.PlayReal.Allalor.Domain.GameState.Events;
 using RentaBex.PlayReal.Plugin.Domain.GameState;
 
@@ -14,6 +16,9 @@ public class CarcGameState : GameState
     public const int CURRENT_EVENT_VERSION = 1;
 
     private bool m_IsStarted;
+
+    /// <summary> A replayed tile waits for its meeple moves; the NextPlayerEvent that follows ends its turn. </summary>
+    private bool m_HasReplayedTile;
 
     /// <summary> The gingerbread man's move-out scoring has run for the current event. </summary>
     public bool m_HasCompleteGingerMoveOutEvent;
@@ -39,6 +44,7 @@ public class CarcGameState : GameState
     {
         base.Reset();
         m_IsStarted = false;
+        m_HasReplayedTile = false;
         m_HasCompleteGingerMoveOutEvent = false;
     }
 
@@ -96,7 +102,7 @@ public class CarcGameState : GameState
     /// <summary> Loads at once the game this log describes (online rejoin). </summary>
     public void LoadGameNow()
     {
-        throw new NotImplementedException();
+        MonoSingleton<GenericEventManager>.Instance.Dispatch(EGlobalEvent.OnLoadGameNow);
     }
 
     #endregion
@@ -303,6 +309,17 @@ public class CarcGameState : GameState
         NextPlayerEvent lNextPlayer = aEvent as NextPlayerEvent;
         if (lNextPlayer != null)
         {
+            if (m_HasReplayedTile)
+            {
+                FinishReplayedTurn();
+            }
+            if (IsLoading)
+            {
+                for (int i = 0; i < NextPlayers.Count && NextPlayers[0] != lNextPlayer.NextPlayerLocalId; ++i)
+                {
+                    GameInfo.CycleNextPlayer();
+                }
+            }
             if (aIsLast && !GameInfo.IsOnline)
             {
                 MonoSingleton<GameManager>.Instance.StartCoroutine(SetCurrentPlayerNextFrame(lNextPlayer));
@@ -335,7 +352,51 @@ public class CarcGameState : GameState
     /// <summary> Plays again on the board a move recorded in the log (a save or another player's turn). </summary>
     private void ReplayMoveEvent(GameEvent aEvent, bool aIsLast)
     {
-        throw new NotImplementedException();
+        Board lBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+        PlaceTileEvent lTile = aEvent as PlaceTileEvent;
+        if (lTile != null)
+        {
+            lBoard.SetCurrentTilePos(new BoardPosition(lTile.X, lTile.Y), lTile.Rotation, null, true);
+            m_HasReplayedTile = true;
+            return;
+        }
+
+        CarcPlayer lPlayer = GameInfo.GetPlayerByLocalId(aEvent.PlayerLocalId) as CarcPlayer;
+        CarcAgent lAgent = lPlayer != null ? lPlayer.Agent as CarcAgent : null;
+        PlaceMeepleEvent lPlace = aEvent as PlaceMeepleEvent;
+        TakeBackMeepleEvent lTakeBack = aEvent as TakeBackMeepleEvent;
+        int lTileKey = lPlace != null ? lPlace.TileKey : lTakeBack.TileKey;
+        Tile lTileObject = lTileKey >= 0 ? MonoSingleton<TileManager>.Instance.GetTileInstance(lTileKey) : lBoard.CurrentTile;
+        MeepleSlot lSlot = lTileObject != null ? lTileObject.GetMeepleSlotByCoords(lPlace != null ? lPlace.SlotX : lTakeBack.SlotX, lPlace != null ? lPlace.SlotY : lTakeBack.SlotY) : null;
+        if (lAgent == null || lSlot == null)
+        {
+            UnityEngine.Debug.LogError("CarcGameState::ReplayMoveEvent no player or meeple slot for " + aEvent);
+            return;
+        }
+        if (lPlace != null)
+        {
+            lAgent.PlaceMeeple(lSlot, lPlace.MeepleType);
+            if (lPlace.MeepleType == EMeepleType.Abbot)
+            {
+                lAgent.MeepleSlotWithAbbot = lSlot;
+            }
+        }
+        else
+        {
+            lAgent.TakeBackMeeple(lBoard, lTakeBack.MeepleType, lSlot);
+        }
+    }
+
+    /// <summary> Ends a replayed turn as the game flow does: the tile is confirmed, closed regions score and free their meeples, the next tile shows. </summary>
+    private void FinishReplayedTurn()
+    {
+        m_HasReplayedTile = false;
+        GameInstance lGame = MonoSingleton<GameManager>.Instance.Game;
+        ((CarcAgent)GameInfo.CurrentPlayer.Agent).ConfirmTilePlacement();
+        lGame.GameFlow.GivePoints(false);
+        lGame.StartAnimPointsCloseRegionWhenLoading();
+        lGame.ClearRegionToAnimClose();
+        lGame.Board.TryShowNextTile();
     }
 
     /// <summary> Gives the turn of aEvent to its player and lets the game flow play it. </summary>
@@ -362,16 +423,222 @@ public class CarcGameState : GameState
 
     #region Saves
 
-    /// <summary> The text of a saved game. </summary>
+    /// <summary>
+    /// The text of a saved game: "Version(n)" then one line an event, "Name(arg,...)", lists as
+    /// "{a|b}". A turn not yet handed over is left out, so a resumed game starts that turn again.
+    /// </summary>
     public string GetSaveGameData()
     {
-        throw new NotImplementedException();
+        StringBuilder lData = new StringBuilder();
+        lData.Append("Version(").Append(GameInfo.VersionEvent).Append(")\n");
+        int lCount = Events.FindLastIndex(e => e is NextPlayerEvent) + 1;
+        for (int i = 0; i < lCount; ++i)
+        {
+            string lLine = EventToText(Events[i]);
+            if (lLine != null)
+            {
+                lData.Append(lLine).Append('\n');
+            }
+        }
+        return lData.ToString();
     }
 
     /// <summary> Reads the expansions and options of a saved game's text. </summary>
     public void GetData(string aGameData, ref int aExpansion, ref int aOptions)
     {
-        throw new NotImplementedException();
+        foreach (string lLine in (aGameData ?? string.Empty).Split('\n'))
+        {
+            List<string> lArgs;
+            if (ParseLine(lLine, out lArgs) == "StartGame")
+            {
+                aExpansion = IntArg(lArgs, 1);
+                aOptions = IntArg(lArgs, 2);
+                return;
+            }
+        }
+    }
+
+    /// <summary> Fills the log from a saved game's text (see GetSaveGameData); false when it has no valid start. </summary>
+    public override bool FillFromData(string aData)
+    {
+        List<IEvent> lEvents = new List<IEvent>();
+        try
+        {
+            foreach (string lLine in (aData ?? string.Empty).Split('\n'))
+            {
+                List<string> lArgs;
+                string lName = ParseLine(lLine, out lArgs);
+                if (lName == "Version")
+                {
+                    GameInfo.VersionEvent = IntArg(lArgs, 0);
+                }
+                else if (lName != null)
+                {
+                    IEvent lEvent = TextToEvent(lName, lArgs);
+                    if (lEvent != null)
+                    {
+                        lEvents.Add(lEvent);
+                    }
+                }
+            }
+        }
+        catch (FormatException lException)
+        {
+            UnityEngine.Debug.LogError("CarcGameState::FillFromData unreadable save: " + lException.Message);
+            return false;
+        }
+        Events = lEvents;
+        return GetStartGameEvent() != null;
+    }
+
+    private static string EventToText(IEvent aEvent)
+    {
+        StartGameEvent lStart = aEvent as StartGameEvent;
+        if (lStart != null)
+        {
+            return Line("StartGame", lStart.FirstPlayer, lStart.Expansion, lStart.Option, ListArg(lStart.TileList), ListArg(lStart.PlayerLocalId),
+                ListArg(lStart.PlayerWWWId), ListArg(lStart.PlayerType), ListArg(lStart.PlayerOrder), ListArg(lStart.PlayerName.ConvertAll(Uri.EscapeDataString)));
+        }
+        GameEvent lEvent = aEvent as GameEvent;
+        if (lEvent is PickedColorEvent)
+        {
+            return Line("PickColor", lEvent.PlayerLocalId, ((PickedColorEvent)lEvent).Color);
+        }
+        if (lEvent is FirstPlayerEvent)
+        {
+            return Line("FirstPlayer", lEvent.PlayerLocalId);
+        }
+        if (lEvent is NextPlayerEvent)
+        {
+            return Line("NextPlayer", ((NextPlayerEvent)lEvent).NextPlayerLocalId, lEvent.PlayingPlayerLocalId);
+        }
+        PlaceTileEvent lTile = aEvent as PlaceTileEvent;
+        if (lTile != null)
+        {
+            return Line("PlaceTile", lTile.PlayerLocalId, lTile.PlayingPlayerLocalId, lTile.X, lTile.Y, (int)lTile.Rotation);
+        }
+        PlaceMeepleEvent lPlace = aEvent as PlaceMeepleEvent;
+        if (lPlace != null)
+        {
+            return Line("PlaceMeeple", lPlace.PlayerLocalId, lPlace.PlayingPlayerLocalId, lPlace.SlotX, lPlace.SlotY, (int)lPlace.MeepleType, lPlace.TileKey);
+        }
+        TakeBackMeepleEvent lTakeBack = aEvent as TakeBackMeepleEvent;
+        if (lTakeBack != null)
+        {
+            return Line("TakeBackMeeple", lTakeBack.PlayerLocalId, lTakeBack.PlayingPlayerLocalId, lTakeBack.SlotX, lTakeBack.SlotY, (int)lTakeBack.MeepleType, lTakeBack.TileKey);
+        }
+        return null;
+    }
+
+    private static IEvent TextToEvent(string aName, List<string> aArgs)
+    {
+        GameEvent lEvent;
+        switch (aName)
+        {
+            case "StartGame":
+                StartGameEvent lStart = new StartGameEvent();
+                lStart.FirstPlayer = IntArg(aArgs, 0);
+                ((GameEvent)lStart).PlayerLocalId = lStart.FirstPlayer;
+                lStart.Expansion = IntArg(aArgs, 1);
+                lStart.Option = IntArg(aArgs, 2);
+                lStart.TileList = IntListArg(aArgs, 3);
+                lStart.PlayerLocalId = IntListArg(aArgs, 4);
+                lStart.PlayerWWWId = IntListArg(aArgs, 5);
+                lStart.PlayerType = IntListArg(aArgs, 6);
+                lStart.PlayerOrder = IntListArg(aArgs, 7);
+                lStart.PlayerName = ListArg(aArgs, 8).ConvertAll(Uri.UnescapeDataString);
+                return lStart;
+            case "PickColor":
+                lEvent = new PickedColorEvent { Color = IntArg(aArgs, 1) };
+                break;
+            case "FirstPlayer":
+                lEvent = new FirstPlayerEvent();
+                break;
+            case "NextPlayer":
+                lEvent = new NextPlayerEvent { NextPlayerLocalId = IntArg(aArgs, 0), PlayerLocalId = IntArg(aArgs, 1) };
+                lEvent.PlayingPlayerLocalId = lEvent.PlayerLocalId;
+                return lEvent;
+            case "PlaceTile":
+                lEvent = new PlaceTileEvent { X = IntArg(aArgs, 2), Y = IntArg(aArgs, 3), Rotation = (ETileEdge)IntArg(aArgs, 4) };
+                break;
+            case "PlaceMeeple":
+                lEvent = new PlaceMeepleEvent { SlotX = FloatArg(aArgs, 2), SlotY = FloatArg(aArgs, 3), MeepleType = (EMeepleType)IntArg(aArgs, 4), TileKey = IntArg(aArgs, 5) };
+                break;
+            case "TakeBackMeeple":
+                lEvent = new TakeBackMeepleEvent { SlotX = FloatArg(aArgs, 2), SlotY = FloatArg(aArgs, 3), MeepleType = (EMeepleType)IntArg(aArgs, 4), TileKey = IntArg(aArgs, 5) };
+                break;
+            default:
+                return null;
+        }
+        lEvent.PlayerLocalId = IntArg(aArgs, 0);
+        if (!(lEvent is PickedColorEvent || lEvent is FirstPlayerEvent))
+        {
+            lEvent.PlayingPlayerLocalId = IntArg(aArgs, 1);
+        }
+        return lEvent;
+    }
+
+    private static string Line(string aName, params object[] aArgs)
+    {
+        return aName + "(" + string.Join(",", Array.ConvertAll(aArgs, a => Convert.ToString(a, CultureInfo.InvariantCulture))) + ")";
+    }
+
+    private static string ListArg<T>(List<T> aList)
+    {
+        return "{" + string.Join("|", aList) + "}";
+    }
+
+    /// <summary> The name of a line "Name(a,{b|c},...)" and its arguments, split at the commas outside braces; null when it is no event line. </summary>
+    private static string ParseLine(string aLine, out List<string> aArgs)
+    {
+        aArgs = new List<string>();
+        string lLine = aLine.Trim();
+        int lOpen = lLine.IndexOf('(');
+        int lClose = lLine.LastIndexOf(')');
+        if (lOpen <= 0 || lClose < lOpen)
+        {
+            return null;
+        }
+        int lDepth = 0;
+        int lStart = lOpen + 1;
+        for (int i = lStart; i <= lClose; ++i)
+        {
+            if (i == lClose || (lLine[i] == ',' && lDepth == 0))
+            {
+                aArgs.Add(lLine.Substring(lStart, i - lStart).Trim());
+                lStart = i + 1;
+            }
+            else if (lLine[i] == '{')
+            {
+                lDepth++;
+            }
+            else if (lLine[i] == '}')
+            {
+                lDepth--;
+            }
+        }
+        return lLine.Substring(0, lOpen).Trim();
+    }
+
+    private static int IntArg(List<string> aArgs, int aIndex)
+    {
+        return aIndex < aArgs.Count && aArgs[aIndex].Length > 0 ? int.Parse(aArgs[aIndex], CultureInfo.InvariantCulture) : -1;
+    }
+
+    private static float FloatArg(List<string> aArgs, int aIndex)
+    {
+        return aIndex < aArgs.Count ? float.Parse(aArgs[aIndex], CultureInfo.InvariantCulture) : 0f;
+    }
+
+    private static List<string> ListArg(List<string> aArgs, int aIndex)
+    {
+        string lList = aIndex < aArgs.Count ? aArgs[aIndex].Trim('{', '}') : string.Empty;
+        return lList.Length > 0 ? new List<string>(lList.Split('|')) : new List<string>();
+    }
+
+    private static List<int> IntListArg(List<string> aArgs, int aIndex)
+    {
+        return ListArg(aArgs, aIndex).ConvertAll(a => int.Parse(a, CultureInfo.InvariantCulture));
     }
 
     #endregion

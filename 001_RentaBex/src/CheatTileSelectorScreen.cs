@@ -23,6 +23,8 @@ public class CheatTileSelectorScreen : BaseScreen
 
     private void Start()
     {
+        // The tile maps are built from data by the tile manager when a game loads.
+        m_TileMaps.AddRange(MonoSingleton<TileManager>.Instance._TileMaps);
         // Only m_TileMaps[0] is used; the list must hold at least one map.
         for (int i = 0; i < m_TileMaps[0]._Tiles.Count; i++)
         {

@@ -76,7 +76,6 @@ public class Cheats_AI
         {
             lPlayerName += " (Medium)";
 
-            lPlayerName = "AI " + lPlayerID.ToString() + " (Medium)";
             ECreatePlayerType = ECreatePlayerType.AIMedium;
         }
         else if (aAILevel == "H" || aAILevel == "h")

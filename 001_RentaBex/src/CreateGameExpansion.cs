@@ -29,6 +29,7 @@ public class CreateGameExpansion : MonoBehaviour
         // OnDestroy.
         MonoSingleton<GameManager>.Instance.GameInfo.OnGameVersionAdded += OnGameVersionAdded;
         MonoSingleton<GameManager>.Instance.GameInfo.OnGameVersionRemoved += OnGameVersionRemoved;
+        m_ActivationSlider.onValueChanged.AddListener(aValue => OnSelectClick());
     }
 
     void OnDestroy()

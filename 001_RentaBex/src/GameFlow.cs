@@ -682,7 +682,7 @@ public class GameFlow
             return;
         }
 
-        MonoSingleton<GameManager>.Instance.SaveLocalGame();
+        MonoSingleton<GameManager>.Instance.SaveLocalGame(false);
 
         // Only online games step on to the waiting state here. Local games go on through other
         // event handling.

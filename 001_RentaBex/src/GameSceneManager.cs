@@ -71,9 +71,16 @@ public class GameSceneManager : MonoSingleton<GameSceneManager>
                 // The menu is made of screens only; the ScreenManager attaches them.
                 break;
             case EScene.GameScene:
-                // The game's board, score and flow hang on GameInstance; the camera rig is its own root.
+                // The game's board, score and flow hang on GameInstance; the camera rig is its own
+                // root. The game reads its cheat settings (short game) from the game's cheat manager.
+                if (!MonoSingleton<Allalor.Igloo.CheatManager.CheatManager>.IsInstantiated)
+                {
+                    new GameObject("CheatManager").AddComponent<CarcCheatManager>();
+                }
                 CreateSceneObject("CameraTarget").AddComponent<CameraTarget>();
-                CreateSceneObject("GameInstance").AddComponent<GameInstance>();
+                GameObject lGame = CreateSceneObject("GameInstance");
+                lGame.AddComponent<MeepleAnimManager>();
+                lGame.AddComponent<GameInstance>();
                 break;
             default:
                 throw new System.NotImplementedException("GameSceneManager::BuildScene " + aScene);

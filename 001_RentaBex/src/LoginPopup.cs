@@ -166,6 +166,8 @@ public class LoginPopup : allalor.screenmanager.BaseScreen
                 break;
             case STATE.SUCCESS:
                 {
+                    OnLogginCallback.SafeInvoke(true);
+                    OnLogginCallback = null;
                     SetState(STATE.CLOSE);
                 }
                 break;

@@ -165,6 +165,9 @@ public class PoolCreator : MonoBehaviour
             case EPooledObject.ETileFairyShield:
                 aObject.AddComponent<TileFXPositionHelper>();
                 break;
+            case EPooledObject.ECastleTower:
+                aObject.AddComponent<Animation>();
+                break;
             case EPooledObject.ERuleTextElement:
             case EPooledObject.ERuleTitleElement:
             case EPooledObject.ECreditTitle:
@@ -174,6 +177,9 @@ public class PoolCreator : MonoBehaviour
                 break;
             case EPooledObject.ERuleImageElement:
                 aObject.AddComponent<UnityEngine.UI.Image>();
+                break;
+            case EPooledObject.ELeaderboardElement:
+                aObject.AddComponent<LeaderboardPlayerInfo>();
                 break;
         }
     }

@@ -473,6 +473,7 @@ public class SaveGameCloud
         {
             UnityEngine.Debug.LogError("MakeAllCloudData->PostGameData : " + RestAPIManager.RestAPI.AuthenticatedUserName);
             RestAPIManager.GameDataRestAPIModule.PostGameData(RestAPIManager.RestAPI.AuthenticatedUserName, MakeAllCloudData());
+            MonoSingleton<IglooSaveGameManager>.Instance.DataProfile.lastSyncUserName = RestAPIManager.RestAPI.AuthenticatedUserName;
         }
         else
         {

@@ -315,8 +315,9 @@ public class TileData
     }
 
     /// <summary>
-    /// The edge rule: along the edge shared with aOther, each cell must have the same field, road,
-    /// castle and river bits as the cell facing it. Tiles that are not side by side always connect.
+    /// The edge rule: along the edge shared with aOther, each cell but the corners (which belong
+    /// to two edges and never join across tiles) must have the same field, road, castle and river
+    /// bits as the cell facing it. Tiles that are not side by side always connect.
     /// </summary>
     public bool CanConnect(TileData aOther)
     {
@@ -330,7 +331,7 @@ public class TileData
             return true;
         }
         ETileEdge lOtherEdge = GetOppositeEdge(lEdge);
-        for (int i = 0; i < GRID_SIZE; ++i)
+        for (int i = 1; i < GRID_MAX; ++i)
         {
             TileSection lMine = GetEdgeSection(lEdge, i);
             TileSection lTheirs = aOther.GetEdgeSection(lOtherEdge, i);

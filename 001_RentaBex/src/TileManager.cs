@@ -98,6 +98,16 @@ public class TileManager : MonoSingleton<TileManager>
             {
                 TextAsset lAsset = Resources.Load<TextAsset>("Tiles");
                 s_TileSets = lAsset != null ? JObject.Parse(lAsset.text) : new JObject();
+                // Each expansion's set may also stand in a file of its own under Resources/Tiles/.
+                JArray lSets = s_TileSets["TileSets"] as JArray ?? new JArray();
+                foreach (TextAsset lFile in Resources.LoadAll<TextAsset>("Tiles"))
+                {
+                    foreach (JToken lSet in JObject.Parse(lFile.text)["TileSets"])
+                    {
+                        lSets.Add(lSet);
+                    }
+                }
+                s_TileSets["TileSets"] = lSets;
             }
             return s_TileSets;
         }
@@ -180,6 +190,9 @@ public class TileManager : MonoSingleton<TileManager>
         lObject.transform.SetParent(GetTileRoot(), false);
         new GameObject("Hover").AddComponent<Animation>().transform.SetParent(lObject.transform, false);
         Tile lTile = lObject.AddComponent<Tile>();
+        Animation lHouses = new GameObject("Houses").AddComponent<Animation>();
+        lHouses.transform.SetParent(lObject.transform, false);
+        lTile.HouseAnims.Add(lHouses);
 
         TileData lData = new TileData();
         lData.m_Key = aKey;
@@ -297,6 +310,12 @@ public class TileManager : MonoSingleton<TileManager>
             {
                 lSlot.MeepleType.AddFlag((int)Enum.Parse(typeof(EMeepleType), (string)lMeeple));
             }
+        }
+        if (lSlot.MeepleSlotType == EMeepleSlotType.Castle)
+        {
+            GameObject lFlag = new GameObject("Flag");
+            lFlag.transform.SetParent(lObject.transform, false);
+            lSlot.CastleFlags.Add(lFlag);
         }
         lSlot.TileRef = aTile;
         aTile.m_TileData.m_MeepleSlot.Add(lSlot);

@@ -106,12 +106,21 @@ public class UnitTestManager : MonoSingleton<UnitTestManager>
     }
 
     /// <summary>
-    /// Called by the game flow when a test game has been scored.
+    /// Called by the game flow when a test game has been scored: the end screens follow, unless the
+    /// configuration skips them.
     /// </summary>
     public void UnitTest_EndGame()
     {
         m_GameCount++;
-        throw new System.NotImplementedException();
+        Debug.Log("UnitTestManager - game " + m_GameCount + " over");
+        if (m_Configuration.m_SkipResult)
+        {
+            NextGame();
+        }
+        else
+        {
+            MonoSingleton<GameManager>.Instance.Game.StartEndOfGameSequence();
+        }
     }
 
     /// <summary>
@@ -119,7 +128,22 @@ public class UnitTestManager : MonoSingleton<UnitTestManager>
     /// </summary>
     public void EndOfGameSequenceFinished()
     {
-        throw new System.NotImplementedException();
+        NextGame();
+    }
+
+    /// <summary>
+    /// A looping run starts its next game; otherwise the run ends on the last game.
+    /// </summary>
+    private void NextGame()
+    {
+        if (m_Configuration != null && m_Configuration.m_LoopGame)
+        {
+            UnitTest_StartGame();
+        }
+        else
+        {
+            UnitTest_DirtyStop();
+        }
     }
 
     /// <summary>

@@ -114,6 +114,7 @@ namespace BestHTTP
                 Exception = null;
                 m_State = HTTPRequestStates.Queued;
             }
+            UnityEngine.EngineLoop.BeginIO();
             CancellationToken token = m_Cancellation.Token;
             Task.Run(() => RunAsync(token));
             return this;
@@ -344,6 +345,7 @@ namespace BestHTTP
                 m_ResultResponse = response;
                 m_ResultException = exception;
             }
+            UnityEngine.EngineLoop.EndIO();
             HTTPManager.EnqueueFinished(this);
         }
 

@@ -36,6 +36,10 @@ namespace Server
                 {
                     return Error(400, "API003", "invalid_request", "Login must be set");
                 }
+                if (Accounts.FindByLogin(vLogin) != null)
+                {
+                    return Error(409, "API013", "conflict", "Login already exists");
+                }
                 if (Accounts.IsEmailTaken(vEmail))
                 {
                     return Error(409, "API011", "conflict", "Email already exists");

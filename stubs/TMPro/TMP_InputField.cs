@@ -1,42 +1,16 @@
 // Stand-in for TextMesh Pro: a text input field.
-using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : TextInputField
     {
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField]
         protected TMP_Text m_TextComponent;
 
         [SerializeField]
-        protected string m_Text = string.Empty;
-
-        [SerializeField]
-        private int m_CharacterLimit;
-
-        [SerializeField]
-        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-        [SerializeField]
-        private SubmitEvent m_OnEndEdit = new SubmitEvent();
-
-        [SerializeField]
         private SubmitEvent m_OnSubmit = new SubmitEvent();
-
-        private bool m_IsFocused;
 
         public TMP_Text textComponent
         {
@@ -54,79 +28,17 @@ namespace TMPro
             set { m_TextComponent = value; }
         }
 
-        public string text
-        {
-            get { return m_Text; }
-            set { SetText(value, true); }
-        }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); }
-        }
-
-        public bool isFocused
-        {
-            get { return m_IsFocused; }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public SubmitEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
-        }
-
         public SubmitEvent onSubmit
         {
             get { return m_OnSubmit; }
             set { m_OnSubmit = value; }
         }
 
-        public void SetTextWithoutNotify(string input)
+        protected override void ShowText(string aText)
         {
-            SetText(input, false);
-        }
-
-        private void SetText(string value, bool sendCallback)
-        {
-            string newText = value ?? string.Empty;
-            if (m_CharacterLimit > 0 && newText.Length > m_CharacterLimit)
-            {
-                newText = newText.Substring(0, m_CharacterLimit);
-            }
-            if (m_Text == newText)
-            {
-                return;
-            }
-            m_Text = newText;
             if (m_TextComponent != null)
             {
-                m_TextComponent.text = m_Text;
-            }
-            if (sendCallback)
-            {
-                m_OnValueChanged.Invoke(m_Text);
-            }
-        }
-
-        public void ActivateInputField()
-        {
-            m_IsFocused = true;
-        }
-
-        public void DeactivateInputField()
-        {
-            if (m_IsFocused)
-            {
-                m_IsFocused = false;
-                m_OnEndEdit.Invoke(m_Text);
+                m_TextComponent.text = aText;
             }
         }
     }

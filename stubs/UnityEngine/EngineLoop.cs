@@ -2,13 +2,19 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 
 namespace UnityEngine
 {
-    /// <summary>Runs the engine's frames: Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, pending Destroy.</summary>
+    /// <summary>Runs the engine's frames: Start, Update, Invoke, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, pending Destroy.</summary>
     public static class EngineLoop
     {
         public const float FrameTime = 1f / 30f;
+
+        private static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+        private static double s_LastFrame;
+        private static int s_PendingIO;
 
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
@@ -30,6 +36,15 @@ namespace UnityEngine
         /// <summary>Runs one frame of Time.deltaTime = FrameTime (times Time.timeScale).</summary>
         public static void RunFrame()
         {
+            if (Volatile.Read(ref s_PendingIO) > 0)
+            {
+                double wait = s_LastFrame + FrameTime - s_Clock.Elapsed.TotalSeconds;
+                if (wait > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                }
+            }
+            s_LastFrame = s_Clock.Elapsed.TotalSeconds;
             Time.Advance(FrameTime);
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
@@ -41,8 +56,12 @@ namespace UnityEngine
             }
             CallOnActive("Update");
             RunInvokes();
+            global::LeanTween.Update();
             StepCoroutines(false);
             CallOnActive("LateUpdate");
+            GUIPass.Begin();
+            CallOnActive("OnGUI");
+            GUIPass.End();
             StepCoroutines(true);
             ProcessDestroys();
             s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
@@ -53,6 +72,14 @@ namespace UnityEngine
                 SendApplicationEvent("OnApplicationQuit");
             }
         }
+
+        /// <summary>
+        /// Network I/O in flight (WWW, HTTP, sockets): while any is, frames keep to real time as the engine's do,
+        /// so timeouts counted in frames are real ones. Each BeginIO is matched by one EndIO, from any thread.
+        /// </summary>
+        public static void BeginIO() { Interlocked.Increment(ref s_PendingIO); }
+
+        public static void EndIO() { Interlocked.Decrement(ref s_PendingIO); }
 
         /// <summary>Runs frames until the given game time has passed (or the game quits).</summary>
         public static void RunSeconds(float seconds)
@@ -105,6 +132,7 @@ namespace UnityEngine
             s_Coroutines.Clear();
             s_Invokes.Clear();
             s_PendingDestroys.Clear();
+            global::LeanTween.cancelAll();
             QuitRequested = false;
             s_QuitSent = false;
             Time.Reset();

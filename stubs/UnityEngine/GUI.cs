@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the immediate-mode GUI (GUI, GUILayout); nothing is drawn, controls return their current value.
+// Stand-in for the Unity engine: the immediate-mode GUI (GUI, GUILayout); nothing is drawn, controls return their current value and GUILayout keeps its texts in GUIPass.
 namespace UnityEngine
 {
     public class GUI
@@ -94,7 +94,7 @@ namespace UnityEngine
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
         public static void BeginHorizontal(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
+        public static void EndHorizontal() { GUIPass.EndRow(); }
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options) { }
@@ -106,37 +106,37 @@ namespace UnityEngine
         public static void FlexibleSpace() { }
         public static void Space(float pixels) { }
 
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(GUIContent content, params GUILayoutOption[] options) { }
-        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { }
+        public static void Label(string text, params GUILayoutOption[] options) { GUIPass.Draw(text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUIPass.Draw(text); }
+        public static void Label(GUIContent content, params GUILayoutOption[] options) { GUIPass.Draw(content.text); }
+        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUIPass.Draw(content.text); }
         public static void Label(Texture image, params GUILayoutOption[] options) { }
-        public static void Box(string text, params GUILayoutOption[] options) { }
-        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Box(GUIContent content, params GUILayoutOption[] options) { }
-        public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { }
+        public static void Box(string text, params GUILayoutOption[] options) { GUIPass.Draw(text); }
+        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUIPass.Draw(text); }
+        public static void Box(GUIContent content, params GUILayoutOption[] options) { GUIPass.Draw(content.text); }
+        public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUIPass.Draw(content.text); }
         public static void Box(Texture image, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUIPass.Button(text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUIPass.Button(text); }
+        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUIPass.Button(content.text); }
+        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUIPass.Button(content.text); }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
         public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return false; }
         public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-        public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return value; }
-        public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return value; }
-        public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return value; }
-        public static bool Toggle(bool value, Texture image, params GUILayoutOption[] options) { return value; }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) { return text; }
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUIPass.Field(value); }
+        public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUIPass.Field(value); }
+        public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return GUIPass.Field(value); }
+        public static bool Toggle(bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUIPass.Field(value); }
+        public static bool Toggle(bool value, Texture image, params GUILayoutOption[] options) { return GUIPass.Field(value); }
+        public static string TextField(string text, params GUILayoutOption[] options) { return GUIPass.Field(text); }
+        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return GUIPass.Field(text); }
+        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return GUIPass.Field(text); }
+        public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) { return GUIPass.Field(text); }
         public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
         public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
         public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) { return password; }
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options) { return value; }
+        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return GUIPass.Field(value); }
+        public static float HorizontalSlider(float value, float leftValue, float rightValue, GUIStyle slider, GUIStyle thumb, params GUILayoutOption[] options) { return GUIPass.Field(value); }
         public static float VerticalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
         public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
         public static int Toolbar(int selected, GUIContent[] contents, params GUILayoutOption[] options) { return selected; }

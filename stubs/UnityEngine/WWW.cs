@@ -46,6 +46,7 @@ namespace UnityEngine
                     }
                 }
             }
+            EngineLoop.BeginIO();
             m_Task = Send(request);
         }
 
@@ -80,6 +81,7 @@ namespace UnityEngine
             finally
             {
                 m_Done = true;
+                EngineLoop.EndIO();
             }
         }
 

@@ -12,36 +12,28 @@ public class ShopTests
         return MonoSingleton<IglooSaveGameManager>.Instance.DataIAPStore.IsBuy(aVersion);
     }
 
-    /// <summary>
-    /// Runs short waits with real pauses between them, so replies over the network arrive within the game's time-outs.
-    /// </summary>
-    public static void WaitUntil(GameHost aGame, Func<bool> aDone)
+    private static ulong ProductOf(EGameVersion aVersion)
     {
-        for (int i = 0; i < 300 && !aDone(); i++)
-        {
-            System.Threading.Thread.Sleep(10);
-            aGame.Run("wait 0.1");
-        }
+        return ((StoreItem_Gog)MonoSingleton<CarcaStoreDataManager>.Instance.GetStoreItemContainingExpansion(aVersion)).productID;
     }
 
     [Fact]
     public void ShopListsTheCatalogueAndBuyOnlyOpensTheStorePage()
     {
+        ServerHost.Start();
         using (GameHost vGame = GameHost.Start())
         {
-            WaitUntil(vGame, () => MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity);
+            ServerHost.Until(vGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);
             vGame.Run("call MainMenuScreen.OnShopClick");
             Assert.StartsWith("screens: ShopScreen", vGame.Screens());
-
-            ShopItem[] vItems = UnityEngine.Object.FindObjectsOfType<ShopItem>();
-            Assert.Equal(new[] { EGameVersion.Abbot, EGameVersion.River, EGameVersion.InnsAndCathedrals, EGameVersion.TradersAndBuilders,
-                EGameVersion.PrincessAndDragon, EGameVersion.Winter }, vItems.Select(i => i.GameExpansion).OrderBy(v => v));
-            foreach (ShopItem vItem in vItems)
+            Assert.Equal("show ShopScreen/m_ScollList: The Abbot | The River | Inns and Cathedrals | Traders and Builders | The Princess and the Dragon | Winter",
+                vGame.Run("show ShopScreen/m_ScollList"));
+            foreach (ShopItem vItem in UnityEngine.Object.FindObjectsOfType<ShopItem>())
             {
-                Assert.NotEmpty(vItem.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
                 Assert.NotNull(vItem.GetComponentInChildren<UnityEngine.UI.Image>().sprite);
                 Assert.False(vItem.GetComponent<Animator>().GetBool("ExpansionBought"));
             }
+            Assert.EndsWith("The Abbot | CARC_UI_GENERIC_EXPANSIONS_ABBOT_DESC | CARC_UI_BUY_BUTTON", vGame.Run("show ShopScreen"));
 
             TextWriter vConsole = Console.Out;
             StringWriter vPrinted = new StringWriter();
@@ -49,7 +41,7 @@ public class ShopTests
             try
             {
                 vGame.Run("call ShopScreen.OnBuyClick");
-                WaitUntil(vGame, () => vPrinted.ToString().Contains("OpenURL"));
+                ServerHost.Until(vGame, () => vPrinted.ToString().Contains("OpenURL"));
                 EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
             }
             finally
@@ -62,36 +54,70 @@ public class ShopTests
     }
 
     [Fact]
-    public void EachExpansionStaysLockedUntilATestMarksItsDlcInstalled()
+    public void ALockedExpansionIsRefusedUntilATestMarksItsDlcInstalled()
     {
         using (GameHost vGame = GameHost.Start())
         {
-            CarcaStoreDataManager vStore = MonoSingleton<CarcaStoreDataManager>.Instance;
+            const string RIVER = "ExpansionSelectionScreen/m_ClassicExpansionParent/1";
             CarcGameInfo vGameInfo = MonoSingleton<GameManager>.Instance.GameInfo;
-            Assert.Equal(EGameVersion.Winter, vStore.GetStoreItemContainingExpansion(EGameVersion.Gingerbread).Item);
+            vGame.Run("call MainMenuScreen.OnLocalClick");
+            vGame.Run("call PlayerSelectionScreen.OnNextClick");
+            Assert.Equal("show " + RIVER + ": The River", vGame.Run("show " + RIVER));
+            vGame.Run("call " + RIVER + ".SetSelectClick true");
+            Assert.False(vGameInfo.GameVersions.HasFlag((int)EGameVersion.River));
+
+            GalaxyInstance.Apps().SetDlcInstalledForTest(ProductOf(EGameVersion.River), true);
+            try
+            {
+                EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
+                vGame.Run("click GenericPopup/Btn_Confirm");
+                vGame.Run("call ExpansionSelectionScreen.OnNextClick");
+                vGame.Run("call GameplayOptionsScreen.OnNextClick");
+                vGame.Run("call GameOverviewScreen.OnExpansionSelectionClick");
+                vGame.Run("call " + RIVER + ".SetSelectClick true");
+                Assert.True(vGameInfo.GameVersions.HasFlag((int)EGameVersion.River));
+                vGame.Run("call ExpansionSelectionScreen.OnNextClick");
+                vGame.Run("call GameplayOptionsScreen.OnNextClick");
+                vGame.Run("call GameOverviewScreen.OnGoClick");
+                Assert.NotNull(MonoSingleton<GameManager>.Instance.Game);
+                Assert.True(vGameInfo.GameVersions.HasFlag((int)EGameVersion.River));
+            }
+            finally
+            {
+                GalaxyInstance.Apps().SetDlcInstalledForTest(ProductOf(EGameVersion.River), false);
+            }
+        }
+    }
+
+    [Fact]
+    public void EachExpansionIsLockedUntilItsProductIsOwned()
+    {
+        using (GameHost vGame = GameHost.Start())
+        {
+            CarcGameInfo vGameInfo = MonoSingleton<GameManager>.Instance.GameInfo;
             foreach (EGameVersion vVersion in Enum.GetValues(typeof(EGameVersion)))
             {
                 if (vVersion != EGameVersion.Classic && vVersion != EGameVersion.Last)
                 {
-                    Assert.False(IsOwned(vStore.GetStoreItemContainingExpansion(vVersion).Item));
+                    Assert.False(IsOwned(MonoSingleton<CarcaStoreDataManager>.Instance.GetStoreItemContainingExpansion(vVersion).Item));
                     vGameInfo.AddExpansion(vVersion);
                     Assert.False(vGameInfo.GameVersions.HasFlag((int)vVersion));
                 }
             }
 
-            ulong vRiver = ((StoreItem_Gog)vStore.GetStoreItem(EGameVersion.River)).productID;
-            GalaxyInstance.Apps().SetDlcInstalledForTest(vRiver, true);
+            Assert.Equal(ProductOf(EGameVersion.Winter), ProductOf(EGameVersion.Gingerbread));
+            GalaxyInstance.Apps().SetDlcInstalledForTest(ProductOf(EGameVersion.Winter), true);
             try
             {
                 EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
-                Assert.True(IsOwned(EGameVersion.River));
-                Assert.False(IsOwned(EGameVersion.Abbot));
+                vGameInfo.AddExpansion(EGameVersion.Gingerbread);
                 vGameInfo.AddExpansion(EGameVersion.River);
-                Assert.True(vGameInfo.GameVersions.HasFlag((int)EGameVersion.River));
+                Assert.True(vGameInfo.GameVersions.HasFlag((int)EGameVersion.Gingerbread));
+                Assert.False(vGameInfo.GameVersions.HasFlag((int)EGameVersion.River));
             }
             finally
             {
-                GalaxyInstance.Apps().SetDlcInstalledForTest(vRiver, false);
+                GalaxyInstance.Apps().SetDlcInstalledForTest(ProductOf(EGameVersion.Winter), false);
             }
         }
     }

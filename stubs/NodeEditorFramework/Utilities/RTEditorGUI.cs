@@ -1,4 +1,5 @@
-// Stand-in for the node-graph editor framework: its run-time edit fields; nothing is drawn and each field keeps its value.
+// Stand-in for the node-graph editor framework: its run-time edit fields, a label and a GUILayout text field each.
+using System.Globalization;
 using UnityEngine;
 
 namespace NodeEditorFramework.Utilities
@@ -7,17 +8,20 @@ namespace NodeEditorFramework.Utilities
     {
         public static float FloatField(float value)
         {
-            return value;
+            return FloatField(string.Empty, value);
         }
 
         public static float FloatField(string label, float value)
         {
-            return value;
+            GUILayout.Label(label);
+            float lValue;
+            string lText = GUILayout.TextField(value.ToString(CultureInfo.InvariantCulture));
+            return float.TryParse(lText, NumberStyles.Float, CultureInfo.InvariantCulture, out lValue) ? lValue : value;
         }
 
         public static float FloatField(GUIContent label, float value)
         {
-            return value;
+            return FloatField(label.text, value);
         }
 
         public static int IntSlider(GUIContent label, int value, int minValue, int maxValue)

@@ -531,7 +531,7 @@ namespace Server.Game
 
         private static Player PlayerOf(Account aAccount)
         {
-            return new Player { w_w_w_id = aAccount.Id, name = aAccount.Login, rank_score = aAccount.Score, nb_games = aAccount.NbGames, is_active = Session(aAccount.Id) != null };
+            return new Player { w_w_w_id = aAccount.Id, name = aAccount.Login, rank_score = aAccount.Score, nb_games = aAccount.NbGames, avatar = new Avatar(), is_active = Session(aAccount.Id) != null };
         }
 
         private static PlayerList Players(List<int> aIds)

@@ -21,7 +21,6 @@ namespace allalor.screenmanager
 			{ EScreen.WaitingScreen, typeof(BaseScreen) },
 			{ EScreen.CheatConsole, typeof(BaseScreen) },
 			{ EScreen.TutrorialScreen, typeof(BaseScreen) },
-			{ EScreen.ResumeGameScreen, typeof(BaseScreen) },
 			{ EScreen.MainMenuScreenOld, typeof(MainMenuScreen) },
 			{ EScreen.ChatInMenu, typeof(MatchmakingLobbyScreen) },
 			{ EScreen.InvitePopup, typeof(InvitationPopup) },

@@ -13,10 +13,16 @@ namespace NodeEditorFramework.Standard
         public int selectedItemIndex;
 
         /// <summary>
-        /// Draws the list at rect and returns the chosen index; choosing an entry closes the list.
+        /// Draws the list at rect and returns the chosen index, while closed the index of buttonText
+        /// (the value shown); choosing an entry closes the list.
         /// </summary>
         public int List(Rect rect, string buttonText, GUIContent[] listContent, GUIStyle listStyle)
         {
+            if (!isClickedComboButton)
+            {
+                int lShown = System.Array.FindIndex(listContent, c => c.text == buttonText);
+                selectedItemIndex = lShown >= 0 ? lShown : selectedItemIndex;
+            }
             int lOpenRows = isClickedComboButton ? listContent.Length : 0;
             GUILayout.BeginArea(new Rect(rect.x, rect.y, rect.width, rect.height * (1 + lOpenRows)));
             if (GUILayout.Button(new GUIContent(buttonText)))

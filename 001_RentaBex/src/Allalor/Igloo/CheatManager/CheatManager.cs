@@ -272,9 +272,16 @@ namespace Allalor.Igloo.CheatManager
                     // the scan carries on.
                     if (aType != null)
                     {
-                        GetProperties(aType, aCheatsMethod, aCheatsMethodValidation);
+                        try
+                        {
+                            GetProperties(aType, aCheatsMethod, aCheatsMethodValidation);
 
-                        GetMethodes(aType, aCheatsMethod, aCheatsMethodValidation, aCheatCategories);
+                            GetMethodes(aType, aCheatsMethod, aCheatsMethodValidation, aCheatCategories);
+                        }
+                        catch (TypeLoadException ex)
+                        {
+                            MyDebug.Warn("Assembly : " + aTypeAssembly.FullName + " can't read the attributes of " + aType.FullName + ". Error: " + ex.Message);
+                        }
                     }
                     else if (aLoaderException != null)
                     {

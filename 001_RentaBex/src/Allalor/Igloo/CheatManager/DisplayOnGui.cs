@@ -100,6 +100,25 @@ namespace Allalor.Igloo.CheatManager
 			m_ScreenShow = true;
 		}
 
+		private void OnGUI()
+		{
+			if (!m_ScreenShow)
+			{
+				return;
+			}
+
+			InitGUIStyles();
+			if (GUILayout.Button("Close", CloseButtonStyle))
+			{
+				MonoSingleton<CheatManager>.Instance.HideCheats();
+			}
+			foreach (string category in m_Category)
+			{
+				GUILayout.Label(category, DefaultLabelStyle);
+				MethodsContentDisplay(category, m_CatMethods);
+			}
+		}
+
 		/// <summary>
 		/// Must run inside an OnGUI pass, since GUI.skin is only reachable there.
 		/// </summary>

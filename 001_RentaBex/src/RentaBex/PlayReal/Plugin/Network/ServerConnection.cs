@@ -236,7 +236,7 @@ namespace RentaBex.PlayReal.Plugin.Network
         public void SchedulePing()
         {
             m_PingSentAt = DateTime.UtcNow;
-            if (Send(new PingRequest()))
+            if (Send(new ClientRequest { kind = ClientRequest.Kind.Ping }))
             {
                 SendPingEvent?.Invoke();
             }

@@ -1,0 +1,69 @@
+using RentaBex.Common.Plugin.Network;
+using UnityEngine;
+using Xunit;
+
+public class AccountTests
+{
+    private const string PASSWORD = "Secret123";
+
+    [Fact]
+    public void RegisterCreatesTheAccountAndATakenNameIsRefused()
+    {
+        ServerHost.Start();
+        string vTaken = ServerHost.NewAccount(PASSWORD);
+        string vNew = ServerHost.NewAccount(PASSWORD) + "n";
+        using (GameHost vGame = GameHost.Start())
+        {
+            ServerHost.Until(vGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);
+            vGame.Run("call MainMenuScreen.OnProfileClick");
+            vGame.Run("call LoginPopup.OnRegisterClick");
+
+            Register(vGame, vTaken);
+            Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: GenericPopup, RegisterPopup")));
+            Assert.Equal("GenericPopup/m_ContentText: CARC_ERROR_REGISTER_POPUP_USERNAME_ALREADY_REGISTERED", vGame.Run("text GenericPopup/m_ContentText"));
+            vGame.Run("click GenericPopup/Btn_Confirm");
+
+            Register(vGame, vNew);
+            Assert.True(ServerHost.Until(vGame, () => vGame.Run("text GenericPopup/m_ContentText").EndsWith("CARC_HUD_POPUP_ACCOUNT_CREATION_SUCCESS")));
+            Assert.Equal(vNew + "@example.org", ServerHost.Account(vNew).Email);
+        }
+    }
+
+    [Fact]
+    public void LogInKeepsTheTokensAWrongPasswordIsRefusedAndLogOutDropsThem()
+    {
+        ServerHost.Start();
+        string vLogin = ServerHost.NewAccount(PASSWORD);
+        using (GameHost vGame = GameHost.Start())
+        {
+            ServerHost.LogIn(vGame, vLogin, "Wrong123");
+            Assert.True(ServerHost.Until(vGame, () => vGame.Run("text GenericPopup/m_ContentText").EndsWith("CARC_ERROR_LOGIN_FAILED")));
+            Assert.False(RestAPIManager.RestAPI.HasPrivateAccessToken);
+            vGame.Run("click GenericPopup/Btn_Confirm");
+
+            vGame.Run("set LoginPopup/Input_Password " + PASSWORD);
+            vGame.Run("call LoginPopup.OnOkClick");
+            Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: ProfileScreen")));
+            Assert.Equal(vLogin, RestAPIManager.RestAPI.AuthenticatedUserName);
+            Assert.True(RestAPIManager.RestAPI.CheckHasValidAuthTokenForUserName(vLogin));
+
+            vGame.Run("call ProfileScreen.OnLoginLogoutClick");
+            vGame.Run("click GenericPopup/Btn_Confirm");
+            Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: MainMenuScreen")));
+            Assert.False(RestAPIManager.RestAPI.HasPrivateAccessToken);
+            Assert.False(PlayerPrefs.HasKey(RestAPI.AUTH_TOKEN_USER_PLAYER_PREFS));
+        }
+    }
+
+    private static void Register(GameHost aGame, string aLogin)
+    {
+        aGame.Run("set RegisterPopup/m_InputName " + aLogin);
+        aGame.Run("call RegisterPopup.OnEndEditName " + aLogin);
+        aGame.Run("call RegisterPopup.OnEndEditMail " + aLogin + "@example.org");
+        aGame.Run("set RegisterPopup/m_InputPassword " + PASSWORD);
+        aGame.Run("call RegisterPopup.OnEndEditPassword " + PASSWORD);
+        aGame.Run("set RegisterPopup/m_InputConfirmPassword " + PASSWORD);
+        aGame.Run("call RegisterPopup.OnEndEditConfirmPassword " + PASSWORD);
+        aGame.Run("call RegisterPopup.OnOkClick");
+    }
+}
