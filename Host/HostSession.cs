@@ -86,8 +86,6 @@ public class HostSession
                 return Gui(aArgs);
             case "tap":
                 return Tap(aArgs);
-            case "text":
-                return aArgs + ": " + TextOf(aArgs);
             case "wait":
                 EngineLoop.RunSeconds(float.Parse(aArgs, CultureInfo.InvariantCulture));
                 return "waited " + aArgs + " s";
@@ -252,26 +250,6 @@ public class HostSession
             }
         }
         throw new ArgumentException("no method " + aArgs);
-    }
-
-    /// <summary>
-    /// What a screen shows at a field path: a label's or an input field's text, else the field's value.
-    /// </summary>
-    private string TextOf(string aPath)
-    {
-        string[] vParts = aPath.Split('/');
-        object vTarget = FindScreen(vParts[0]);
-        for (int i = 1; i < vParts.Length && vTarget != null; i++)
-        {
-            FieldInfo vField = FindField(vTarget.GetType(), vParts[i]);
-            if (vField == null)
-            {
-                throw new ArgumentException("no field " + vParts[i] + " on " + vTarget.GetType().Name);
-            }
-            vTarget = vField.GetValue(vTarget);
-        }
-        PropertyInfo vText = vTarget != null ? vTarget.GetType().GetProperty("text", typeof(string)) : null;
-        return vText != null ? (string)vText.GetValue(vTarget) : System.Convert.ToString(vTarget, CultureInfo.InvariantCulture);
     }
 
     private string Set(string aArgs)

@@ -423,16 +423,12 @@ public class CarcGameState : GameState
 
     #region Saves
 
-    /// <summary>
-    /// The text of a saved game: "Version(n)" then one line an event, "Name(arg,...)", lists as
-    /// "{a|b}". A turn not yet handed over is left out, so a resumed game starts that turn again.
-    /// </summary>
+    /// <summary> The text of a saved game: "Version(n)" then one line an event, "Name(arg,...)", lists as "{a|b}". </summary>
     public string GetSaveGameData()
     {
         StringBuilder lData = new StringBuilder();
         lData.Append("Version(").Append(GameInfo.VersionEvent).Append(")\n");
-        int lCount = Events.FindLastIndex(e => e is NextPlayerEvent) + 1;
-        for (int i = 0; i < lCount; ++i)
+        for (int i = 0; i < Events.Count; ++i)
         {
             string lLine = EventToText(Events[i]);
             if (lLine != null)
@@ -458,7 +454,10 @@ public class CarcGameState : GameState
         }
     }
 
-    /// <summary> Fills the log from a saved game's text (see GetSaveGameData); false when it has no valid start. </summary>
+    /// <summary>
+    /// Fills the log from a saved game's text (see GetSaveGameData); moves after the last turn
+    /// handed over are left out, that turn is played again. False when the text has no valid start.
+    /// </summary>
     public override bool FillFromData(string aData)
     {
         List<IEvent> lEvents = new List<IEvent>();
@@ -486,6 +485,11 @@ public class CarcGameState : GameState
         {
             UnityEngine.Debug.LogError("CarcGameState::FillFromData unreadable save: " + lException.Message);
             return false;
+        }
+        int lLastTurn = lEvents.FindLastIndex(e => e is NextPlayerEvent);
+        if (lLastTurn >= 0)
+        {
+            lEvents.RemoveRange(lLastTurn + 1, lEvents.Count - lLastTurn - 1);
         }
         Events = lEvents;
         return GetStartGameEvent() != null;

@@ -39,6 +39,7 @@ public class Cheats_AI
 
         MonoSingleton<GameManager>.Instance.GameInfo.CarcGameState.MakeEventVersion();
         MonoSingleton<GameManager>.Instance.GameInfo.CarcGameState.StartColorAssignment();
+        MonoSingleton<GameManager>.Instance.GameInfo.CarcGameState.SendStartGame(false);
         MonoSingleton<GameManager>.Instance.LoadGame();
         // This flag is set only after LoadGame.
         MonoSingleton<GameManager>.Instance.GameInfo.IsAIFunctionalTest = true;

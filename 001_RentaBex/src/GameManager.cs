@@ -583,10 +583,10 @@ public class GameManager : MonoSingleton<GameManager>
         // Load screen if necessary
         if (aScreenToLoad != EScreen.None)
         {
-            // The main menu is always attached under the requested screen, so the main menu is
-            // attached twice when it is the target.
+            // The main menu is always attached under the requested screen, and only once when it
+            // is the target.
             MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(aScreenToLoad);
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(aScreenToLoad, EScreen.None, null, false);
         }
         
         if (MonoSingleton<ScreenManager>.Instance.ScreenExist(global::EScreen.LoadingScreen))

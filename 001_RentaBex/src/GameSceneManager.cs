@@ -82,8 +82,37 @@ public class GameSceneManager : MonoSingleton<GameSceneManager>
                 lGame.AddComponent<MeepleAnimManager>();
                 lGame.AddComponent<GameInstance>();
                 break;
+            case EScene.TutoScene:
+            case EScene.LHTutoScene:
+                BuildTutorialScene(aScene);
+                break;
             default:
                 throw new System.NotImplementedException("GameSceneManager::BuildScene " + aScene);
+        }
+    }
+
+    /// <summary>
+    /// The game scene with the tutorial's game instance, its manager and its popup.
+    /// </summary>
+    private void BuildTutorialScene(EScene aScene)
+    {
+        if (!MonoSingleton<Allalor.Igloo.CheatManager.CheatManager>.IsInstantiated)
+        {
+            new GameObject("CheatManager").AddComponent<CarcCheatManager>();
+        }
+        CreateSceneObject("CameraTarget").AddComponent<CameraTarget>();
+        TutorialPopup lPopup = (TutorialPopup)MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.TutorialPopup);
+        GameObject lGame = CreateSceneObject("GameInstance");
+        lGame.AddComponent<MeepleAnimManager>();
+        if (aScene == EScene.TutoScene)
+        {
+            lGame.AddComponent<TutorialManager>().m_Popup = lPopup;
+            lGame.AddComponent<TutorialGameInstance>();
+        }
+        else
+        {
+            lGame.AddComponent<LorvaTor.TutorialModule.LHTutorialManager>().m_Popup = lPopup;
+            lGame.AddComponent<LHTutorialGameInstance>();
         }
     }
 }

@@ -106,10 +106,10 @@ public class GameState
     {
     }
 
-    /// <summary> Fills the log from a saved game's text. </summary>
+    /// <summary> Fills the log from a saved game's text; a log without event types of its own reads none. </summary>
     public virtual bool FillFromData(string aData)
     {
-        throw new NotImplementedException();
+        return false;
     }
 
     /// <summary> Fills the log from the game state kept by the game server. </summary>
@@ -145,14 +145,14 @@ public class GameState
         }
     }
 
-    /// <summary> Sends aMessage to the players aPlayerLocalIds; a local game has no one to send to. </summary>
+    /// <summary> Sends aMessage to the players aPlayerLocalIds of the current online game; a local game has no one to send to. </summary>
     public virtual void SendMessage(List<int> aPlayerLocalIds, Message aMessage)
     {
         if (!MonoSingleton<GameManager>.Instance.GameInfo.IsOnline)
         {
             return;
         }
-        throw new NotImplementedException();
+        MonoSingleton<AsmodeeManager2>.Instance.SendMessage(aMessage, aPlayerLocalIds, MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails.game_id);
     }
 
     /// <summary> True when one log is the beginning of the other (same events in the same order). </summary>

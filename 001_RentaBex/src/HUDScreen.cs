@@ -1,13 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using allalor.carcassonne.input;
 using allalor.screenmanager;
 using UnityEngine;
 
 /// <summary>
 /// The in-game HUD: the players' panels, the current tile and meeple choice, the confirm button,
 /// the dragon progress and notifications. It keeps the state the game flow sets; its panels are
-/// serialized children.
+/// serialized children. Its buttons confirm or cancel the current step, choose the meeple type,
+/// open the tiles-left popup and the pause menu.
 /// </summary>
 public class HUDScreen : BaseScreen
 {
@@ -15,6 +17,7 @@ public class HUDScreen : BaseScreen
     public HudDragonProgress DragonProgressPanel;
     public HudNotification NotificationPanel;
     public HudEndOfGame EndOfGamePanel;
+    public PopupTilesLeft m_PopupTilesLeft;
 
     private readonly List<CarcPlayer> m_Players = new List<CarcPlayer>();
     private readonly List<HUDPlayer> m_PlayerHuds = new List<HUDPlayer>();
@@ -66,6 +69,16 @@ public class HUDScreen : BaseScreen
         }
         SelectedType = EMeepleType.Follower;
         IsEndOfGame = false;
+        m_PopupTilesLeft.gameObject.SetActive(false);
+        // The board's rotation control answers taps at the rotation order.
+        GameObject vRotate = MonoSingleton<GameManager>.Instance.Game.Board.m_RotateTileObj;
+        vRotate.SetActive(false);
+        if (vRotate.GetComponent<ClickDetector>() == null)
+        {
+            ClickDetector vDetector = vRotate.AddComponent<ClickDetector>();
+            vDetector.SelectionOrder = EInputSelectionOrder.TileRotation;
+            vDetector.SetTargetObject(vRotate);
+        }
         yield return null;
     }
 
@@ -194,5 +207,43 @@ public class HUDScreen : BaseScreen
             MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.game, AmplitudeScreen.InGame, EScreen.PauseScreen, AmplitudeNavAction.pause);
             MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.PauseScreen, EScreen.HUDScreen);
         }
+    }
+
+    /// <summary>
+    /// The checkmark: confirms the tile's place, then the meeple (or no meeple) and the turn.
+    /// </summary>
+    public void OnConfirmClick()
+    {
+        MonoSingleton<GameManager>.Instance.Game.GameFlow.ConfirmPlacement();
+    }
+
+    /// <summary>
+    /// Takes back the meeple choice and goes back to rotating the tile.
+    /// </summary>
+    public void OnCancelClick()
+    {
+        MonoSingleton<GameManager>.Instance.Game.GameFlow.CancelPlaceMeeple();
+    }
+
+    /// <summary>
+    /// Chooses the type of the meeple the next tap on a slot places.
+    /// </summary>
+    public void OnMeepleTypeClick(EMeepleType aMeepleType)
+    {
+        SelectedType = aMeepleType;
+        MonoSingleton<GameManager>.Instance.Game.GameFlow.ChooseMeepleType(aMeepleType, (CarcAgent)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer.Agent);
+    }
+
+    public void OnTilesLeftClick()
+    {
+        Board vBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+        m_PopupTilesLeft.gameObject.SetActive(true);
+        m_PopupTilesLeft.SetTotalTile(vBoard.TotalGameTiles.ToString(), vBoard.TileLeftCount.ToString());
+        m_PopupTilesLeft.ActiveList(true);
+    }
+
+    public void OnTilesLeftCloseClick()
+    {
+        m_PopupTilesLeft.ActiveList(false);
     }
 }

@@ -565,7 +565,7 @@ public class MainMenuScreen : BaseScreen
             // Static flag read by other screens to know the shop was opened from this menu.
             m_OpenShopFromMainMenu = true;
             ScreenManager.Instance.RemoveScreen(EScreen.NewDLCScreen);
-            ShowScreenAndCloseCurrent(EScreen.ShopScreen);
+            ShowScreenAndCloseCurrent(EScreen.ShopScreen, true);
         });
     }
     #endregion

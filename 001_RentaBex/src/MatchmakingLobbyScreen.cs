@@ -548,6 +548,8 @@ public class MatchmakingLobbyScreen : BaseScreen
 
     void UpdateMainLobbyPlayerList()
     {
+        // Right after a log-in the lobby may not be entered yet; its player list event comes then.
+        if (MonoSingleton<AsmodeeManager2>.Instance.OnlineLobbyWorkflow.Lobby == null) return;
         UpdatePlayerList(MonoSingleton<AsmodeeManager2>.Instance.OnlineLobbyWorkflow.Lobby.Players, ref m_LobbyPlayers, EMatchmakingLobbyTab.MainLobby);
     }
 

@@ -3,6 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The marker shown on a free meeple slot (or on a meeple that may be taken back): its mesh is shown
 /// or hidden, tinted with the player's colour, and MeepleMask tells which meeple types it takes.
+/// On a slot it is named after the slot's tile position, type and cell ("Meeple 1,0 Road 3,1", or
+/// "TakeBack ..." on a meeple that may be taken back).
 /// </summary>
 public class MeepleSlotObj : MonoBehaviour
 {
@@ -17,6 +19,7 @@ public class MeepleSlotObj : MonoBehaviour
 
     private EMeepleType m_MeepleType = EMeepleType.Follower;
     private bool m_IsMeshShown;
+    private MeepleSlot m_NamedSlot;
 
     public EMeepleType MeepleType
     {
@@ -60,5 +63,17 @@ public class MeepleSlotObj : MonoBehaviour
         {
             m_Mesh.SetActive(false);
         }
+    }
+
+    private void LateUpdate()
+    {
+        MeepleSlot vSlot = transform.parent != null ? transform.parent.GetComponent<MeepleSlot>() : null;
+        if (vSlot == null || vSlot == m_NamedSlot || vSlot.TileDataRef == null)
+        {
+            return;
+        }
+        m_NamedSlot = vSlot;
+        BoardPosition vTile = vSlot.TileDataRef.Position;
+        name = (mIsAMeepleTakeBack ? "TakeBack " : "Meeple ") + vTile.x + "," + vTile.y + " " + vSlot.MeepleSlotType + " " + vSlot.m_AssociatedRegion.x + "," + vSlot.m_AssociatedRegion.y;
     }
 }

@@ -137,19 +137,35 @@ public class PoolCreator : MonoBehaviour
             case EPooledObject.EMeepleBigFollower:
             case EPooledObject.EMeeplePig:
             case EPooledObject.EMeepleBuilder:
-            case EPooledObject.EMeepleFairy:
-            case EPooledObject.EMeepleDragon:
             case EPooledObject.EMeepleGinger:
                 aObject.AddComponent<Meeple>();
                 aObject.AddComponent<OrientMeepleTowardsCam>();
                 break;
+            case EPooledObject.EMeepleFairy:
+                aObject.AddComponent<Meeple>();
+                aObject.AddComponent<OrientMeepleTowardsCam>();
+                aObject.AddComponent<FairyMeepleAnimHelper>();
+                break;
+            case EPooledObject.EMeepleDragon:
+                aObject.AddComponent<Meeple>();
+                aObject.AddComponent<OrientMeepleTowardsCam>();
+                aObject.AddComponent<DragonMeepleAnimHelper>();
+                aObject.AddComponent<DragonMeepleRotationHelper>();
+                break;
             case EPooledObject.EMeepleSlot:
             case EPooledObject.EMeepleTakeBack:
                 aObject.AddComponent<MeepleSlotObj>();
+                AddClickDetector(aObject, aType == EPooledObject.EMeepleSlot ? EInputSelectionOrder.PlaceMeeple : EInputSelectionOrder.TakeBackMeeple);
                 break;
             case EPooledObject.ESelectionTile:
+                aObject.AddComponent<SelectionSquare>();
+                AddClickDetector(aObject, EInputSelectionOrder.TilePlacement);
+                break;
             case EPooledObject.EDeadTile:
                 aObject.AddComponent<SelectionSquare>();
+                break;
+            case EPooledObject.ETileLeftHud:
+                aObject.AddComponent<TileRemaining>();
                 break;
             case EPooledObject.ERegionScore:
                 aObject.AddComponent<RegionScore>();
@@ -182,5 +198,13 @@ public class PoolCreator : MonoBehaviour
                 aObject.AddComponent<LeaderboardPlayerInfo>();
                 break;
         }
+    }
+
+    /// <summary> The object answers taps at aOrder, as its prefab's detector does. </summary>
+    private static void AddClickDetector(GameObject aObject, EInputSelectionOrder aOrder)
+    {
+        allalor.carcassonne.input.ClickDetector lDetector = aObject.AddComponent<allalor.carcassonne.input.ClickDetector>();
+        lDetector.SelectionOrder = aOrder;
+        lDetector.SetTargetObject(aObject);
     }
 }

@@ -32,7 +32,7 @@ public class TileData
     public List<MeepleSlot> m_MeepleSlot = new List<MeepleSlot>();
 
     [NonSerialized]
-    private BoardPosition m_Position = new BoardPosition();
+    private BoardPosition m_Position;
     [NonSerialized]
     private ETileEdge m_Rotation = ETileEdge.Top;
     [NonSerialized]
@@ -302,9 +302,10 @@ public class TileData
     /// <summary> Section bits that must match across a shared edge. </summary>
     private static readonly int EDGE_MATCH_MASK = (1 << (int)ETileSectionType.Field) | (1 << (int)ETileSectionType.Road) | (1 << (int)ETileSectionType.Castle) | (1 << (int)ETileSectionType.River);
 
-    /// <summary> The board-frame edge of this tile that touches aOther, or None when they are not side by side. </summary>
+    /// <summary> The board-frame edge of this tile that touches aOther, or None when they are not side by side or one is off the board. </summary>
     public ETileEdge GetEdgeToward(TileData aOther)
     {
+        if (m_Position == null || aOther.m_Position == null) return ETileEdge.None;
         int lDx = aOther.m_Position.x - m_Position.x;
         int lDy = aOther.m_Position.y - m_Position.y;
         if (lDx == 0 && lDy == 1) return ETileEdge.Top;

@@ -7,9 +7,10 @@ using UnityEngine;
 /// <summary>
 /// Owns the tile objects of a game: it makes one instance per physical tile of each expansion's
 /// TileMap, finds them by key, and counts the tiles left per tile type for the HUD. Without a
-/// TileMap asset, an expansion's tiles are built from Resources/Tiles.json: each tile type has a
-/// count and a 7x7 grid of letters (see its Legend); every cell is its own TileSection, and each
-/// feature of the grid gets one meeple slot, on its cell with the most section types.
+/// TileMap asset, an expansion's tiles are built from Resources/Tiles.json and Resources/Tiles/*.json:
+/// each tile design has a count and a 7x7 grid of letters (see the Legend); every cell is its own
+/// TileSection, and each feature of the grid gets one meeple slot, on its cell with the most section
+/// types. With the Princess and the Dragon every tile also gets a dragon and a fairy slot.
 /// </summary>
 public class TileManager : MonoSingleton<TileManager>
 {
@@ -113,6 +114,13 @@ public class TileManager : MonoSingleton<TileManager>
         }
     }
 
+    /// <summary> The tile list of the expansion's set, or of the set it is "Like" (same tiles, other art). </summary>
+    private static JToken GetTiles(EGameVersion aGameVersion)
+    {
+        JToken lSet = GetTileSetData(aGameVersion);
+        return lSet["Tiles"] ?? GetTiles((EGameVersion)Enum.Parse(typeof(EGameVersion), (string)lSet["Like"]));
+    }
+
     private static JToken GetTileSetData(EGameVersion aGameVersion)
     {
         JToken lSets = TileSets["TileSets"];
@@ -146,7 +154,7 @@ public class TileManager : MonoSingleton<TileManager>
                 continue;
             }
             int lCount = 0;
-            foreach (JToken lTile in lSet["Tiles"])
+            foreach (JToken lTile in GetTiles(lVersion))
             {
                 lCount += (int)lTile["Count"];
             }
@@ -170,7 +178,7 @@ public class TileManager : MonoSingleton<TileManager>
         JObject lLegend = (JObject)TileSets["Legend"];
         JObject lSlotMeeples = (JObject)TileSets["SlotMeeples"];
         int lKey = (int)aGameVersion * KEYS_PER_VERSION;
-        foreach (JToken lTileData in GetTileSetData(aGameVersion)["Tiles"])
+        foreach (JToken lTileData in GetTiles(aGameVersion))
         {
             int lCount = (int)lTileData["Count"];
             for (int i = 0; i < lCount; ++i, ++lKey)
@@ -198,7 +206,7 @@ public class TileManager : MonoSingleton<TileManager>
         lData.m_Key = aKey;
         lData.m_Name = (string)aData["Name"];
         lData.GameVersion = aGameVersion;
-        lData.TileType = (ETileType)Enum.Parse(typeof(ETileType), (string)aData["Type"]);
+        lData.TileType = (ETileType)Enum.Parse(typeof(ETileType), aGameVersion + "_" + aData["Name"]);
         lData.SpecialTileType = aData["Special"] != null ? (ETileSpecialType)Enum.Parse(typeof(ETileSpecialType), (string)aData["Special"]) : ETileSpecialType.None;
         lData.IsStartingTile = aCopy < (int?)aData["StartCount"];
         lData.IsEndTile = aCopy < (int?)aData["EndCount"];
@@ -218,7 +226,13 @@ public class TileManager : MonoSingleton<TileManager>
             }
         }
         lTile.m_TileData = lData;
-        AddFeatureSlots(lTile, aSlotMeeples);
+        MaskFlag lVersions = MonoSingleton<GameManager>.Instance.GameInfo.GameVersions;
+        AddFeatureSlots(lTile, aSlotMeeples, lVersions.HasFlag(EGameVersion.Gingerbread));
+        if (lVersions.HasFlag(EGameVersion.PrincessAndDragon))
+        {
+            AddSlot(lTile, new Vector2(TileData.GRID_MIDDLE, TileData.GRID_MIDDLE), "Dragon", aSlotMeeples);
+            AddSlot(lTile, new Vector2(TileData.GRID_MIDDLE, TileData.GRID_MIDDLE), "NeutralFairy", aSlotMeeples);
+        }
         if (aData["Slots"] != null)
         {
             foreach (JToken lSlot in aData["Slots"])
@@ -230,8 +244,11 @@ public class TileManager : MonoSingleton<TileManager>
         return lTile;
     }
 
-    /// <summary> One slot per feature: cells joined side by side that share a section type make one. </summary>
-    private static void AddFeatureSlots(Tile aTile, JObject aSlotMeeples)
+    /// <summary>
+    /// One slot per feature: cells joined side by side that share a section type make one. With
+    /// aGinger each castle also gets a slot for the gingerbread man.
+    /// </summary>
+    private static void AddFeatureSlots(Tile aTile, JObject aSlotMeeples, bool aGinger)
     {
         TileData lData = aTile.m_TileData;
         bool[,] lVisited = new bool[TileData.GRID_SIZE, TileData.GRID_SIZE];
@@ -273,6 +290,10 @@ public class TileManager : MonoSingleton<TileManager>
                     }
                 }
                 AddSlot(aTile, lBest, lSlotType, aSlotMeeples);
+                if (aGinger && lSlotType == "Castle")
+                {
+                    AddSlot(aTile, lBest, "Ginger", aSlotMeeples);
+                }
             }
         }
     }

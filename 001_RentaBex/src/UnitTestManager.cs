@@ -77,6 +77,7 @@ public class UnitTestManager : MonoSingleton<UnitTestManager>
 
         gameInfo.CarcGameState.MakeEventVersion();
         gameInfo.CarcGameState.StartColorAssignment();
+        gameInfo.CarcGameState.SendStartGame(false);
         MonoSingleton<GameManager>.Instance.LoadGame();
     }
 
@@ -106,16 +107,16 @@ public class UnitTestManager : MonoSingleton<UnitTestManager>
     }
 
     /// <summary>
-    /// Called by the game flow when a test game has been scored: the end screens follow, unless the
-    /// configuration skips them.
+    /// Called by the game flow when a test game has been scored. A looping run that skips the
+    /// results starts its next game at once; otherwise the end screens follow.
     /// </summary>
     public void UnitTest_EndGame()
     {
         m_GameCount++;
         Debug.Log("UnitTestManager - game " + m_GameCount + " over");
-        if (m_Configuration.m_SkipResult)
+        if (m_Configuration.m_SkipResult && m_Configuration.m_LoopGame)
         {
-            NextGame();
+            UnitTest_StartGame();
         }
         else
         {
@@ -124,17 +125,10 @@ public class UnitTestManager : MonoSingleton<UnitTestManager>
     }
 
     /// <summary>
-    /// Called when the end-of-game screens of a test game are done.
+    /// Called when the end-of-game screens of a test game are done: a looping run starts its next
+    /// game, otherwise the run ends.
     /// </summary>
     public void EndOfGameSequenceFinished()
-    {
-        NextGame();
-    }
-
-    /// <summary>
-    /// A looping run starts its next game; otherwise the run ends on the last game.
-    /// </summary>
-    private void NextGame()
     {
         if (m_Configuration != null && m_Configuration.m_LoopGame)
         {

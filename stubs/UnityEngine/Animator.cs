@@ -8,6 +8,9 @@ namespace UnityEngine
         private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
         private readonly Dictionary<int, int> m_LayerStates = new Dictionary<int, int>();
 
+        /// <summary>The clip events of the controllers (Resources/Animator.json); a clip plays to its end at once.</summary>
+        public List<AnimatorClipEvent> m_ClipEvents = new List<AnimatorClipEvent>();
+
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
@@ -20,11 +23,11 @@ namespace UnityEngine
         public static int StringToHash(string name) { return name == null ? 0 : name.GetHashCode(); }
 
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-        public void SetTrigger(int id) { m_Parameters[id] = true; }
+        public void SetTrigger(int id) { m_Parameters[id] = true; PlayClipEvents(id, true); }
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id) { m_Parameters[id] = false; }
-        public void SetBool(string name, bool value) { m_Parameters[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { m_Parameters[id] = value; }
+        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+        public void SetBool(int id, bool value) { m_Parameters[id] = value; PlayClipEvents(id, value); }
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { object v; return m_Parameters.TryGetValue(id, out v) && v is bool && (bool)v; }
         public void SetInteger(string name, int value) { m_Parameters[StringToHash(name)] = value; }
@@ -56,6 +59,22 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(0); }
         public bool IsInTransition(int layerIndex) { return false; }
+        /// <summary>The events of the clips that the parameter's new value plays go to this object and the one it belongs to.</summary>
+        private void PlayClipEvents(int id, bool value)
+        {
+            foreach (AnimatorClipEvent e in m_ClipEvents.ToArray())
+            {
+                if (StringToHash(e.Parameter) == id && e.Value == value)
+                {
+                    gameObject.SendMessage(e.Message, SendMessageOptions.DontRequireReceiver);
+                    if (transform.parent != null)
+                    {
+                        transform.parent.gameObject.SendMessage(e.Message, SendMessageOptions.DontRequireReceiver);
+                    }
+                }
+            }
+        }
+
         public void Rebind() { m_Parameters.Clear(); m_LayerStates.Clear(); }
         public void Update(float deltaTime) { }
         public void SetLayerWeight(int layerIndex, float weight) { }

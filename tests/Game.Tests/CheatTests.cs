@@ -3,7 +3,7 @@ using Xunit;
 
 public class CheatTests
 {
-    private const string CONSOLE = "CarcCheatManager/m_ScreenInstantiate";
+    internal const string CONSOLE = "CarcCheatManager/m_ScreenInstantiate";
 
     [Fact]
     public void TheCheatScreenOpensByItsHotKeysListsTheCheatsAndTheConsoleKeyClosesIt()
@@ -56,7 +56,7 @@ public class CheatTests
         }
     }
 
-    private static string Console(GameHost aGame, string aCommand)
+    internal static string Console(GameHost aGame, string aCommand)
     {
         aGame.Run("set " + CONSOLE + "/m_Input " + aCommand);
         aGame.Run("call " + CONSOLE + ".Execute");

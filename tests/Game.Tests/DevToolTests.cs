@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class DevToolTests
@@ -22,6 +23,62 @@ public class DevToolTests
                 Assert.Contains("| LowPeak | " + vNode["LowPeak"] + " | " + vNode["LowRule"] + " |", vEditor);
                 Assert.Contains("| weight of that node: | " + vNode["weight"] + " | " + vNode["AIFuzzyNodeType"] + " |", vEditor);
             }
+        }
+    }
+
+    [Fact]
+    public void TheUnitTestScreenRunsItsGameConfigurationInALoopUntilStopped()
+    {
+        using (GameHost vGame = GameHost.Start())
+        {
+            vGame.Run("key LeftShift+A+O");
+            CheatTests.Console(vGame, "CarcCheatManager.set_IsShortGame(true)");
+            CheatTests.Console(vGame, "CarcCheatManager.set_ShortGame(2)");
+            vGame.Run("gui Display Unit Test Window");
+            Assert.Equal("screens: CheatUnitTest, MainMenuScreen, BackGround", vGame.Screens());
+            vGame.Run("call CheatUnitTest.OnPlayer_02Click");
+            vGame.Run("call CheatUnitTest.OnPlayer_04Click");
+            vGame.Run("call CheatUnitTest.OnPlayer_04Click");
+            vGame.Run("call CheatUnitTest.OnSkipResultClick true");
+            vGame.Run("call CheatUnitTest.OnLoopGameClick true");
+            vGame.Run("call CheatUnitTest.OnValideClick");
+
+            UnitTestManager vRun = MonoSingleton<UnitTestManager>.Instance;
+            object vFirst = null;
+            for (int i = 0; i < 40 && (vFirst == null || ReferenceEquals(vFirst, MonoSingleton<GameManager>.Instance.Game)); i++)
+            {
+                vGame.Run("wait 0.25");
+                vFirst = vFirst ?? (object)MonoSingleton<GameManager>.Instance.Game;
+            }
+            Assert.True(vRun.GameCount > 0);
+            Assert.False(ReferenceEquals(vFirst, MonoSingleton<GameManager>.Instance.Game));
+            var vPlayers = MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Values.Select(p => p.Name);
+            Assert.Equal(new[] { "AI 1 (AIEasy)", "AI 2 (AIMedium)" }, vPlayers);
+
+            vGame.Run("key LeftShift+A+C");
+            vGame.Run("gui Stop Unit Test");
+            Assert.False(vRun.UnitTestStarted);
+        }
+    }
+
+    [Fact]
+    public void TheTileSelectorListsTheTilesOfTheGamesTileMap()
+    {
+        using (GameHost vGame = GameHost.Start())
+        {
+            vGame.Run("key LeftShift+A+C");
+            vGame.Run("gui Start AI Functional Test=E,E");
+            for (int i = 0; i < 20 && !vGame.Screens().Contains("HUDScreen"); i++)
+            {
+                vGame.Run("wait 0.5");
+            }
+            vGame.Run("key LeftShift+A+O");
+            CheatTests.Console(vGame, "CheatTileSelectorScreen.ShowLoginPopup()");
+
+            CheatTileSelectorScreen vScreen = (CheatTileSelectorScreen)MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.GetScreen(EScreen.CheatTileSelector);
+            Transform vList = vScreen.m_TileSelectorScrollContent.transform;
+            Assert.Equal(72, vList.childCount);
+            Assert.Equal(vScreen.m_TileMaps[0]._Tiles[5].name + "(Clone)", vList.GetChild(5).GetChild(0).GetChild(0).name);
         }
     }
 }

@@ -50,6 +50,8 @@ public class ShopTests
             }
             Assert.Contains("OpenURL: http://127.0.0.1/store/abbot", vPrinted.ToString());
             Assert.False(IsOwned(EGameVersion.Abbot));
+            vGame.Run("call ShopScreen.OnBackClick");
+            Assert.StartsWith("screens: MainMenuScreen", vGame.Screens());
         }
     }
 

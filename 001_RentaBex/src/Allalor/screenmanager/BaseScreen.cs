@@ -148,6 +148,18 @@ namespace allalor.screenmanager
 			}
 		}
 
+		/// <summary>
+		/// Coming back to the program (from a store page opened by a click) releases the inputs that
+		/// click locked.
+		/// </summary>
+		protected virtual void OnApplicationFocus(bool aHasFocus)
+		{
+			if (aHasFocus)
+			{
+				UnlockInputs();
+			}
+		}
+
 		public virtual void LostConnection(EErrorAsmodee error)
 		{
 			if (ApplicationManager.useDebugLog)

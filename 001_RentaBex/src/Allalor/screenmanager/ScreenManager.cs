@@ -30,7 +30,7 @@ namespace allalor.screenmanager
 			{ EScreen.AchievementUnlockedPopup, typeof(AchievementUnlockedScreen) },
 			{ EScreen.AchievementUnlockedNotificationPopup, typeof(AchievementUnlockedNotification) },
 			{ EScreen.CreateMatchPopup, typeof(CreateGamePopup) },
-			{ EScreen.OnlineGameplayOptionsScreen, typeof(GameplayOptionsScreen) },
+			{ EScreen.OnlineGameplayOptionsScreen, typeof(GameOverviewScreen) },
 			{ EScreen.CreateGameTypeOfPlayerPopup, typeof(CreateGameTypeOfPlayer) },
 			{ EScreen.LeaderBoard, typeof(LeaderboardScreen) },
 			{ EScreen.ExpansionInformationPopup, typeof(ExpansionInfoPopup) },

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using allalor.screenmanager;
 using UnityEngine;
 
 namespace LorvaTor.TutorialModule
@@ -8,7 +9,7 @@ namespace LorvaTor.TutorialModule
     /// loaded, so game code tests it against null to know whether a tutorial is running. The
     /// tutorial played is the one of GameManager.CurrentTutorialGameVersion; each step's text is
     /// shown in m_Popup and the step ends when its dependencies are satisfied or its button is
-    /// pressed.
+    /// pressed. After the last step the game goes back to the main menu.
     /// </summary>
     public class LHTutorialManager : MonoBehaviour
     {
@@ -47,6 +48,10 @@ namespace LorvaTor.TutorialModule
             if (m_Popup != null)
             {
                 m_Popup.OnTooltipClicked -= OnStepButton;
+            }
+            if (MonoSingleton<ScreenManager>.IsInstantiated)
+            {
+                MonoSingleton<ScreenManager>.Instance.RemoveScreen(m_Popup);
             }
             if (Instance == this)
             {
@@ -103,6 +108,12 @@ namespace LorvaTor.TutorialModule
         private void GoToNextStep()
         {
             m_CurrentTutorial.GoToNextStep();
+            if (!m_CurrentTutorial.TutorialIsOngoing)
+            {
+                EndTutorial();
+                MonoSingleton<GameManager>.Instance.QuitGame(EScreen.MainMenuScreen);
+                return;
+            }
             ShowCurrentStep();
         }
 
@@ -112,6 +123,11 @@ namespace LorvaTor.TutorialModule
             if (m_Popup == null || step == null || !m_CurrentTutorial.TutorialIsOngoing)
             {
                 return;
+            }
+
+            if (step.PlaceATile)
+            {
+                step.HideAllAvailableTileConnection();
             }
 
             if (string.IsNullOrEmpty(step.TextKey))

@@ -8,7 +8,8 @@ namespace LorvaTor.TutorialModule
     /// One step of an expansion tutorial: the text shown, what the player is led to do (tile spot
     /// and rotation, meeple slot, dragon square), what the game holds back meanwhile (scoring,
     /// dragon phase, end of turn), and the dependencies that must be satisfied to move on.
-    /// A TileRotation of -1 leaves the rotation free.
+    /// A TileRotation of -1 leaves the rotation free. Dependency names a TutorialDependency class
+    /// that Begin adds to Dependencies.
     /// </summary>
     [Serializable]
     public class LHTutorialStep
@@ -33,6 +34,7 @@ namespace LorvaTor.TutorialModule
         public bool BlockStartDragonPhase;
         public bool BlockEndOfTurn;
 
+        public string Dependency;
         public List<TutorialDependency> Dependencies = new List<TutorialDependency>();
 
         /// <summary>
@@ -52,6 +54,10 @@ namespace LorvaTor.TutorialModule
 
         public void Begin()
         {
+            if (Dependencies.Count == 0 && !string.IsNullOrEmpty(Dependency))
+            {
+                Dependencies.Add((TutorialDependency)ScriptableObject.CreateInstance(Dependency));
+            }
             for (int i = 0; i < Dependencies.Count; i++)
             {
                 if (Dependencies[i] != null)
@@ -73,19 +79,34 @@ namespace LorvaTor.TutorialModule
         }
 
         /// <summary>
-        /// Highlights the meeple slots the step lets the player use.
+        /// Highlights the meeple slots the step lets the player use, while the player places one.
         /// </summary>
         public void ShowPossibleMeepleSlots()
         {
-            throw new NotImplementedException();
+            GameInstance lGame = MonoSingleton<GameManager>.Instance.Game;
+            if (ForceMeeplePlacement && lGame.GameFlow.GetGameState() == GAMEFLOW_STATE.PLACEMEEPLE)
+            {
+                lGame.Board.SetActiveMeepleSlotObj(true, (CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer);
+            }
         }
 
         /// <summary>
-        /// Hides the tile spots offered on the board, so only the step's spot remains.
+        /// Hides the tile spots offered on the board, so only the step's spot remains (none when the
+        /// step places no tile, all in free play).
         /// </summary>
         public void HideAllAvailableTileConnection()
         {
-            throw new NotImplementedException();
+            Board lBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+            List<TileConnection> lConnections = lBoard.GetNextTileAvailableConnections();
+            for (int i = 0; lConnections != null && i < lConnections.Count; i++)
+            {
+                BoardPosition lPos = lConnections[i].m_Pos;
+                GameObject lSpot = lBoard.GetSelectionObj(lPos);
+                if (lSpot != null)
+                {
+                    lSpot.SetActive(IsFreePlay || (PlaceATile && lPos.x == TilePosition.x && lPos.y == TilePosition.y));
+                }
+            }
         }
     }
 }

@@ -1,29 +1,29 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace RentaBex.PlayReal.Plugin.Network
 {
     /// <summary>
-    /// The protobuf model that game data relayed by the server is written and read with.
+    /// Writes and reads the game data relayed by the server (messages, game states): the game's
+    /// event classes are [Serializable] classes of many kinds, so they travel as the game's
+    /// configuration data does (ByteConverter).
     /// </summary>
     public class GameDataModel
     {
-        private readonly ProtoBuf.Meta.TypeModel m_Model;
-
-        public GameDataModel(ProtoBuf.Meta.TypeModel model)
-        {
-            m_Model = model;
-        }
-
-        /// <summary>Reads a value of the given type from the stream, merging into value when it is not null.</summary>
+        /// <summary>Reads a value written by Serialize; value and type are those the caller expects.</summary>
         public object Deserialize(Stream source, object value, Type type)
         {
-            return m_Model.Deserialize(source, value, type);
+#pragma warning disable SYSLIB0011
+            return new BinaryFormatter().Deserialize(source);
+#pragma warning restore SYSLIB0011
         }
 
         public void Serialize(Stream destination, object value)
         {
-            m_Model.Serialize(destination, value);
+#pragma warning disable SYSLIB0011
+            new BinaryFormatter().Serialize(destination, value);
+#pragma warning restore SYSLIB0011
         }
     }
 }

@@ -19,6 +19,9 @@ namespace RentaBex.PlayReal.Plugin.Network
     /// </summary>
     public class ServerConnection
     {
+        /// <summary>How long after a request frames keep to real time, so its answer comes within them.</summary>
+        private const int ANSWER_WINDOW_MS = 300;
+
         private readonly NetworkParameters m_NetworkParameters;
         private readonly ConcurrentQueue<Action> m_Received = new ConcurrentQueue<Action>();
         private readonly object m_SendLock = new object();
@@ -30,7 +33,7 @@ namespace RentaBex.PlayReal.Plugin.Network
         {
             m_NetworkParameters = networkParameters;
             ConnectionState = ConnectionState.Disconnected;
-            GameDataModel = new GameDataModel(ProtoBuf.Meta.RuntimeTypeModel.Default);
+            GameDataModel = new GameDataModel();
         }
 
         public ConnectionState ConnectionState { get; private set; }
@@ -136,6 +139,7 @@ namespace RentaBex.PlayReal.Plugin.Network
             ConnectionState = ConnectionState.Connecting;
             int vLink = ++m_Link;
             TcpClient vClient = new TcpClient();
+            UnityEngine.EngineLoop.BeginIO();
             Task.Run(() =>
             {
                 bool vOpen;
@@ -148,6 +152,7 @@ namespace RentaBex.PlayReal.Plugin.Network
                 {
                     vOpen = false;
                 }
+                UnityEngine.EngineLoop.EndIO();
                 m_Received.Enqueue(() => OnConnectDone(vClient, vLink, vOpen, onConnected, onFailed));
             });
         }
@@ -273,6 +278,8 @@ namespace RentaBex.PlayReal.Plugin.Network
                 {
                     Packet.Write(vClient.GetStream(), aMessage);
                 }
+                UnityEngine.EngineLoop.BeginIO();
+                Task.Delay(ANSWER_WINDOW_MS).ContinueWith(t => UnityEngine.EngineLoop.EndIO());
                 return true;
             }
             catch (Exception)

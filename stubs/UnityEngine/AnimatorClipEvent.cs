@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine: an animation event of an Animator controller's clip (the controller asset's data).
+namespace UnityEngine
+{
+    [System.Serializable]
+    public class AnimatorClipEvent
+    {
+        /// <summary>The parameter whose setting plays the clip.</summary>
+        public string Parameter;
+        /// <summary>The value that plays it (a trigger is set to true).</summary>
+        public bool Value = true;
+        /// <summary>The method the clip's event calls when the clip ends.</summary>
+        public string Message;
+    }
+}
