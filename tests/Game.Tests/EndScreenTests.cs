@@ -1,35 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class EndScreenTests
 {
+    private const string PASSWORD = "Secret123!x";
+
     /// <summary>
-    /// A short game (the cheat ends it after the start tile and two turns): the result screen,
-    /// then victory or tie until a tap, the scoreboard, and its button back to the menu.
+    /// The person plays the one turn of a short game (the cheat ends it after the person's tile),
+    /// with a meeple on a road, city or abbey if aMeeple, else none; then the result screen.
+    /// </summary>
+    private static GameInstance PlayShortGame(GameHost aGame, bool aMeeple)
+    {
+        GameInstance vInstance = PersonTurnTests.StartPersonAgainstAI(aGame);
+        CarcCheatManager vCheats = (CarcCheatManager)MonoSingleton<Allalor.Igloo.CheatManager.CheatManager>.Instance;
+        vCheats.IsShortGame = true;
+        vCheats.ShortGame = 0;
+        aGame.Run("tap " + PersonTurnTests.FirstActive<SelectionSquare>());
+        if (aMeeple)
+        {
+            aGame.Run("tap " + Object.FindObjectsOfType<MeepleSlotObj>().First(o => o.gameObject.activeInHierarchy && !o.name.Contains(" Field ")).name);
+        }
+        aGame.Run("call HUDScreen.OnConfirmClick");
+        for (int i = 0; i < 10 && !aGame.Screens().Contains("ResultScreen"); i++)
+        {
+            aGame.Run("wait 1");
+        }
+        Assert.Contains("ResultScreen", aGame.Screens());
+        aGame.Run("wait 4");
+        return vInstance;
+    }
+
+    /// <summary>
+    /// A short game without points: the result screen, the tie screen with a slot in each player's
+    /// colour until a tap, the scoreboard with each player's name, total and rank and the scores by
+    /// category, and its button back to the menu.
     /// </summary>
     [Fact]
     public void TheEndScreensLeadBackToTheMenu()
     {
         using (GameHost vGame = GameHost.Start())
         {
-            GameInstance vInstance = PersonTurnTests.StartPersonAgainstAI(vGame);
-            CarcCheatManager vCheats = (CarcCheatManager)MonoSingleton<Allalor.Igloo.CheatManager.CheatManager>.Instance;
-            vCheats.IsShortGame = true;
-            vCheats.ShortGame = 2;
-            vGame.Run("tap " + PersonTurnTests.FirstActive<SelectionSquare>());
-            vGame.Run("call HUDScreen.OnConfirmClick");
-            for (int i = 0; i < 10 && !vGame.Screens().Contains("ResultScreen"); i++)
-            {
-                vGame.Run("wait 1");
-            }
-            Assert.StartsWith("screens: ResultScreen", vGame.Screens());
-            vGame.Run("wait 4");
-            string vWinner = vInstance.ScoreSystem.GetWinners().Count == 1 ? "VictoryPopup" : "TiePopup";
-            Assert.StartsWith("screens: " + vWinner, vGame.Screens());
-            vGame.Run("tap " + vWinner);
+            GameInstance vInstance = PlayShortGame(vGame, false);
+            List<CarcPlayer> vPlayers = MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Values.Cast<CarcPlayer>().ToList();
+            Assert.StartsWith("screens: TiePopup", vGame.Screens());
+            Image[] vFlags = Object.FindObjectOfType<TieScreen>().FlagImages.Where(f => f.gameObject.activeInHierarchy).ToArray();
+            Assert.Equal(vPlayers.Select(p => p.PlayerColor), vFlags.Select(f => f.color));
+
+            vGame.Run("tap TiePopup");
             Assert.StartsWith("screens: ScoreboardScreen", vGame.Screens());
+            vGame.Run("wait 5");
+            Assert.Equal("show PlayerSlot0: " + vPlayers[0].Name + " | 0 | 1", vGame.Run("show PlayerSlot0"));
+            Assert.Equal("show PlayerSlot1: " + vPlayers[1].Name + " | 0 | 1", vGame.Run("show PlayerSlot1"));
+            Assert.Equal("show ScoreboardScreen/m_ScrollContent: CARC_UI_SCOREBOARD_ROAD | 0 | 0 | CARC_UI_SCOREBOARD_ABBEY | 0 | 0 | CARC_UI_SCOREBOARD_CASTLE | 0 | 0",
+                vGame.Run("show ScoreboardScreen/m_ScrollContent"));
+
             vGame.Run("call ScoreboardScreen.OnMainMenuButtonPressed");
             vGame.Run("wait 2");
             Assert.Equal("screens: MainMenuScreen, BackGround", vGame.Screens());
+        }
+    }
+
+    /// <summary>
+    /// Logged in, the person scores in a short game and beats the easy AI player: the victory screen
+    /// names the person, then the achievement earned shows on its end screen, its award is sent,
+    /// and the scoreboard ranks the person first with the points scored.
+    /// </summary>
+    [Fact]
+    public void AWinShowsTheWinnerAndTheAchievementEarned()
+    {
+        ServerHost.Start();
+        string vLogin = ServerHost.NewAccount(PASSWORD);
+        using (GameHost vGame = GameHost.Start())
+        {
+            ServerHost.LogIn(vGame, vLogin, PASSWORD);
+            Assert.True(ServerHost.Until(vGame, () => MonoSingleton<AchievementManager>.Instance.mIsAchievementReady && vGame.Screens().StartsWith("screens: ProfileScreen")));
+            vGame.Run("call ProfileScreen.OnBackClick");
+            GameInstance vInstance = PlayShortGame(vGame, true);
+            CarcPlayer vPerson = vInstance.ScoreSystem.GetWinners().Single();
+            Assert.True(vPerson.IsMe());
+            Assert.Equal("show VictoryPopup: " + vPerson.Name, vGame.Run("show VictoryPopup"));
+
+            vGame.Run("tap VictoryPopup");
+            Assert.Contains("AchievementUnlockedPopup", vGame.Screens());
+            Assert.Equal("show AchievementUnlockedPopup: CARC_UI_ACHIEVEMENT_WELCOME_WAGON", vGame.Run("show AchievementUnlockedPopup"));
+            vGame.Run("tap AchievementUnlockedPopup");
+            Assert.True(ServerHost.Until(vGame, () => ServerHost.Account(vLogin).Awards.ContainsKey(AchievementList.WELCOME_WAGON.ToString())));
+            Assert.Contains("ScoreboardScreen", vGame.Screens());
+            vGame.Run("wait 5");
+            Assert.Equal("show PlayerSlot0: " + vPerson.Name + " | " + vInstance.ScoreSystem.GetPlayerTotalScore(vPerson) + " | 1", vGame.Run("show PlayerSlot0"));
         }
     }
 }

@@ -49,7 +49,8 @@ public class SaveDataTests
 
         using (vGame = GameHost.Start(vGame.DataPath))
         {
-            Assert.Equal("screens: MainMenuScreen, BackGround", vGame.Screens());
+            // The settings are new again, so the tutorial is offered as on a first start.
+            Assert.Equal("screens: GenericPopup, MainMenuScreen, BackGround", vGame.Screens());
             IglooSaveGameManager vSave = MonoSingleton<IglooSaveGameManager>.Instance;
             Assert.Equal((int)NeutralsDTO.Color.RED, vSave.DataProfile.m_FavoriteColor);
             Assert.Equal(0, vSave.DataAchievements.GetAchievementGoal(AchievementList.FarmerFrenzy));

@@ -25,9 +25,8 @@ public class TutorialTests
     [Fact]
     public void TheFirstTimePopupOffersTheTutorial()
     {
-        using (GameHost vGame = GameHost.Start())
+        using (GameHost vGame = GameHost.Start(null, true))
         {
-            vGame.Run("call MainMenuScreen.CheatShowFTUEPopup");
             Assert.Contains(LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, "CARC_UI_FTUE_POPUP_MESSAGE"), vGame.Run("show GenericPopup"));
             vGame.Run("call GenericPopup.OnConfirmClick");
             vGame.Run("wait 3");

@@ -306,6 +306,10 @@ namespace Server.Game
                     else if (!vList.Contains(vOther.Id))
                     {
                         vList.Add(vOther.Id);
+                        if (aRequest.kind == K.AddBuddy && aSession.Watched.Add(vOther.Id) && aSession.WantsPresence)
+                        {
+                            SendWatched(aSession, new List<int> { vOther.Id });
+                        }
                         aSession.Send(aRequest.kind == K.AddBuddy ? (object)new AsyncBuddyAddedRequest { added_buddy = PlayerOf(vOther) } : new AsyncIgnoreAddedRequest { added_ignore = PlayerOf(vOther) });
                     }
                     break;

@@ -211,7 +211,7 @@ namespace allalor.screenmanager
 		}
 
 		/// <summary>
-		/// Removes every attached screen whose id is not in aKeep.
+		/// Removes every attached screen whose id is not in aKeep; popups stay.
 		/// </summary>
 		public void RemoveAllScreen(List<EScreen> aKeep = null)
 		{
@@ -222,7 +222,8 @@ namespace allalor.screenmanager
 				{
 					continue;
 				}
-				if (aKeep == null || !aKeep.Contains(vScreens[i].Screen))
+				// Popups stand above the screens and are not cleaned with them.
+				if ((aKeep == null || !aKeep.Contains(vScreens[i].Screen)) && vScreens[i].m_Layer != EScreenLayer.Dialog)
 				{
 					RemoveScreen(vScreens[i]);
 				}
