@@ -239,6 +239,10 @@ public class AsmodeeManager2 : MonoSingleton<AsmodeeManager2>
         }
 
         GenericEventManager.Instance.DispatchAsync(EGlobalEvent.OnReceiveCustomMessage, msg);
+        if (msg.Type == MessageType.LoadGame || msg.Type == MessageType.LoadGameWithId)
+        {
+            MonoSingleton<GameManager>.Instance.GameInfo.CarcGameState.LoadGameNow();
+        }
     }
 
     /// <summary>

@@ -2328,7 +2328,7 @@ public class Board : MonoBehaviour
             if (ms.MeepleSlotType == EMeepleSlotType.Castle)
             {
                 TileSection lSection = Tile.GetSection(aTileData, ms.m_AssociatedRegion);
-                if (MaskFlag.HasFlag(lSection.m_TileSectionType, ETileSectionType.Castle | ETileSectionType.CastlePrincess))
+                if (MaskFlag.HasFlag(lSection.m_TileSectionType, ETileSectionType.CastlePrincess))
                 {
                     castleSection = lSection;
                     break;
@@ -4192,6 +4192,7 @@ public class Board : MonoBehaviour
         {
             return;
         }
+        Tile.RemoveTile(aTile.m_TileData, MonoSingleton<GameManager>.Instance.Game.Board);
         Tile.PlaceTile(aTile.m_TileData, MonoSingleton<GameManager>.Instance.Game.Board);
     }
 

@@ -245,8 +245,9 @@ public class TileManager : MonoSingleton<TileManager>
     }
 
     /// <summary>
-    /// One slot per feature: cells joined side by side that share a section type make one. With
-    /// aGinger each castle also gets a slot for the gingerbread man.
+    /// One slot per feature: cells joined side by side that share a section type make one. The slot
+    /// sits on the feature's cell with the most section types, the nearest to the centre (region
+    /// walks stop at corner cells). With aGinger each castle also gets a slot for the gingerbread man.
     /// </summary>
     private static void AddFeatureSlots(Tile aTile, JObject aSlotMeeples, bool aGinger)
     {
@@ -271,11 +272,11 @@ public class TileManager : MonoSingleton<TileManager>
                 {
                     Vector2 lCell = lNext.Pop();
                     TileSection lSection = lData.GetLocalSection((int)lCell.x, (int)lCell.y);
-                    int lBits = CountBits(lSection.m_TileSectionType);
-                    if (lBits > lBestBits)
+                    int lScore = CountBits(lSection.m_TileSectionType) * TileData.GRID_SIZE * 2 - Math.Abs((int)lCell.x - TileData.GRID_MIDDLE) - Math.Abs((int)lCell.y - TileData.GRID_MIDDLE);
+                    if (lScore > lBestBits)
                     {
                         lBest = lCell;
-                        lBestBits = lBits;
+                        lBestBits = lScore;
                     }
                     for (int lDir = 0; lDir < 4; ++lDir)
                     {

@@ -9,15 +9,25 @@ public class EndScreenTests
     private const string PASSWORD = "Secret123!x";
 
     /// <summary>
-    /// The person plays the one turn of a short game (the cheat ends it after the person's tile),
-    /// with a meeple on a road, city or abbey if aMeeple, else none; then the result screen.
+    /// The person, a second person and an easy AI player, in turn; the person plays the one turn of
+    /// a short game (the cheat ends it after that tile, the second person's turn waiting), with a
+    /// meeple on a road, city or abbey if aMeeple, else none; then the result screen.
     /// </summary>
     private static GameInstance PlayShortGame(GameHost aGame, bool aMeeple)
     {
-        GameInstance vInstance = PersonTurnTests.StartPersonAgainstAI(aGame);
-        CarcCheatManager vCheats = (CarcCheatManager)MonoSingleton<Allalor.Igloo.CheatManager.CheatManager>.Instance;
-        vCheats.IsShortGame = true;
-        vCheats.ShortGame = 0;
+        aGame.Run("call MainMenuScreen.OnLocalClick");
+        aGame.Run("call PlayerSelectionScreen/m_PlayerSelection/m_PlayerScriptActive/1.OnChangePlayerClick");
+        aGame.Run("call CreateGameTypeOfPlayerPopup.OnHumanClick");
+        aGame.Run("call PlayerSelectionScreen/m_PlayerSelection/m_PlayerScriptActive/2.OnChangePlayerClick");
+        aGame.Run("call CreateGameTypeOfPlayerPopup.OnAIEasyClick");
+        foreach (string vScreen in new[] { "PlayerSelectionScreen", "ExpansionSelectionScreen", "GameplayOptionsScreen" })
+        {
+            aGame.Run("call " + vScreen + ".OnNextClick");
+        }
+        aGame.Run("call GameOverviewScreen.OnGoClick");
+        aGame.Run("wait 2");
+        aGame.Run("call CarcCheatManager.set_IsShortGame true");
+        aGame.Run("call CarcCheatManager.set_ShortGame 0");
         aGame.Run("tap " + PersonTurnTests.FirstActive<SelectionSquare>());
         if (aMeeple)
         {
@@ -30,20 +40,20 @@ public class EndScreenTests
         }
         Assert.Contains("ResultScreen", aGame.Screens());
         aGame.Run("wait 4");
-        return vInstance;
+        return MonoSingleton<GameManager>.Instance.Game;
     }
 
     /// <summary>
-    /// A short game without points: the result screen, the tie screen with a slot in each player's
-    /// colour until a tap, the scoreboard with each player's name, total and rank and the scores by
-    /// category, and its button back to the menu.
+    /// A short game without points: the result screen, the tie screen with a slot in each of the
+    /// three players' colours until a tap, the scoreboard with each player's name, total and rank
+    /// and the scores by category, and its button back to the menu.
     /// </summary>
     [Fact]
     public void TheEndScreensLeadBackToTheMenu()
     {
         using (GameHost vGame = GameHost.Start())
         {
-            GameInstance vInstance = PlayShortGame(vGame, false);
+            PlayShortGame(vGame, false);
             List<CarcPlayer> vPlayers = MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Values.Cast<CarcPlayer>().ToList();
             Assert.StartsWith("screens: TiePopup", vGame.Screens());
             Image[] vFlags = Object.FindObjectOfType<TieScreen>().FlagImages.Where(f => f.gameObject.activeInHierarchy).ToArray();
@@ -52,9 +62,11 @@ public class EndScreenTests
             vGame.Run("tap TiePopup");
             Assert.StartsWith("screens: ScoreboardScreen", vGame.Screens());
             vGame.Run("wait 5");
-            Assert.Equal("show PlayerSlot0: " + vPlayers[0].Name + " | 0 | 1", vGame.Run("show PlayerSlot0"));
-            Assert.Equal("show PlayerSlot1: " + vPlayers[1].Name + " | 0 | 1", vGame.Run("show PlayerSlot1"));
-            Assert.Equal("show ScoreboardScreen/m_ScrollContent: CARC_UI_SCOREBOARD_ROAD | 0 | 0 | CARC_UI_SCOREBOARD_ABBEY | 0 | 0 | CARC_UI_SCOREBOARD_CASTLE | 0 | 0",
+            for (int i = 0; i < vPlayers.Count; i++)
+            {
+                Assert.Equal("show PlayerSlot" + i + ": " + vPlayers[i].Name + " | 0 | 1", vGame.Run("show PlayerSlot" + i));
+            }
+            Assert.Equal("show ScoreboardScreen/m_ScrollContent: CARC_UI_SCOREBOARD_ROAD | 0 | 0 | 0 | CARC_UI_SCOREBOARD_ABBEY | 0 | 0 | 0 | CARC_UI_SCOREBOARD_CASTLE | 0 | 0 | 0",
                 vGame.Run("show ScoreboardScreen/m_ScrollContent"));
 
             vGame.Run("call ScoreboardScreen.OnMainMenuButtonPressed");
@@ -66,7 +78,7 @@ public class EndScreenTests
     /// <summary>
     /// Logged in, the person scores in a short game and beats the easy AI player: the victory screen
     /// names the person, then the achievement earned shows on its end screen, its award is sent,
-    /// and the scoreboard ranks the person first with the points scored.
+    /// and the scoreboard ranks the person first with the points scored, the others second.
     /// </summary>
     [Fact]
     public void AWinShowsTheWinnerAndTheAchievementEarned()
@@ -91,6 +103,7 @@ public class EndScreenTests
             Assert.Contains("ScoreboardScreen", vGame.Screens());
             vGame.Run("wait 5");
             Assert.Equal("show PlayerSlot0: " + vPerson.Name + " | " + vInstance.ScoreSystem.GetPlayerTotalScore(vPerson) + " | 1", vGame.Run("show PlayerSlot0"));
+            Assert.EndsWith(" | 0 | 2", vGame.Run("show PlayerSlot1"));
         }
     }
 }

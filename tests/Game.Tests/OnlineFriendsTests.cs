@@ -14,11 +14,10 @@ public class OnlineFriendsTests
         return vClient;
     }
 
-    /// <summary>The index of a player's row in the lobby tab of the matchmaking screen.</summary>
-    private static int Row(string aName)
+    /// <summary>The rows of the lobby tab of the matchmaking screen.</summary>
+    private static List<PlayerInfoElement> Rows()
     {
-        List<PlayerInfoElement> vRows = (List<PlayerInfoElement>)typeof(MatchmakingLobbyScreen).GetField("m_LobbyPlayers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<MatchmakingLobbyScreen>());
-        return vRows.FindIndex(r => r.Player.Name == aName);
+        return (List<PlayerInfoElement>)typeof(MatchmakingLobbyScreen).GetField("m_LobbyPlayers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<MatchmakingLobbyScreen>());
     }
 
     [Fact]
@@ -35,23 +34,23 @@ public class OnlineFriendsTests
             vGame.Run("call LoginPopup.OnOkClick");
             Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.IsInLobby && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null));
             ServerConnection vFriendClient = Connect(vFriend), vPestClient = Connect(vPest);
-            System.Console.WriteLine(vGame.Run("screens"));
-            Assert.True(ServerHost.Until(vGame, () => { vFriendClient.Update(); vPestClient.Update(); return Row(vFriend) >= 0 && Row(vPest) >= 0; }));
+            Assert.True(ServerHost.Until(vGame, () => { vFriendClient.Update(); vPestClient.Update(); return Rows().Exists(r => r.Player.Name == vFriend) && Rows().Exists(r => r.Player.Name == vPest); }));
 
-            System.Console.WriteLine(vGame.Run("call MatchmakingLobbyScreen/m_LobbyPlayers/" + Row(vFriend) + ".OnPlayerInfoClick"));
-            System.Console.WriteLine(vGame.Run("call MatchmakingLobbyScreen/m_PlayerDetailInfoScript.OnFriendClick"));
-            System.Console.WriteLine(vGame.Run("call MatchmakingLobbyScreen/m_LobbyPlayers/" + Row(vPest) + ".OnPlayerInfoClick"));
-            System.Console.WriteLine(vGame.Run("call MatchmakingLobbyScreen/m_PlayerDetailInfoScript.OnIgnoreClick"));
+            vGame.Run("call MatchmakingLobbyScreen.OnAllPlayerListClick");
+            vGame.Run("call MatchmakingLobbyScreen/m_LobbyPlayers/" + Rows().FindIndex(r => r.Player.Name == vFriend) + ".OnPlayerInfoClick");
+            vGame.Run("call MatchmakingLobbyScreen/m_PlayerDetailInfoScript.OnFriendClick");
+            vGame.Run("call MatchmakingLobbyScreen/m_LobbyPlayers/" + Rows().FindIndex(r => r.Player.Name == vPest) + ".OnPlayerInfoClick");
+            vGame.Run("call MatchmakingLobbyScreen/m_PlayerDetailInfoScript.OnIgnoreClick");
             OnlineFriendDirectory vDirectory = AsmodeeManager2.Instance.OnlineFriendDirectory;
-            ServerHost.Until(vGame, () => false, 2);
-            System.Console.WriteLine("DBG " + string.Join(",", vDirectory.Friends.ConvertAll(p => p.Name + "/" + p.WWWPlayerID)) + " | " + string.Join(",", vDirectory.Ignores.ConvertAll(p => p.Name)) + " | " + string.Join(",", AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby.Players.ConvertAll(p => p.Name + "/" + p.WWWPlayerID)));
-            Assert.True(ServerHost.Until(vGame, () => vDirectory.Friends.Exists(p => p.Name == vFriend) && vDirectory.Ignores.Exists(p => p.Name == vPest)));
-            Assert.True(ServerHost.Until(vGame, () => vDirectory.Friends.Find(p => p.Name == vFriend).Presence == EPlayerPresence.Present));
-            vFriendClient.Disconnect(true);
-            Assert.True(ServerHost.Until(vGame, () => vDirectory.Friends.Find(p => p.Name == vFriend).Presence == EPlayerPresence.Absent));
+            Assert.True(ServerHost.Until(vGame, () => vDirectory.Ignores.Exists(p => p.Name == vPest) && vDirectory.GetFriend(ServerHost.Account(vFriend).Id)?.Presence == EPlayerPresence.Present));
 
-            System.Console.WriteLine(vGame.Run("set MatchmakingLobbyScreen/m_FriendSearchInput " + vPest));
-            System.Console.WriteLine(vGame.Run("call MatchmakingLobbyScreen.OnSearchPlayerClick"));
+            vGame.Run("set MatchmakingLobbyScreen/m_FriendSearchInput " + vPest);
+            vGame.Run("call MatchmakingLobbyScreen.OnSearchPlayerClick");
+            Assert.True(Rows().Find(r => r.Player.Name == vPest).gameObject.activeSelf);
+            Assert.False(Rows().Find(r => r.Player.Name == vFriend).gameObject.activeSelf);
+
+            vFriendClient.Disconnect(true);
+            Assert.True(ServerHost.Until(vGame, () => vDirectory.GetFriend(ServerHost.Account(vFriend).Id).Presence == EPlayerPresence.Absent));
             vPestClient.Disconnect(true);
         }
     }

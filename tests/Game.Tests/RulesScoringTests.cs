@@ -81,6 +81,65 @@ public class RulesScoringTests
                 Place(EGameVersion.Classic, "A", 10, -1, ETileEdge.Bottom);
                 Assert.Equal(3, Points(vRoad, false, true));
                 Assert.Equal(2, Points(vAbbey, true, false));
+
+                // A castle: 1 a tile open at the end, 2 a tile closed; its field 3 at the end; a shield counts as a tile.
+                MeepleSlot vCastle = Place(EGameVersion.Classic, "E", 20, 0, ETileEdge.Top, EMeepleSlotType.Castle);
+                Assert.Equal(1, Points(vCastle, true, false));
+                MeepleSlot vField = Place(EGameVersion.Classic, "E", 20, 1, ETileEdge.Bottom, EMeepleSlotType.Field);
+                Assert.Equal(4, Points(vCastle, false, true));
+                Assert.Equal(3, Points(vField, true, false));
+                MeepleSlot vShield = Place(EGameVersion.Classic, "F", 30, 0, ETileEdge.Top, EMeepleSlotType.Castle);
+                Place(EGameVersion.Classic, "E", 29, 0, ETileEdge.Left);
+                Place(EGameVersion.Classic, "E", 31, 0, ETileEdge.Right);
+                Assert.Equal(8, Points(vShield, false, true));
+
+                // An abbey surrounded scores 9; a garden 1 + its neighbours at the end.
+                MeepleSlot vSurrounded = Place(EGameVersion.Classic, "B", 40, 0, ETileEdge.Top, EMeepleSlotType.Abbey);
+                MeepleSlot vGarden = Place(EGameVersion.Abbot, "A", 42, 0, ETileEdge.Top, EMeepleSlotType.Garden, EMeepleType.Abbot);
+                for (int i = 0; i < 9; i++)
+                {
+                    if (i != 4)
+                    {
+                        Place(EGameVersion.Classic, "V", 39 + i % 3, i / 3 - 1, ETileEdge.Top);
+                    }
+                }
+                Assert.Equal(9, Points(vSurrounded, false, true));
+                Assert.Equal(4, Points(vGarden, true, false));
+
+                // A road with an inn: 0 open at the end, 2 a tile closed.
+                MeepleSlot vInn = Place(EGameVersion.InnsAndCathedrals, "B", 50, 0, ETileEdge.Top, EMeepleSlotType.Road);
+                Place(EGameVersion.Classic, "W", 50, 1, ETileEdge.Top);
+                Assert.Equal(0, Points(vInn, true, false));
+                Place(EGameVersion.Classic, "W", 50, -1, ETileEdge.Bottom);
+                Assert.Equal(6, Points(vInn, false, true));
+
+                // A castle with a cathedral: 0 open at the end, 3 a tile closed; its goods go to the
+                // player who closes it, and the most of a good is worth 10 at the end.
+                MeepleSlot vCathedral = Place(EGameVersion.InnsAndCathedrals, "A", 60, 0, ETileEdge.Top, EMeepleSlotType.Castle);
+                Place(EGameVersion.Classic, "E", 60, 1, ETileEdge.Bottom);
+                Place(EGameVersion.TradersAndBuilders, "A", 60, -1, ETileEdge.Top);
+                Place(EGameVersion.TradersAndBuilders, "B", 59, 0, ETileEdge.Left);
+                Assert.Equal(0, Points(vCathedral, true, false));
+                Place(EGameVersion.TradersAndBuilders, "C", 61, 0, ETileEdge.Right);
+                Region vGoods = m_Board.BoardState.GetRootRegionByMeepleSlot(vCathedral);
+                foreach (var vReward in vGoods.GetRewardsPerRegionOwners(false))
+                {
+                    vReward.Item1.AddResourcesFromReward(vReward.Item2);
+                }
+                Assert.Equal(15, Points(vCathedral, false, true));
+                CarcPlayer vCloser = (CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer;
+                Assert.Equal(1, vCloser.NumberOfEachResource[ETradersResources.Wine]);
+                var vMost = GameFlow.GetRegionRewardsForPlayersWithMostResources(ETradersResources.Wine);
+                Assert.Equal(vCloser, Assert.Single(vMost).Item1);
+                Assert.Equal(10, vMost[0].Item2.PointsWon);
+
+                // A player with no meeple left can place none.
+                Assert.True(vInstance.Board.CanPlaceMeepleOnCurrentTile(m_Player));
+                foreach (EMeepleType vType in m_Player.MeeplesLeft.Keys.ToList())
+                {
+                    m_Player.MeeplesLeft[vType] = 0;
+                }
+                Assert.False(vInstance.Board.CanPlaceMeepleOnCurrentTile(m_Player));
             }
         }
         finally
@@ -89,6 +148,31 @@ public class RulesScoringTests
             {
                 GalaxyInstance.Apps().SetDlcInstalledForTest(vProduct, false);
             }
+        }
+    }
+
+    /// <summary>
+    /// Tiles placed as turns place them (the person taps a spot and confirms, the AI player plays):
+    /// every region of the board belongs to a feature of a played tile, none left orphaned.
+    /// </summary>
+    [Fact]
+    public void TurnsLeaveNoOrphanRegion()
+    {
+        using (GameHost vGame = GameHost.Start())
+        {
+            GameInstance vInstance = PersonTurnTests.StartPersonAgainstAI(vGame);
+            for (int i = 0; i < 3; i++)
+            {
+                vGame.Run("tap " + PersonTurnTests.FirstActive<SelectionSquare>());
+                vGame.Run("call HUDScreen.OnConfirmClick");
+                vGame.Run("call HUDScreen.OnConfirmClick");
+                vGame.Run("wait 3");
+            }
+
+            BoardState vState = vInstance.Board.BoardState;
+            var vUsed = vInstance.Board.PlayedTiles.SelectMany(t => t.m_MeepleSlot).Select(s => vState.GetRegion(Tile.GetSection(s.TileDataRef, s.m_AssociatedRegion).RegionId)).Where(r => r != null).Select(r => r.GetRootRegion()).Distinct();
+            Assert.Equal(7, vInstance.Board.PlayedTiles.Count);
+            Assert.Equal(vState.GetAllRootRegions().Count, vUsed.Count());
         }
     }
 }

@@ -52,7 +52,7 @@ public class TutorialTests
             Assert.Equal(Text("CARC_TUTO_CONFIRMTILE"), vGame.Run("show TutorialPopup"));
             vGame.Run("call HUDScreen.OnConfirmClick");
             Assert.Equal(Text("CARC_TUTO_PLACEMEEPLE"), vGame.Run("show TutorialPopup"));
-            vGame.Run("tap Meeple 0,1 Castle 0,1");
+            vGame.Run("tap Meeple 0,1 Castle 1,3");
             Assert.Equal(Text("CARC_TUTO_CONFIRMMEEPLE"), vGame.Run("show TutorialPopup"));
             vGame.Run("call HUDScreen.OnConfirmClick");
             vGame.Run("wait 2");

@@ -196,7 +196,7 @@ namespace Server.Game
                     {
                         foreach (Player vPlayer in vGame.Players)
                         {
-                            if (vPlayer != vSeat && aRequest.ids.Contains(vPlayer.id))
+                            if (aRequest.ids.Contains(vPlayer.id))
                             {
                                 Session(vPlayer.w_w_w_id)?.Send(new ClientDataRequest { game_id = vGame.Id, data = aRequest.data });
                             }
@@ -306,11 +306,11 @@ namespace Server.Game
                     else if (!vList.Contains(vOther.Id))
                     {
                         vList.Add(vOther.Id);
+                        aSession.Send(aRequest.kind == K.AddBuddy ? (object)new AsyncBuddyAddedRequest { added_buddy = PlayerOf(vOther) } : new AsyncIgnoreAddedRequest { added_ignore = PlayerOf(vOther) });
                         if (aRequest.kind == K.AddBuddy && aSession.Watched.Add(vOther.Id) && aSession.WantsPresence)
                         {
                             SendWatched(aSession, new List<int> { vOther.Id });
                         }
-                        aSession.Send(aRequest.kind == K.AddBuddy ? (object)new AsyncBuddyAddedRequest { added_buddy = PlayerOf(vOther) } : new AsyncIgnoreAddedRequest { added_ignore = PlayerOf(vOther) });
                     }
                     break;
                 case K.RemoveBuddy:
