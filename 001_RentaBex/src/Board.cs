@@ -4192,8 +4192,8 @@ public class Board : MonoBehaviour
         {
             return;
         }
-        Tile.RemoveTile(aTile.m_TileData, MonoSingleton<GameManager>.Instance.Game.Board);
-        Tile.PlaceTile(aTile.m_TileData, MonoSingleton<GameManager>.Instance.Game.Board);
+        // The tile was placed when SetCurrentTilePos set its rotation; placing it again here would
+        // leave the regions of the first placement orphaned.
     }
 
     private void MoveCameraToNextTile(Tile aTile, System.Action aCallback)

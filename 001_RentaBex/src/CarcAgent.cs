@@ -100,8 +100,11 @@ public abstract class CarcAgent : Agent
     {
     }
 
+    /// <summary> Puts the dragon on the volcano just placed. </summary>
     public virtual void EnterAutoPlaceDragon()
     {
+        Board lBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+        PlaceMeeple(lBoard.LastTilePlaced.m_MeepleSlot.Find(m => m.MeepleSlotType == EMeepleSlotType.Dragon), EMeepleType.Dragon);
     }
 
     public virtual void ExitAutoPlaceDragon()
@@ -128,10 +131,42 @@ public abstract class CarcAgent : Agent
     {
     }
 
+    /// <summary>
+    /// A volcano just confirmed gives its player a turn that places the dragon, a gingerbread tile
+    /// a turn that places the gingerbread man; those turns clear the flag again.
+    /// </summary>
     public virtual void ExitConfirmTurn()
     {
         m_CurMeeple = null;
         m_HasPlacedTile = false;
+        ETileSpecialType lSpecial = MonoSingleton<GameManager>.Instance.Game.Board.LastTilePlaced.SpecialTileType;
+        CarcPlayer.IsAutoPlacingDragon = lSpecial == ETileSpecialType.Volcano && !CarcPlayer.IsAutoPlacingDragon;
+        CarcPlayer.HasGingerPlacement = lSpecial == ETileSpecialType.Ginger && !CarcPlayer.HasGingerPlacement;
+    }
+
+    /// <summary>
+    /// Counts the dragon move about to start. When the phase is over (every move made, or none
+    /// left) it ends and the player who started it finishes the turn: true then.
+    /// </summary>
+    public static bool EndDragonPhaseIfOver()
+    {
+        GameInstance lGame = MonoSingleton<GameManager>.Instance.Game;
+        lGame.DragonPhaseSystem.IncrementPhaseTurnCount();
+        if (!lGame.DragonPhaseSystem.CanEndDragonPhase())
+        {
+            return false;
+        }
+        lGame.DragonPhaseSystem.EndDragonPhase(true, () =>
+        {
+            CarcGameInfo lInfo = MonoSingleton<GameManager>.Instance.GameInfo;
+            while (lInfo.GetNextPlayerLocalId() != lGame.DragonPhaseSystem.PhaseStartingPlayerLocalId)
+            {
+                lInfo.CycleNextPlayer();
+            }
+            lInfo.CurrentPlayer = lInfo.GetPlayerByLocalId(lGame.DragonPhaseSystem.PhaseStartingPlayerLocalId);
+            lGame.GameFlow.PlayTurn();
+        });
+        return true;
     }
 
     public virtual void EnterGiveFairyPoint()
@@ -184,6 +219,12 @@ public abstract class CarcAgent : Agent
             return;
         }
 
+        if (aMeepleType == EMeepleType.Dragon || aMeepleType == EMeepleType.Ginger)
+        {
+            PlaceNeutralMeeple(aMeepleSlot, aMeepleType);
+            return;
+        }
+
         if (m_CurMeeple != null)
         {
             bool lSameSlot = m_CurMeeple.MeepleSlot == aMeepleSlot;
@@ -200,7 +241,13 @@ public abstract class CarcAgent : Agent
             return;
         }
 
-        Board lBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+        MeepleData lMeeple = new MeepleData(lPlayer, aMeepleType, NewMeepleObject(aMeepleType, lPlayer));
+        PutMeeple(aMeepleSlot, lMeeple);
+        m_CurMeeple = lMeeple;
+    }
+
+    private static Meeple NewMeepleObject(EMeepleType aMeepleType, CarcPlayer aPlayer)
+    {
         Meeple lMeepleObject = null;
         if (MonoSingleton<GameManager>.Instance.PoolCreatorGame != null)
         {
@@ -208,25 +255,87 @@ public abstract class CarcAgent : Agent
             if (lObject != null)
             {
                 lMeepleObject = lObject.GetComponent<Meeple>();
+                lMeepleObject.Initialize(aPlayer);
             }
         }
+        return lMeepleObject;
+    }
 
-        MeepleData lMeeple = new MeepleData(lPlayer, aMeepleType, lMeepleObject);
-        if (lMeepleObject != null)
+    private static void PutMeeple(MeepleSlot aMeepleSlot, MeepleData aMeeple)
+    {
+        if (aMeeple.MeepleObject != null)
         {
-            lMeepleObject.Initialize(lPlayer);
-            lMeepleObject.transform.SetParent(aMeepleSlot.transform);
-            lMeepleObject.transform.localPosition = Vector3.zero;
-            lMeepleObject.transform.localRotation = Quaternion.identity;
+            aMeeple.MeepleObject.transform.SetParent(aMeepleSlot.transform);
+            aMeeple.MeepleObject.transform.localPosition = Vector3.zero;
+            aMeeple.MeepleObject.transform.localRotation = Quaternion.identity;
         }
 
-        Tile.PlaceMeeple(aMeepleSlot, lMeeple, lBoard);
-        m_CurMeeple = lMeeple;
+        Tile.PlaceMeeple(aMeepleSlot, aMeeple, MonoSingleton<GameManager>.Instance.Game.Board);
 
         if (MonoSingleton<GameManager>.Instance.Game.GameFlow.OnMeeplePlacement != null)
         {
             MonoSingleton<GameManager>.Instance.Game.GameFlow.OnMeeplePlacement();
         }
+    }
+
+    /// <summary>
+    /// Puts the dragon or the gingerbread man, which belong to no player, on aMeepleSlot; the one
+    /// on the board leaves its slot. The dragon eats the meeples of the tile it reaches, and during
+    /// a dragon phase that tile joins its path.
+    /// </summary>
+    private static void PlaceNeutralMeeple(MeepleSlot aMeepleSlot, EMeepleType aMeepleType)
+    {
+        Board lBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+        MeepleData lMeeple = aMeepleType == EMeepleType.Dragon ? lBoard.m_Dragon : lBoard.m_Ginger;
+        if (lMeeple == null)
+        {
+            lMeeple = new MeepleData(null, aMeepleType, NewMeepleObject(aMeepleType, null));
+        }
+        else if (aMeepleType == EMeepleType.Ginger)
+        {
+            lBoard.BoardState.GetRootRegionByMeepleSlot(lMeeple.MeepleSlot).RemoveMeepleFromRegion(lMeeple);
+        }
+        else
+        {
+            lMeeple.MeepleSlot.MeepleData = null;
+        }
+
+        if (aMeepleType == EMeepleType.Dragon)
+        {
+            foreach (MeepleSlot lSlot in aMeepleSlot.TileDataRef.m_MeepleSlot)
+            {
+                MeepleData lEaten = lSlot.MeepleData;
+                if (lEaten == null)
+                {
+                    continue;
+                }
+                lSlot.MeepleData = null;
+                Region lRegion = lBoard.BoardState.GetRootRegionByMeepleSlot(lSlot);
+                if (lRegion != null)
+                {
+                    lRegion.RemoveMeepleFromRegion(lEaten);
+                }
+                if (lEaten.Owner != null)
+                {
+                    lEaten.Owner.GiveBackMeeple(lEaten.MeepleType);
+                    CarcAgent lOwnerAgent = (CarcAgent)lEaten.Owner.Agent;
+                    if (lOwnerAgent.m_MeepleSlotWithAbbot == lSlot)
+                    {
+                        lOwnerAgent.m_MeepleSlotWithAbbot = null;
+                    }
+                }
+                if (lEaten.MeepleObject != null)
+                {
+                    MonoSingleton<GameManager>.Instance.PoolCreatorGame.ReturnObject(lEaten.MeepleObject.gameObject);
+                }
+            }
+            lBoard.m_Dragon = lMeeple;
+            if (MonoSingleton<GameManager>.Instance.Game.DragonPhaseSystem.IsPhaseActive)
+            {
+                lBoard.m_DragonPath.Add(aMeepleSlot.TileDataRef.Position);
+            }
+        }
+        PutMeeple(aMeepleSlot, lMeeple);
     }
 
     /// <summary> Takes back the meeple placed this turn and puts it in the player's supply again. </summary>
@@ -288,12 +397,22 @@ public abstract class CarcAgent : Agent
 
     #region Confirm
 
-    /// <summary> Confirms the tile and meeple of this turn on the board: regions close and the events are recorded. </summary>
+    /// <summary>
+    /// Confirms the tile and meeple of this turn on the board: regions close and the events are
+    /// recorded. A turn that places no tile (the dragon's, the gingerbread man's, the end of a
+    /// dragon phase) confirms the last tile again without counting it twice as played.
+    /// </summary>
     public void ConfirmTilePlacement()
     {
         Board lBoard = MonoSingleton<GameManager>.Instance.Game.Board;
-        TileData lTileData = lBoard.CurrentTile != null ? lBoard.CurrentTile.m_TileData : lBoard.LastTilePlaced;
+        DragonPhaseSystem lPhase = MonoSingleton<GameManager>.Instance.Game.DragonPhaseSystem;
+        bool lNoTile = CarcPlayer.IsAutoPlacingDragon || CarcPlayer.HasGingerPlacement || lPhase.IsPhaseActive || !lPhase.IsOriginalPlayersTurnComplete;
+        TileData lTileData = lBoard.CurrentTile != null && !lNoTile ? lBoard.CurrentTile.m_TileData : lBoard.LastTilePlaced;
         Tile.ConfirmTilePlacement(lTileData, lBoard, lBoard.m_LastMeepleSlotPlaced, lBoard.m_LastMeeplePlaced, Tile.OnRegionClose);
+        if (lNoTile)
+        {
+            lBoard.PlayedTiles.RemoveAt(lBoard.PlayedTiles.Count - 1);
+        }
         m_CurMeeple = null;
     }
 

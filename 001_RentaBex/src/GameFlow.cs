@@ -278,6 +278,8 @@ public class GameFlow
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " DEBUG GameFlow::EnterMoveDragon");
 
         var agent = (CarcAgent)MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer.Agent;
+        if (CarcAgent.EndDragonPhaseIfOver())
+            return;
         agent.EnterMoveDragon();
     }
 

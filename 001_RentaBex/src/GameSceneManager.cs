@@ -87,7 +87,8 @@ public class GameSceneManager : MonoSingleton<GameSceneManager>
                 BuildTutorialScene(aScene);
                 break;
             default:
-                throw new System.NotImplementedException("GameSceneManager::BuildScene " + aScene);
+                Debug.LogError("GameSceneManager::BuildScene no roots for " + aScene);
+                break;
         }
     }
 

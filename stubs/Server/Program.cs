@@ -16,7 +16,7 @@ namespace Server
         {
             ServerSettings vSettings = ServerSettings.Load(aArgs);
             WebApplication vWeb = StartWeb(vSettings);
-            Game.GameServer.Start(vSettings.GamePort);
+            Game.GameServer.Start(vSettings.GamePort, vSettings.AvatarUrlFormat);
             Console.WriteLine("REST on https://{0}:{1}, checks and avatars on http://{0}:{2}", vSettings.Host, vSettings.RestPort, vSettings.HttpPort);
             vWeb.WaitForShutdown();
         }

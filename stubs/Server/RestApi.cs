@@ -71,7 +71,7 @@ namespace Server
 
             aApp.MapGet("/main/v1/user/{id:int}", (HttpRequest aRequest, int id) => WithUser(aRequest, id, a => Data(new Dictionary<string, object>
             {
-                { "user", new Dictionary<string, object> { { "user_id", a.Id }, { "login_name", a.Login }, { "avatar", string.Format("http://{0}:{1}/avatars/{2}.png", aSettings.Host, aSettings.HttpPort, a.Id) } } }
+                { "user", new Dictionary<string, object> { { "user_id", a.Id }, { "login_name", a.Login }, { "avatar", string.Format(aSettings.AvatarUrlFormat, a.Id) } } }
             })));
 
             aApp.MapPost("/main/v1/user/me/awards", async (HttpRequest aRequest) => await ChangeAwards(aRequest, true));

@@ -18,6 +18,12 @@ namespace Server
         public int ProvisionalGames { get; set; }
         public JsonArray Showcase { get; set; }
 
+        /// <summary>The address of a user's avatar image, {0} the user id.</summary>
+        public string AvatarUrlFormat
+        {
+            get { return "http://" + Host + ":" + HttpPort + "/avatars/{0}.png"; }
+        }
+
         /// <summary>server.json beside the program, or the file named by the first argument.</summary>
         public static ServerSettings Load(string[] aArgs)
         {

@@ -66,12 +66,24 @@ namespace UnityEngine
             {
                 if (StringToHash(e.Parameter) == id && e.Value == value)
                 {
-                    gameObject.SendMessage(e.Message, SendMessageOptions.DontRequireReceiver);
-                    if (transform.parent != null)
+                    if (e.NextFrame)
                     {
-                        transform.parent.gameObject.SendMessage(e.Message, SendMessageOptions.DontRequireReceiver);
+                        global::LeanTween.delayedCall(0f, () => SendClipEvent(e.Message));
+                    }
+                    else
+                    {
+                        SendClipEvent(e.Message);
                     }
                 }
+            }
+        }
+
+        private void SendClipEvent(string message)
+        {
+            gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+            if (transform.parent != null)
+            {
+                transform.parent.gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -10,5 +10,7 @@ namespace UnityEngine
         public bool Value = true;
         /// <summary>The method the clip's event calls when the clip ends.</summary>
         public string Message;
+        /// <summary>The event comes a frame later, after the code that set the parameter has gone on.</summary>
+        public bool NextFrame;
     }
 }

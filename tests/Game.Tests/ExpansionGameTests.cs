@@ -8,7 +8,8 @@ public class ExpansionGameTests
     /// <summary>
     /// For each expansion in turn: the store reports its product installed, the game grants it on
     /// focus, it is switched on in the expansion selection, and two AI players play every tile of
-    /// the game to its end and a winner (winter replaces the base game).
+    /// the game to its end and a winner (winter replaces the base game; the gingerbread man moves
+    /// between castles).
     /// </summary>
     [Fact]
     public void OwnedExpansionsPlayAnAIGameToItsEnd()
@@ -20,6 +21,7 @@ public class ExpansionGameTests
             (new[] { EGameVersion.InnsAndCathedrals }, 90),
             (new[] { EGameVersion.TradersAndBuilders }, 96),
             (new[] { EGameVersion.Winter }, 72),
+            (new[] { EGameVersion.Gingerbread }, 78),
         };
         foreach ((EGameVersion[] vVersions, int vTiles) in vGames)
         {
@@ -28,17 +30,7 @@ public class ExpansionGameTests
             {
                 using (GameHost vGame = GameHost.Start())
                 {
-                    CarcaStoreDataManager vStore = MonoSingleton<CarcaStoreDataManager>.Instance;
-                    vProducts = vVersions.Select(v => ((StoreItem_Gog)vStore.GetStoreItemContainingExpansion(v)).productID).ToArray();
-                    foreach (ulong vProduct in vProducts)
-                    {
-                        GalaxyInstance.Apps().SetDlcInstalledForTest(vProduct, true);
-                    }
-                    EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
-                    while (vGame.Screens().Contains("GenericPopup"))
-                    {
-                        vGame.Run("click GenericPopup/Btn_Confirm");
-                    }
+                    vProducts = vGame.MarkOwned(vVersions);
                     vGame.Run("call MainMenuScreen.OnLocalClick");
                     vGame.Run("call PlayerSelectionScreen/m_PlayerSelection/m_PlayerScriptActive/0.OnChangePlayerClick");
                     vGame.Run("call CreateGameTypeOfPlayerPopup.OnAIEasyClick");
@@ -46,7 +38,7 @@ public class ExpansionGameTests
                     CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
                     foreach (EGameVersion vVersion in vVersions)
                     {
-                        string vList = vVersion == EGameVersion.Winter ? "m_WinterExpansionParent/0" : "m_ClassicExpansionParent/" + ((int)vVersion - 1);
+                        string vList = vVersion >= EGameVersion.Winter ? "m_WinterExpansionParent/" + (vVersion - EGameVersion.Winter) : "m_ClassicExpansionParent/" + ((int)vVersion - 1);
                         vGame.Run("call ExpansionSelectionScreen/" + vList + ".SetSelectClick true");
                         Assert.True(vInfo.GameVersions.HasFlag((int)vVersion), vVersion.ToString());
                     }

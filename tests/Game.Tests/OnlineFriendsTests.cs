@@ -27,12 +27,7 @@ public class OnlineFriendsTests
         string vMe = ServerHost.NewAccount("secret1"), vFriend = ServerHost.NewAccount("secret2"), vPest = ServerHost.NewAccount("secret3");
         using (GameHost vGame = GameHost.Start())
         {
-            ServerHost.Until(vGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);
-            vGame.Run("call MainMenuScreen.OnOnlineClick");
-            vGame.Run("set LoginPopup/Input_UserName " + vMe);
-            vGame.Run("set LoginPopup/Input_Password secret1");
-            vGame.Run("call LoginPopup.OnOkClick");
-            Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.IsInLobby && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null));
+            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
             ServerConnection vFriendClient = Connect(vFriend), vPestClient = Connect(vPest);
             Assert.True(ServerHost.Until(vGame, () => { vFriendClient.Update(); vPestClient.Update(); return Rows().Exists(r => r.Player.Name == vFriend) && Rows().Exists(r => r.Player.Name == vPest); }));
 

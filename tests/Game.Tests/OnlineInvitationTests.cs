@@ -16,37 +16,32 @@ public class OnlineInvitationTests
     }
 
     [Fact]
-    public void AFriendsInvitationIsDeclinedThenTheNextIsAcceptedAndTheRoomStarts()
+    public void AFriendsInvitationIsDeclinedThenTheNextIsAccepted()
     {
         ServerHost.Start();
         string vMe = ServerHost.NewAccount("secret1"), vFriend = ServerHost.NewAccount("secret2");
         using (GameHost vGame = GameHost.Start())
         {
-            ServerHost.Until(vGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);
-            vGame.Run("call MainMenuScreen.OnOnlineClick");
-            vGame.Run("set LoginPopup/Input_UserName " + vMe);
-            vGame.Run("set LoginPopup/Input_Password secret1");
-            vGame.Run("call LoginPopup.OnOkClick");
-            Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.IsInLobby && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null));
+            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
             List<string> vAnswers = new List<string>();
             ServerConnection vClient = new ServerConnection(AsmodeeManager2.Instance.NetworkParameters);
             vClient.AsyncConnectedEvent += r => vClient.EnterLobbyRequest();
             vClient.InvitationAnsweredEvent += r => vAnswers.Add(r.accept + "");
             vClient.Connect(() => vClient.AuthenticateUserByToken(vFriend, server::Server.Accounts.IssueAccessToken(ServerHost.Account(vFriend).Id), 0, null), null);
-            ServerHost.Until(vGame, () => { vClient.Update(); return false; }, 0.5);
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby.Players.Exists(p => p.Name == vFriend); }));
 
             Invite(vClient, ServerHost.Account(vMe).Id);
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: InvitationPopup"); }));
-            System.Console.WriteLine(vGame.Run("screens"));
-            System.Console.WriteLine(vGame.Run("call InvitationPopup.OnCancelClick"));
-            ServerHost.Until(vGame, () => { vClient.Update(); return false; }, 1);
-            System.Console.WriteLine("DBG answers " + string.Join(",", vAnswers) + " " + vGame.Run("screens"));
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: InvitePopup"); }));
+            vGame.Run("call InvitePopup.OnCancelClick");
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vAnswers.Count == 1; }));
+            Assert.Equal("False", vAnswers[0]);
+            Assert.Equal("screens: MatchmakingLobbyScreen, BackGround", vGame.Run("screens"));
 
             Invite(vClient, ServerHost.Account(vMe).Id);
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: InvitationPopup"); }));
-            System.Console.WriteLine(vGame.Run("call InvitationPopup.OnOkClick"));
-            ServerHost.Until(vGame, () => { vClient.Update(); return false; }, 2);
-            System.Console.WriteLine("DBG answers " + string.Join(",", vAnswers) + " " + vGame.Run("screens") + " " + AsmodeeManager2.Instance.IsInPrivateRoom);
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: InvitePopup"); }));
+            vGame.Run("call InvitePopup.OnOkClick");
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vAnswers.Count == 2 && AsmodeeManager2.Instance.IsInPrivateRoom; }));
+            Assert.Equal("True", vAnswers[1]);
             vClient.Disconnect(true);
         }
     }

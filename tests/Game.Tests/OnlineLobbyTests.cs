@@ -25,12 +25,7 @@ public class OnlineLobbyTests
         using (GameHost vGame = GameHost.Start())
         {
             List<string> vOtherChat = new List<string>();
-            ServerHost.Until(vGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);
-            vGame.Run("call MainMenuScreen.OnOnlineClick");
-            vGame.Run("set LoginPopup/Input_UserName " + vMe);
-            vGame.Run("set LoginPopup/Input_Password secret1");
-            vGame.Run("call LoginPopup.OnOkClick");
-            Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.IsInLobby && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null));
+            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
 
             ServerConnection vClient = Connect(vOther, vOtherChat);
             OnlineLobby vLobby = AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby;

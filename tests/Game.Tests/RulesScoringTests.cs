@@ -46,17 +46,7 @@ public class RulesScoringTests
         {
             using (GameHost vGame = GameHost.Start())
             {
-                CarcaStoreDataManager vStore = MonoSingleton<CarcaStoreDataManager>.Instance;
-                vProducts = vVersions.Select(v => ((StoreItem_Gog)vStore.GetStoreItemContainingExpansion(v)).productID).ToArray();
-                foreach (ulong vProduct in vProducts)
-                {
-                    GalaxyInstance.Apps().SetDlcInstalledForTest(vProduct, true);
-                }
-                EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
-                while (vGame.Screens().Contains("GenericPopup"))
-                {
-                    vGame.Run("click GenericPopup/Btn_Confirm");
-                }
+                vProducts = vGame.MarkOwned(vVersions);
                 vGame.Run("call MainMenuScreen.OnLocalClick");
                 vGame.Run("call PlayerSelectionScreen.OnNextClick");
                 foreach (EGameVersion vVersion in vVersions)

@@ -21,7 +21,7 @@ public static class ServerHost
         }
         if (!s_GameStarted)
         {
-            server::Server.Game.GameServer.Start(vSettings.GamePort);
+            server::Server.Game.GameServer.Start(vSettings.GamePort, vSettings.AvatarUrlFormat);
             s_GameStarted = true;
         }
     }
@@ -64,6 +64,17 @@ public static class ServerHost
             System.Threading.Thread.Sleep(5);
         }
         return true;
+    }
+
+    /// <summary>Logs in from the main menu's online button and waits until the lobby is entered.</summary>
+    public static bool EnterLobby(GameHost aGame, string aLogin, string aPassword)
+    {
+        Until(aGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);
+        aGame.Run("call MainMenuScreen.OnOnlineClick");
+        aGame.Run("set LoginPopup/Input_UserName " + aLogin);
+        aGame.Run("set LoginPopup/Input_Password " + aPassword);
+        aGame.Run("call LoginPopup.OnOkClick");
+        return Until(aGame, () => AsmodeeManager2.Instance.IsInLobby && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null);
     }
 
     /// <summary>Logs in from the main menu's profile button with the login popup.</summary>

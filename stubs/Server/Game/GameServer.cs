@@ -25,8 +25,12 @@ namespace Server.Game
         private static TcpListener s_Listener;
 
         /// <summary>Listens on the loopback port and returns at once; clients are served on threads of their own.</summary>
-        public static void Start(int aPort)
+        /// <summary>Where a player's avatar image is served (the REST half's avatars), {0} the user id.</summary>
+        private static string s_AvatarUrlFormat = string.Empty;
+
+        public static void Start(int aPort, string aAvatarUrlFormat)
         {
+            s_AvatarUrlFormat = aAvatarUrlFormat;
             s_Listener = new TcpListener(IPAddress.Loopback, aPort);
             s_Listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();
@@ -535,7 +539,7 @@ namespace Server.Game
 
         private static Player PlayerOf(Account aAccount)
         {
-            return new Player { w_w_w_id = aAccount.Id, name = aAccount.Login, rank_score = aAccount.Score, nb_games = aAccount.NbGames, avatar = new Avatar(), is_active = Session(aAccount.Id) != null };
+            return new Player { w_w_w_id = aAccount.Id, name = aAccount.Login, rank_score = aAccount.Score, nb_games = aAccount.NbGames, avatar = new Avatar { location = string.Format(s_AvatarUrlFormat, aAccount.Id) }, is_active = Session(aAccount.Id) != null };
         }
 
         private static PlayerList Players(List<int> aIds)
