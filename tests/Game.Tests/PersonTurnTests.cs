@@ -96,10 +96,7 @@ public class PersonTurnTests
         {
             using (GameHost vGame = GameHost.Start())
             {
-                vProduct = ((StoreItem_Gog)MonoSingleton<CarcaStoreDataManager>.Instance.GetStoreItemContainingExpansion(EGameVersion.InnsAndCathedrals)).productID;
-                GalaxyInstance.Apps().SetDlcInstalledForTest(vProduct, true);
-                EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
-                vGame.Run("click GenericPopup/Btn_Confirm");
+                vProduct = vGame.MarkOwned(EGameVersion.InnsAndCathedrals)[0];
                 GameInstance vInstance = StartPersonAgainstAI(vGame, "m_ClassicExpansionParent/2");
                 for (int i = 0; i < 5 && FirstActive<MeepleSlotObj>() == null; i++)
                 {

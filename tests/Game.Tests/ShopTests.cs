@@ -68,11 +68,9 @@ public class ShopTests
             vGame.Run("call " + RIVER + ".SetSelectClick true");
             Assert.False(vGameInfo.GameVersions.HasFlag((int)EGameVersion.River));
 
-            GalaxyInstance.Apps().SetDlcInstalledForTest(ProductOf(EGameVersion.River), true);
             try
             {
-                EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
-                vGame.Run("click GenericPopup/Btn_Confirm");
+                vGame.MarkOwned(EGameVersion.River);
                 vGame.Run("call ExpansionSelectionScreen.OnNextClick");
                 vGame.Run("call GameplayOptionsScreen.OnNextClick");
                 vGame.Run("call GameOverviewScreen.OnExpansionSelectionClick");
@@ -108,10 +106,9 @@ public class ShopTests
             }
 
             Assert.Equal(ProductOf(EGameVersion.Winter), ProductOf(EGameVersion.Gingerbread));
-            GalaxyInstance.Apps().SetDlcInstalledForTest(ProductOf(EGameVersion.Winter), true);
             try
             {
-                EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
+                vGame.MarkOwned(EGameVersion.Winter);
                 vGameInfo.AddExpansion(EGameVersion.Gingerbread);
                 vGameInfo.AddExpansion(EGameVersion.River);
                 Assert.True(vGameInfo.GameVersions.HasFlag((int)EGameVersion.Gingerbread));
