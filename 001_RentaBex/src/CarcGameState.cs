@@ -99,6 +99,12 @@ public class CarcGameState : GameState
         IsLoading = false;
     }
 
+    /// <summary> No event runs before the board is ready: those received earlier wait for StartGame. </summary>
+    public override bool ExecuteNextEvent()
+    {
+        return m_IsStarted && base.ExecuteNextEvent();
+    }
+
     /// <summary> Loads at once the game this log describes (online rejoin). </summary>
     public void LoadGameNow()
     {
@@ -122,7 +128,8 @@ public class CarcGameState : GameState
         lEvent.PlayerType = aPlayerType != null ? new List<int>(aPlayerType) : new List<int>();
         lEvent.PlayerName = aPlayerName != null ? new List<string>(aPlayerName) : new List<string>();
         lEvent.PlayerOrder = aPlayerOrder != null ? new List<int>(aPlayerOrder) : new List<int>();
-        AddEvent(lEvent, false);
+        // Online it runs when the board is ready and starts the first turn (see ExecuteEvent).
+        AddEvent(lEvent, GameInfo.IsOnline);
     }
 
     public void AddFirstPlayerEvent(int aPlayerLocalId)
@@ -299,6 +306,16 @@ public class CarcGameState : GameState
 
         if (aEvent is StartGameEvent || aEvent is FirstPlayerEvent)
         {
+            // Online no turn is recorded before the first commit: the game starts on its first player.
+            StartGameEvent lStart = aEvent as StartGameEvent;
+            if (lStart != null && GameInfo.IsOnline && aIsLast)
+            {
+                SetCurrentPlayer(new NextPlayerEvent { NextPlayerLocalId = lStart.FirstPlayer }, false);
+            }
+            else if (lStart != null && GameInfo.IsOnline)
+            {
+                GameInfo.CurrentPlayer = GameInfo.GetPlayerByLocalId(lStart.FirstPlayer);
+            }
             return;
         }
         if (aEvent is PickedColorEvent)

@@ -112,10 +112,22 @@ public class GameState
         return false;
     }
 
-    /// <summary> Fills the log from the game state kept by the game server. </summary>
+    /// <summary> Fills the log from the game state kept by the game server (the connection's game data); false when it keeps none. </summary>
     public virtual bool FillFromBinary(byte[] aData)
     {
-        throw new NotImplementedException();
+        if (aData == null || aData.Length == 0)
+        {
+            return false;
+        }
+        GameStateBase lState;
+        using (System.IO.MemoryStream lStream = new System.IO.MemoryStream(aData))
+        {
+            lState = (GameStateBase)MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection.GameDataModel.Deserialize(lStream, null, typeof(GameStateBase));
+        }
+        lState.CheckGameState();
+        Events = lState.Events;
+        NextPlayers = lState.NextPlayers;
+        return true;
     }
 
     /// <summary>

@@ -373,9 +373,9 @@ public class MainMenuScreen : BaseScreen
                 {
                     if (success)
                     {
-                        AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.MatchmakingLobbyScreen, AmplitudeNavAction.online);
+                        AmplitudeManager.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.MainMenuScreen, EScreen.GameListScreen, AmplitudeNavAction.online);
                         ScreenManager.Instance.RemoveScreen(EScreen.NewDLCScreen);
-                        ShowScreenAndCloseCurrent(EScreen.MatchmakingLobbyScreen);
+                        ShowScreenAndCloseCurrent(EScreen.GameListScreen);
                     }
                     else
                     {

@@ -1,9 +1,44 @@
+using com.zenmerix;
+using com.zenmerix.async;
+
 /// <summary>
-/// The waiting room of a public game: created when the player creates or joins one.
+/// The waiting room of a public game: created when the player creates or joins one. The players
+/// already in it and those who join later are announced, so the game knows them all when it starts.
 /// </summary>
 public class OnlinePublicGameRoom : OnlineBaseGameRoom
 {
-    public OnlinePublicGameRoom(com.zenmerix.IGameDetails gameDetails, bool isOwned) : base(gameDetails, isOwned)
+    public OnlinePublicGameRoom(IGameDetails gameDetails, bool isOwned) : base(gameDetails, isOwned)
     {
+        MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection.LobbyNewPlayerEvent += OnNewPlayer;
+        foreach (Player lPlayer in gameDetails.players)
+        {
+            DispatchPlayerJoined(lPlayer);
+        }
+    }
+
+    ~OnlinePublicGameRoom()
+    {
+        if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager != null && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection != null)
+        {
+            MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection.LobbyNewPlayerEvent -= OnNewPlayer;
+        }
+    }
+
+    private void OnNewPlayer(LobbyNewPlayerRequest request)
+    {
+        if (GameDetails.game_id != request.game.game_id)
+            return;
+
+        Update(request.game);
+        DispatchPlayerJoined(request.game.GetPlayerByWWWId(request.joining_player));
+    }
+
+    /// <summary> The local player is never announced to itself. </summary>
+    private static void DispatchPlayerJoined(Player aPlayer)
+    {
+        if (aPlayer == null || aPlayer.w_w_w_id == MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id)
+            return;
+
+        MonoSingleton<GenericEventManager>.Instance.DispatchAsync(EGlobalEvent.OnPlayerJoinedLobby, aPlayer);
     }
 }

@@ -195,8 +195,8 @@ public class Tile : MonoBehaviour
             {
                 bool isPortalEdgeClosed = aBoard.BoardState.IsRegionClosed(section.RegionId);
                 // A portal target must be open, unoccupied, and not the tile the dragon already
-                // stands on.
-                isFreeSlot = isFreeSlot && !aBoard.BoardState.IsRegionOccupied(section.RegionId) && !isPortalEdgeClosed && (aBoard.m_Dragon == null || aBoard.m_Dragon.MeepleSlot.TileDataRef != aTileData);
+                // stands on (by position: the AI's boards hold copies of the tiles).
+                isFreeSlot = isFreeSlot && !aBoard.BoardState.IsRegionOccupied(section.RegionId) && !isPortalEdgeClosed && (aBoard.m_Dragon == null || !aBoard.m_Dragon.MeepleSlot.TileDataRef.Position.Equals(aTileData.Position));
             }
 
             // Verify if all adjacent region is free

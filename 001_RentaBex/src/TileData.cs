@@ -42,6 +42,12 @@ public class TileData
     /// <summary> Number of AI boards holding this copy; see Board.Reset. </summary>
     [NonSerialized]
     public int m_RefCount;
+    /// <summary>
+    /// The edge rule's masks by rotation and board-frame edge, filled on first use and shared with
+    /// the copies: a section's type never changes once the tile is loaded.
+    /// </summary>
+    [NonSerialized]
+    private int[][] m_EdgeMasks;
 
     public TileData()
     {
@@ -161,8 +167,10 @@ public class TileData
         lCopy.m_Position = m_Position == null ? null : new BoardPosition(m_Position);
         lCopy.m_Rotation = m_Rotation;
         lCopy.m_IsCopy = true;
+        lCopy.m_EdgeMasks = m_EdgeMasks = m_EdgeMasks ?? new int[(int)ETileEdge.Count * 4][];
 
-        Dictionary<TileSection, TileSection> lCopies = new Dictionary<TileSection, TileSection>();
+        List<TileSection> lOriginals = new List<TileSection>(GRID_SIZE);
+        List<TileSection> lCopies = new List<TileSection>(GRID_SIZE);
         for (int y = 0; y < m_TileGrid.Length; ++y)
         {
             TileLine lLine = new TileLine();
@@ -178,13 +186,14 @@ public class TileData
                 {
                     continue;
                 }
-                TileSection lSectionCopy;
-                if (!lCopies.TryGetValue(lSection, out lSectionCopy))
+                int lFound = lOriginals.IndexOf(lSection);
+                if (lFound < 0)
                 {
-                    lSectionCopy = lSection.CreateCopy(lCopy);
-                    lCopies.Add(lSection, lSectionCopy);
+                    lFound = lOriginals.Count;
+                    lOriginals.Add(lSection);
+                    lCopies.Add(lSection.CreateCopy(lCopy));
                 }
-                lLine.m_TileLine[x] = lSectionCopy;
+                lLine.m_TileLine[x] = lCopies[lFound];
             }
         }
 
@@ -331,19 +340,34 @@ public class TileData
         {
             return true;
         }
-        ETileEdge lOtherEdge = GetOppositeEdge(lEdge);
+        int[] lMine = GetEdgeMasks(lEdge);
+        int[] lTheirs = aOther.GetEdgeMasks(GetOppositeEdge(lEdge));
         for (int i = 1; i < GRID_MAX; ++i)
         {
-            TileSection lMine = GetEdgeSection(lEdge, i);
-            TileSection lTheirs = aOther.GetEdgeSection(lOtherEdge, i);
-            int lMineMask = lMine == null ? 0 : lMine.m_TileSectionType & EDGE_MATCH_MASK;
-            int lTheirsMask = lTheirs == null ? 0 : lTheirs.m_TileSectionType & EDGE_MATCH_MASK;
-            if (lMineMask != lTheirsMask)
+            if (lMine[i] != lTheirs[i])
             {
                 return false;
             }
         }
         return true;
+    }
+
+    /// <summary> The match bits of each cell along the board-frame edge aEdge at the current rotation. </summary>
+    private int[] GetEdgeMasks(ETileEdge aEdge)
+    {
+        m_EdgeMasks = m_EdgeMasks ?? new int[(int)ETileEdge.Count * 4][];
+        int lIndex = (int)m_Rotation * (int)ETileEdge.Count + (int)aEdge;
+        if (m_EdgeMasks[lIndex] == null)
+        {
+            int[] lMasks = new int[GRID_SIZE];
+            for (int i = 0; i < GRID_SIZE; ++i)
+            {
+                TileSection lSection = GetEdgeSection(aEdge, i);
+                lMasks[i] = lSection == null ? 0 : lSection.m_TileSectionType & EDGE_MATCH_MASK;
+            }
+            m_EdgeMasks[lIndex] = lMasks;
+        }
+        return m_EdgeMasks[lIndex];
     }
 
     /// <summary> Board-frame edges whose middle section holds river. </summary>

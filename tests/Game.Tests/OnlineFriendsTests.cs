@@ -28,6 +28,7 @@ public class OnlineFriendsTests
         using (GameHost vGame = GameHost.Start())
         {
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
+            vGame.Run("call GameListScreen.OnChatClick");
             ServerConnection vFriendClient = Connect(vFriend), vPestClient = Connect(vPest);
             Assert.True(ServerHost.Until(vGame, () => { vFriendClient.Update(); vPestClient.Update(); return Rows().Exists(r => r.Player.Name == vFriend) && Rows().Exists(r => r.Player.Name == vPest); }));
 

@@ -35,7 +35,7 @@ public class OnlineInvitationTests
             vGame.Run("call InvitePopup.OnCancelClick");
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vAnswers.Count == 1; }));
             Assert.Equal("False", vAnswers[0]);
-            Assert.Equal("screens: MatchmakingLobbyScreen, BackGround", vGame.Run("screens"));
+            Assert.Equal("screens: GameListScreen, BackGround", vGame.Run("screens"));
 
             Invite(vClient, ServerHost.Account(vMe).Id);
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: InvitePopup"); }));

@@ -6,7 +6,7 @@ using Xunit;
 
 public class OnlinePublicGameTests
 {
-    private static void CreatePublicGame(GameHost aGame)
+    internal static void CreatePublicGame(GameHost aGame)
     {
         foreach (string vCommand in new[] { "call GameListScreen.OnCreateGameClick", "call CreateGamePopup.OnPublicClick", "call PlayerSelectionScreen.OnNextClick", "call ExpansionSelectionScreen.OnNextClick", "call GameplayOptionsScreen.OnNextClick", "call GameOverviewScreen.OnGoClick" })
         {
@@ -28,8 +28,6 @@ public class OnlinePublicGameTests
             vClient.LobbyGameListEvent += l => vGames = l.games;
             vClient.Connect(() => vClient.AuthenticateUserByToken(vOther, server::Server.Accounts.IssueAccessToken(ServerHost.Account(vOther).Id), 0, null), null);
 
-            // Nothing in the menus opens the public game list yet.
-            MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.GameListScreen);
             vGame.Run("call GameListScreen.OnFilterClick");
             vGame.Run("call GameFilterScreen.OnMaxPlayerClick");
             vGame.Run("call GameFilterScreen.OnDoneClick");
@@ -40,7 +38,7 @@ public class OnlinePublicGameTests
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGames.Count == 0 && !AsmodeeManager2.Instance.IsInPublicRoom; }));
             Assert.Equal("screens: MainMenuScreen, BackGround", vGame.Run("screens"));
 
-            MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.AttachScreen(EScreen.GameListScreen);
+            vGame.Run("call MainMenuScreen.OnOnlineClick");
             CreatePublicGame(vGame);
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGames.Count == 1; }));
             vClient.LobbyJoinGameRequest(vGames[0].game_id, null, null);

@@ -33,6 +33,27 @@ public class RulesScoringTests
         return vRegion.GetRewardsPerRegionOwners(aEndGame).Sum(r => r.Item2.PointsWon);
     }
 
+    /// <summary> Starts a local game of the expansions from the menu, up to the start tile on the board. </summary>
+    private GameInstance StartGame(GameHost aGame, EGameVersion[] aVersions)
+    {
+        aGame.Run("call MainMenuScreen.OnLocalClick");
+        aGame.Run("call PlayerSelectionScreen.OnNextClick");
+        foreach (EGameVersion vVersion in aVersions)
+        {
+            aGame.Run("call ExpansionSelectionScreen/m_ClassicExpansionParent/" + ((int)vVersion - 1) + ".SetSelectClick true");
+        }
+        aGame.Run("call ExpansionSelectionScreen.OnNextClick");
+        aGame.Run("call GameplayOptionsScreen.OnNextClick");
+        aGame.Run("call GameOverviewScreen.OnGoClick");
+        GameInstance vInstance = MonoSingleton<GameManager>.Instance.Game;
+        while (vInstance.Board == null || vInstance.Board.PlayedTiles.Count == 0)
+        {
+            aGame.Run("wait 0.1");
+        }
+        m_Player = (CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Values.First();
+        return vInstance;
+    }
+
     /// <summary>
     /// On hand-placed tiles of the base game, the abbot, inns and cathedrals, and traders: what each
     /// closed and each unfinished region scores, and the trade goods majority at the end.
@@ -47,22 +68,8 @@ public class RulesScoringTests
             using (GameHost vGame = GameHost.Start())
             {
                 vProducts = vGame.MarkOwned(vVersions);
-                vGame.Run("call MainMenuScreen.OnLocalClick");
-                vGame.Run("call PlayerSelectionScreen.OnNextClick");
-                foreach (EGameVersion vVersion in vVersions)
-                {
-                    vGame.Run("call ExpansionSelectionScreen/m_ClassicExpansionParent/" + ((int)vVersion - 1) + ".SetSelectClick true");
-                }
-                vGame.Run("call ExpansionSelectionScreen.OnNextClick");
-                vGame.Run("call GameplayOptionsScreen.OnNextClick");
-                vGame.Run("call GameOverviewScreen.OnGoClick");
-                GameInstance vInstance = MonoSingleton<GameManager>.Instance.Game;
-                while (vInstance.Board == null || vInstance.Board.PlayedTiles.Count == 0)
-                {
-                    vGame.Run("wait 0.1");
-                }
+                GameInstance vInstance = StartGame(vGame, vVersions);
                 m_Board = vInstance.Board.CreateSoftCopy(new GameObject("RulesBoard").AddComponent<Board>());
-                m_Player = (CarcPlayer)MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Values.First();
 
                 // A road of three tiles between two abbeys: 3 when closed; each abbey 1 + its neighbours at the end.
                 MeepleSlot vAbbey = Place(EGameVersion.Classic, "A", 10, 1, ETileEdge.Top, EMeepleSlotType.Abbey);
@@ -130,6 +137,79 @@ public class RulesScoringTests
                     m_Player.MeeplesLeft[vType] = 0;
                 }
                 Assert.False(vInstance.Board.CanPlaceMeepleOnCurrentTile(m_Player));
+            }
+        }
+        finally
+        {
+            foreach (ulong vProduct in vProducts)
+            {
+                GalaxyInstance.Apps().SetDlcInstalledForTest(vProduct, false);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The princess and the dragon on hand-placed tiles of the game's board: the fairy on a knight
+    /// adds 3 when its castle closes; a princess tile joining a castle offers its knights to take
+    /// back; the dragon eats the meeples of the tile it reaches, gives them back to their player,
+    /// and may not reach the fairy's tile or a tile of its path again.
+    /// </summary>
+    [Fact]
+    public void PrincessDragonAndFairyRules()
+    {
+        ulong[] vProducts = new ulong[0];
+        try
+        {
+            using (GameHost vGame = GameHost.Start())
+            {
+                vProducts = vGame.MarkOwned(EGameVersion.PrincessAndDragon);
+                GameInstance vInstance = StartGame(vGame, new[] { EGameVersion.PrincessAndDragon });
+                m_Board = vInstance.Board.CreateSoftCopy(new GameObject("RulesBoard").AddComponent<Board>());
+
+                MeepleSlot vCastle = Place(EGameVersion.Classic, "E", 20, 0, ETileEdge.Top, EMeepleSlotType.Castle);
+                Tile.PlaceMeeple(vCastle, new MeepleData(m_Player, EMeepleType.Fairy, null), m_Board);
+                Place(EGameVersion.Classic, "E", 20, 1, ETileEdge.Bottom);
+                Assert.Equal(4 + Region.POINTS_GAINED_FAIRY_CLOSE_FEATURE, Points(vCastle, false, true));
+
+                MeepleSlot vKnight = Place(EGameVersion.Classic, "E", 30, 0, ETileEdge.Top, EMeepleSlotType.Castle);
+                TileData vPrincess = m_Board.RemainingTiles.First(t => t.GameVersion == EGameVersion.PrincessAndDragon && t.m_Name == "S");
+                vPrincess.Rotation = ETileEdge.Bottom;
+                m_Board.HypotheticalSetCurrentTilePos(vPrincess, new BoardPosition(30, 1));
+                Tile.PlaceTile(vPrincess, m_Board);
+                List<MeepleData> vTakes = new List<MeepleData>();
+                m_Board.GetPrincessTakeBackMeeples(vTakes, vPrincess);
+                Assert.Equal(vKnight, Assert.Single(vTakes).MeepleSlot);
+
+                // The dragon, on the game's own board: from a volcano beside a road with a meeple it
+                // eats the meeple, which goes back to the supply, and may not go back to the volcano.
+                m_Board = vInstance.Board;
+                CarcAgent vAgent = (CarcAgent)m_Player.Agent;
+                TileData vRoadTile = m_Board.RemainingTiles.First(t => t.GameVersion == EGameVersion.Classic && t.m_Name == "U");
+                m_Board.HypotheticalSetCurrentTilePos(vRoadTile, new BoardPosition(40, 0));
+                Tile.PlaceTile(vRoadTile, m_Board);
+                MeepleSlot vRoad = vRoadTile.m_MeepleSlot.Find(s => s.MeepleSlotType == EMeepleSlotType.Road);
+                int vSupply = m_Player.MeeplesLeft[EMeepleType.Follower];
+                vAgent.PlaceMeeple(vRoad, EMeepleType.Follower);
+                Assert.Equal(vSupply - 1, m_Player.MeeplesLeft[EMeepleType.Follower]);
+                TileData vVolcano = m_Board.RemainingTiles.First(t => t.SpecialTileType == ETileSpecialType.Volcano);
+                m_Board.HypotheticalSetCurrentTilePos(vVolcano, new BoardPosition(41, 0));
+                Tile.PlaceTile(vVolcano, m_Board);
+                vAgent.PlaceMeeple(vVolcano.m_MeepleSlot.Find(s => s.MeepleSlotType == EMeepleSlotType.Dragon), EMeepleType.Dragon);
+                m_Board.m_DragonPath.Add(vVolcano.Position);
+                vAgent.PlaceMeeple(vRoadTile.m_MeepleSlot.Find(s => s.MeepleSlotType == EMeepleSlotType.Dragon), EMeepleType.Dragon);
+                Assert.Null(vRoad.MeepleData);
+                Assert.DoesNotContain(m_Board.BoardState.GetRootRegionByMeepleSlot(vRoad)._Meeples, m => m.MeepleType == EMeepleType.Follower);
+                Assert.Equal(vSupply, m_Player.MeeplesLeft[EMeepleType.Follower]);
+                Assert.Equal(vRoadTile.Position, m_Board.m_Dragon.MeepleSlot.TileDataRef.Position);
+                Assert.False(m_Board.GetAvailableDragonMoves().HasFlag(EDirectionFlag.Right));
+
+                // Nor onto the fairy's tile.
+                TileData vFairyTile = m_Board.RemainingTiles.First(t => t.GameVersion == EGameVersion.Classic && t.m_Name == "U" && t != vRoadTile);
+                m_Board.HypotheticalSetCurrentTilePos(vFairyTile, new BoardPosition(40, 1));
+                Tile.PlaceTile(vFairyTile, m_Board);
+                Assert.True(m_Board.GetAvailableDragonMoves().HasFlag(EDirectionFlag.Top));
+                Tile.PlaceMeeple(vFairyTile.m_MeepleSlot.Find(s => s.MeepleSlotType == EMeepleSlotType.Road), new MeepleData(m_Player, EMeepleType.Fairy, null), m_Board);
+                Assert.Equal(EDirectionFlag.None, m_Board.GetAvailableDragonMoves());
             }
         }
         finally

@@ -66,7 +66,7 @@ public static class ServerHost
         return true;
     }
 
-    /// <summary>Logs in from the main menu's online button and waits until the lobby is entered.</summary>
+    /// <summary>Logs in from the main menu's online button, which opens the public game list, and waits until the lobby is entered.</summary>
     public static bool EnterLobby(GameHost aGame, string aLogin, string aPassword)
     {
         Until(aGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);

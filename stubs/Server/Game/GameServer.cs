@@ -81,7 +81,7 @@ namespace Server.Game
                 {
                     foreach (ServerGame vGame in new List<ServerGame>(s_Games.Values))
                     {
-                        if (vGame.Status == GameStatus.RUNNING && vGame.Configuration.timeout > 0 && (vGame.Remaining[vGame.ActivePlayer] -= 1000) <= 0)
+                        if (vGame.Status == GameStatus.ONGOING && vGame.Configuration.timeout > 0 && (vGame.Remaining[vGame.ActivePlayer] -= 1000) <= 0)
                         {
                             vGame.Remaining[vGame.ActivePlayer] = 0;
                             ToGame(vGame, new PlayerTimeoutRequest { game_id = vGame.Id, player_id = vGame.ActivePlayer });
@@ -281,7 +281,7 @@ namespace Server.Game
                     Commit(aSession, aRequest, vGame, vSeat);
                     break;
                 case K.GameOver:
-                    if (vSeat != null && vGame.Status == GameStatus.RUNNING)
+                    if (vSeat != null && vGame.Status == GameStatus.ONGOING)
                     {
                         vGame.Data = aRequest.data;
                         End(vGame, GameStatus.ENDED);
@@ -461,7 +461,7 @@ namespace Server.Game
         /// </summary>
         private static void Commit(GameSession aSession, ClientRequest aRequest, ServerGame aGame, Player aSeat)
         {
-            if (aSeat == null || aGame.Status != GameStatus.RUNNING)
+            if (aSeat == null || aGame.Status != GameStatus.ONGOING)
             {
                 aSession.Send(new ErrorRequest { code = aSeat == null ? ErrorCode.UNKNOW_GAME : ErrorCode.WRONG_STATE, game_id = aRequest.game_id });
                 return;
@@ -476,6 +476,7 @@ namespace Server.Game
             if (aRequest.ids.Count > 0)
             {
                 aGame.ActivePlayer = aRequest.ids[0];
+                aGame.NextPlayers = aRequest.ids;
             }
             aSession.Send(new ActionCommitedRequest { game_id = aGame.Id, turn_index = aGame.TurnIndex });
             Player vNext = aGame.Players.Find(p => p.id == aGame.ActivePlayer);
@@ -488,7 +489,7 @@ namespace Server.Game
         /// <summary>A player gives up; a match left with one player in it is over.</summary>
         private static void Forfeit(ServerGame aGame, int aPlayerId)
         {
-            if (aGame.Forfeiters.Contains(aPlayerId) || aGame.Status > GameStatus.RUNNING)
+            if (aGame.Forfeiters.Contains(aPlayerId) || aGame.Status > GameStatus.ONGOING)
             {
                 return;
             }
@@ -508,13 +509,12 @@ namespace Server.Game
             }
         }
 
-        /// <summary>Game over: every player has played one more game and has the outcome to see.</summary>
+        /// <summary>Game over: every player has played one more game (and still has the outcome to see).</summary>
         private static void End(ServerGame aGame, GameStatus aStatus)
         {
             aGame.Status = aStatus;
             foreach (Player vPlayer in aGame.Players)
             {
-                aGame.OutcomeNotSeen.Add(vPlayer.id);
                 Account vAccount = Accounts.Find(vPlayer.w_w_w_id);
                 if (vAccount != null)
                 {

@@ -17,7 +17,10 @@ namespace Server.Game
         public byte[] Data;
         /// <summary>Answers to an invitation by local id; null for a public game.</summary>
         public Dictionary<int, bool> Answers;
+        /// <summary>Players who have not seen how the match ended: all of them from its start.</summary>
         public readonly List<int> OutcomeNotSeen = new List<int>();
+        /// <summary>The turn order the last commit gave, the active player first.</summary>
+        public List<int> NextPlayers = new List<int>();
         public readonly List<int> Forfeiters = new List<int>();
         /// <summary>Milliseconds left by local id.</summary>
         public readonly Dictionary<int, long> Remaining = new Dictionary<int, long>();
@@ -41,14 +44,15 @@ namespace Server.Game
             return vSeat;
         }
 
-        /// <summary>Starts the match: the first player has the turn and every clock is full.</summary>
+        /// <summary>Starts the match (ongoing): the first player has the turn and every clock is full.</summary>
         public void Start()
         {
-            Status = GameStatus.RUNNING;
+            Status = GameStatus.ONGOING;
             ActivePlayer = Configuration.first_player > 0 ? Configuration.first_player : 1;
             foreach (Player vPlayer in Players)
             {
                 Remaining[vPlayer.id] = Configuration.timeout * 1000L;
+                OutcomeNotSeen.Add(vPlayer.id);
             }
         }
 
@@ -66,7 +70,7 @@ namespace Server.Game
             {
                 long vLeft;
                 Remaining.TryGetValue(vPlayer.id, out vLeft);
-                vClocks.Add(new StatusReport.PlayerClock { player_id = vPlayer.id, clock = new GameClock { armed = Status == GameStatus.RUNNING && vPlayer.id == ActivePlayer, remaining = vLeft, duration = Configuration.timeout * 1000L } });
+                vClocks.Add(new StatusReport.PlayerClock { player_id = vPlayer.id, clock = new GameClock { armed = Status == GameStatus.ONGOING && vPlayer.id == ActivePlayer, remaining = vLeft, duration = Configuration.timeout * 1000L } });
             }
             return vClocks;
         }
@@ -76,6 +80,7 @@ namespace Server.Game
             StatusReport vReport = new StatusReport { game_id = Id, configuration = Configuration, status = Status, active_player = ActivePlayer, turn_index = TurnIndex, data = Data, game_created_at = CreatedAt };
             vReport.players.AddRange(Players);
             vReport.outcome_not_seen.AddRange(OutcomeNotSeen);
+            vReport.next_player_ids.AddRange(NextPlayers);
             vReport.forfeiters.AddRange(Forfeiters);
             vReport.clock.AddRange(Clocks());
             if (Answers != null)
