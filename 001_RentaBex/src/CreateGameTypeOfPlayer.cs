@@ -4,7 +4,7 @@ using allalor.screenmanager;
 
 /// <summary>
 /// Popup of the game creation that chooses who takes a seat: a human, an AI level or (online) a
-/// friend. The choice comes back as a new AsmodeePlayer.
+/// friend. The choice comes back as a new player (a friend as the game's own player class).
 /// </summary>
 public class CreateGameTypeOfPlayer : BaseScreen
 {
@@ -74,7 +74,13 @@ public class CreateGameTypeOfPlayer : BaseScreen
         {
             return;
         }
-        Answer(new AsmodeePlayer(aFriend));
+        Answer(new CarcPlayer(aFriend));
+    }
+
+    /// <summary> Online: the friend at aIndex of the friend list takes the seat. </summary>
+    public void OnFriendClick(int aIndex)
+    {
+        OnFriendSelected(MonoSingleton<AsmodeeManager2>.Instance.OnlineFriendDirectory.Friends[aIndex].DOWPlayer);
     }
 
     public void OnCancelClick()

@@ -60,11 +60,20 @@ public class MeepleSlot : MonoBehaviour
         set { m_TileRef = value; }
     }
 
-    /// <summary> The meeple standing on this slot, or null. </summary>
+    /// <summary>
+    /// The meeple standing on this slot, or null. The AI's copies of the board share the slots of
+    /// the game's tiles: the meeples it tries out while it evaluates its actions are left off them.
+    /// </summary>
     public MeepleData MeepleData
     {
         get { return m_MeepleData; }
-        set { m_MeepleData = value; }
+        set
+        {
+            if (MonoSingleton<GameManager>.Instance.Game == null || MonoSingleton<GameManager>.Instance.Game.IsMainThread)
+            {
+                m_MeepleData = value;
+            }
+        }
     }
 
     public bool AcceptMeepleType(EMeepleType aMeepleType)

@@ -49,9 +49,9 @@ public class AITests
     }
 
     /// <summary>
-    /// Each level loads its own graph, scores its actions with it and plays a legal one: the tile in
-    /// hand, turned as chosen, matches every neighbour; the tile goes where chosen, and the meeple
-    /// too unless its region closed at once.
+    /// Each level loads its own graph, scores its actions with it (leaving the game's tiles as they
+    /// were) and plays a legal one: the tile in hand, turned as chosen, matches every neighbour; the
+    /// tile goes where chosen, and the meeple too unless its region closed at once.
     /// </summary>
     [Fact]
     public void EachAILevelPlaysALegalActionScoredByItsGraph()
@@ -66,6 +66,8 @@ public class AITests
                 AIPossibleAction vAction = vAgent.AIAction;
                 Assert.Equal(vAgent.AILevel.ToString(), vGame.AICanvas.name);
                 Assert.True(vAction.GetScore() > float.MinValue);
+                // The meeples it tried out on the board's copies are not left on the tile in hand.
+                Assert.All(vGame.Board.CurrentTile.m_TileData.m_MeepleSlot, s => Assert.Null(s.MeepleData));
                 TileData vTile = vGame.Board.CurrentTile.m_TileData.CreateCopy();
                 Assert.Equal(vTile.m_Key, vAction.TileKey);
                 vTile.Position = vAction.Position;

@@ -8,8 +8,8 @@ public class ExpansionGameTests
     /// <summary>
     /// For each expansion in turn: the store reports its product installed, the game grants it on
     /// focus, it is switched on in the expansion selection, and two AI players play every tile of
-    /// the game to its end and a winner (winter replaces the base game; the gingerbread man moves
-    /// between castles).
+    /// the game to its end and a winner (winter replaces the base game; the dragon moves in its
+    /// phases; the gingerbread man moves between castles).
     /// </summary>
     [Fact]
     public void OwnedExpansionsPlayAnAIGameToItsEnd()
@@ -20,6 +20,7 @@ public class ExpansionGameTests
             (new[] { EGameVersion.Abbot }, 80),
             (new[] { EGameVersion.InnsAndCathedrals }, 90),
             (new[] { EGameVersion.TradersAndBuilders }, 96),
+            (new[] { EGameVersion.PrincessAndDragon }, 102),
             (new[] { EGameVersion.Winter }, 72),
             (new[] { EGameVersion.Gingerbread }, 78),
         };

@@ -1,19 +1,9 @@
-extern alias server;
 using System.Collections.Generic;
 using RentaBex.PlayReal.Plugin.Network;
 using Xunit;
 
 public class OnlineFriendsTests
 {
-    private static ServerConnection Connect(string aLogin)
-    {
-        server::Server.Account vAccount = ServerHost.Account(aLogin);
-        ServerConnection vClient = new ServerConnection(AsmodeeManager2.Instance.NetworkParameters);
-        vClient.AsyncConnectedEvent += r => vClient.EnterLobbyRequest();
-        vClient.Connect(() => vClient.AuthenticateUserByToken(aLogin, server::Server.Accounts.IssueAccessToken(vAccount.Id), 0, null), null);
-        return vClient;
-    }
-
     /// <summary>The rows of the lobby tab of the matchmaking screen.</summary>
     private static List<PlayerInfoElement> Rows()
     {
@@ -29,7 +19,7 @@ public class OnlineFriendsTests
         {
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
             vGame.Run("call GameListScreen.OnChatClick");
-            ServerConnection vFriendClient = Connect(vFriend), vPestClient = Connect(vPest);
+            ServerConnection vFriendClient = ServerHost.Connect(vFriend), vPestClient = ServerHost.Connect(vPest);
             Assert.True(ServerHost.Until(vGame, () => { vFriendClient.Update(); vPestClient.Update(); return Rows().Exists(r => r.Player.Name == vFriend) && Rows().Exists(r => r.Player.Name == vPest); }));
 
             vGame.Run("call MatchmakingLobbyScreen.OnAllPlayerListClick");

@@ -1,4 +1,3 @@
-extern alias server;
 using System.Collections.Generic;
 using com.zenmerix.async;
 using RentaBex.PlayReal.Plugin.Network;
@@ -24,10 +23,7 @@ public class OnlineInvitationTests
         {
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
             List<string> vAnswers = new List<string>();
-            ServerConnection vClient = new ServerConnection(AsmodeeManager2.Instance.NetworkParameters);
-            vClient.AsyncConnectedEvent += r => vClient.EnterLobbyRequest();
-            vClient.InvitationAnsweredEvent += r => vAnswers.Add(r.accept + "");
-            vClient.Connect(() => vClient.AuthenticateUserByToken(vFriend, server::Server.Accounts.IssueAccessToken(ServerHost.Account(vFriend).Id), 0, null), null);
+            ServerConnection vClient = ServerHost.Connect(vFriend, c => c.InvitationAnsweredEvent += r => vAnswers.Add(r.accept + ""));
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby.Players.Exists(p => p.Name == vFriend); }));
 
             Invite(vClient, ServerHost.Account(vMe).Id);
@@ -42,6 +38,37 @@ public class OnlineInvitationTests
             vGame.Run("call InvitePopup.OnOkClick");
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vAnswers.Count == 2 && AsmodeeManager2.Instance.IsInPrivateRoom; }));
             Assert.Equal("True", vAnswers[1]);
+            vClient.Disconnect(true);
+        }
+    }
+
+    /// <summary>
+    /// The program invites a friend to a private game of two: the friend is chosen for the second
+    /// seat, the invitation reaches the friend, and the match starts once the friend accepts.
+    /// </summary>
+    [Fact]
+    public void AFriendInvitedFromTheProgramAcceptsAndTheMatchStarts()
+    {
+        ServerHost.Start();
+        string vMe = ServerHost.NewAccount("secret1"), vFriend = ServerHost.NewAccount("secret2");
+        using (GameHost vGame = GameHost.Start())
+        {
+            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
+            List<GameCreatedRequest> vInvitations = new List<GameCreatedRequest>();
+            ServerConnection vClient = ServerHost.Connect(vFriend, c => c.GameCreatedEvent += vInvitations.Add);
+            AsmodeeManager2.Instance.OnlineFriendDirectory.AddFriend(ServerHost.Account(vFriend).Id);
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return AsmodeeManager2.Instance.OnlineFriendDirectory.Friends.Count == 1; }));
+
+            foreach (string vCommand in new[] { "call GameListScreen.OnCreateGameClick", "call CreateGamePopup.OnPrivateClick", "call PlayerSelectionScreen/m_PlayerSelection/m_PlayerScriptActive/1.OnChangePlayerClick", "call CreateGameTypeOfPlayerPopup.OnFriendClick 0", "call PlayerSelectionScreen.OnNextClick", "call ExpansionSelectionScreen.OnNextClick", "call GameplayOptionsScreen.OnNextClick", "call GameOverviewScreen.OnGoClick" })
+            {
+                vGame.Run(vCommand);
+            }
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vInvitations.Count == 1; }));
+            Assert.True(vInvitations[0].invited_by > 0);
+            vClient.AcceptInvitation(vInvitations[0].game_id);
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: CountdownPopup"); }));
+            vGame.Run("call CountdownPopup.OnTimerCompleted");
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return MonoSingleton<GameManager>.Instance.Game != null && MonoSingleton<GameManager>.Instance.Game.GameStarted && MonoSingleton<GameManager>.Instance.GameInfo.MyTurn; }));
             vClient.Disconnect(true);
         }
     }

@@ -1,4 +1,3 @@
-extern alias server;
 using System.Collections.Generic;
 using com.zenmerix.async;
 using RentaBex.PlayReal.Plugin.Network;
@@ -6,17 +5,6 @@ using Xunit;
 
 public class OnlineLobbyTests
 {
-    /// <summary>A second player, through the program's own client.</summary>
-    private static ServerConnection Connect(string aLogin, List<string> aChat)
-    {
-        server::Server.Account vAccount = ServerHost.Account(aLogin);
-        ServerConnection vClient = new ServerConnection(AsmodeeManager2.Instance.NetworkParameters);
-        vClient.AsyncConnectedEvent += r => vClient.EnterLobbyRequest();
-        vClient.ClientChatEvent += r => aChat.Add(r.sender.name + ": " + r.text);
-        vClient.Connect(() => vClient.AuthenticateUserByToken(aLogin, server::Server.Accounts.IssueAccessToken(vAccount.Id), 0, null), null);
-        return vClient;
-    }
-
     [Fact]
     public void LogInListsBothPlayersInTheLobbyAndChatGoesBothWays()
     {
@@ -27,7 +15,7 @@ public class OnlineLobbyTests
             List<string> vOtherChat = new List<string>();
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
 
-            ServerConnection vClient = Connect(vOther, vOtherChat);
+            ServerConnection vClient = ServerHost.Connect(vOther, c => c.ClientChatEvent += r => vOtherChat.Add(r.sender.name + ": " + r.text));
             OnlineLobby vLobby = AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby;
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vLobby.Players.Exists(p => p.Name == vOther) && vLobby.Players.Exists(p => p.Name == vMe); }));
 

@@ -1,4 +1,3 @@
-extern alias server;
 using System.Collections.Generic;
 using com.zenmerix.async;
 using RentaBex.PlayReal.Plugin.Network;
@@ -13,11 +12,7 @@ public class OnlineMatchTests
     private static ServerConnection JoinMatch(GameHost aGame, string aOther, List<ActionRequiredRequest> aTurns)
     {
         List<GameDetails> vGames = null;
-        ServerConnection vClient = new ServerConnection(AsmodeeManager2.Instance.NetworkParameters);
-        vClient.AsyncConnectedEvent += r => vClient.EnterLobbyRequest();
-        vClient.LobbyGameListEvent += l => vGames = l.games;
-        vClient.ActionRequiredEvent += aTurns.Add;
-        vClient.Connect(() => vClient.AuthenticateUserByToken(aOther, server::Server.Accounts.IssueAccessToken(ServerHost.Account(aOther).Id), 0, null), null);
+        ServerConnection vClient = ServerHost.Connect(aOther, c => { c.LobbyGameListEvent += l => vGames = l.games; c.ActionRequiredEvent += aTurns.Add; });
         OnlinePublicGameTests.CreatePublicGame(aGame);
         Assert.True(ServerHost.Until(aGame, () => { vClient.Update(); return vGames != null && vGames.Count == 1; }));
         vClient.LobbyJoinGameRequest(vGames[0].game_id, null, null);

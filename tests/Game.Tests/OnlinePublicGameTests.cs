@@ -1,4 +1,3 @@
-extern alias server;
 using System.Collections.Generic;
 using com.zenmerix.async;
 using RentaBex.PlayReal.Plugin.Network;
@@ -23,10 +22,7 @@ public class OnlinePublicGameTests
         {
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
             List<GameDetails> vGames = null;
-            ServerConnection vClient = new ServerConnection(AsmodeeManager2.Instance.NetworkParameters);
-            vClient.AsyncConnectedEvent += r => vClient.EnterLobbyRequest();
-            vClient.LobbyGameListEvent += l => vGames = l.games;
-            vClient.Connect(() => vClient.AuthenticateUserByToken(vOther, server::Server.Accounts.IssueAccessToken(ServerHost.Account(vOther).Id), 0, null), null);
+            ServerConnection vClient = ServerHost.Connect(vOther, c => c.LobbyGameListEvent += l => vGames = l.games);
 
             vGame.Run("call GameListScreen.OnFilterClick");
             vGame.Run("call GameFilterScreen.OnMaxPlayerClick");

@@ -50,6 +50,19 @@ public static class ServerHost
         return server::Server.Accounts.FindByLogin(aLogin);
     }
 
+    /// <summary>
+    /// Another player, through the program's own client: aEvents subscribes to what it hears, then
+    /// it logs in with a token of the account and enters the lobby.
+    /// </summary>
+    public static RentaBex.PlayReal.Plugin.Network.ServerConnection Connect(string aLogin, Action<RentaBex.PlayReal.Plugin.Network.ServerConnection> aEvents = null)
+    {
+        RentaBex.PlayReal.Plugin.Network.ServerConnection vClient = new RentaBex.PlayReal.Plugin.Network.ServerConnection(AsmodeeManager2.Instance.NetworkParameters);
+        vClient.AsyncConnectedEvent += r => vClient.EnterLobbyRequest();
+        aEvents?.Invoke(vClient);
+        vClient.Connect(() => vClient.AuthenticateUserByToken(aLogin, server::Server.Accounts.IssueAccessToken(Account(aLogin).Id), 0, null), null);
+        return vClient;
+    }
+
     /// <summary>Runs the program until the condition holds or the real time is up; false if it never held.</summary>
     public static bool Until(GameHost aGame, Func<bool> aCondition, double aSeconds = 15)
     {
