@@ -105,10 +105,25 @@ public class CarcGameState : GameState
         return m_IsStarted && base.ExecuteNextEvent();
     }
 
-    /// <summary> Loads at once the game this log describes (online rejoin). </summary>
+    /// <summary> Loads at once the game this log describes (online rejoin); a player still in the room goes into the game. </summary>
     public void LoadGameNow()
     {
+        if (!MonoSingleton<AsmodeeManager2>.Instance.IsInOnlineGame && MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails != null)
+        {
+            MonoSingleton<AsmodeeManager2>.Instance.SwitchToInGame(MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails);
+        }
         MonoSingleton<GenericEventManager>.Instance.Dispatch(EGlobalEvent.OnLoadGameNow);
+    }
+
+    /// <summary> The first state that brings the start of the game (a player who joined) brings its setup too. </summary>
+    public override void ReceiveMessage(RentaBex.PlayReal.Allalor.Domain.Message.Message aMessage)
+    {
+        bool lHadStart = GetStartGameEvent() != null;
+        base.ReceiveMessage(aMessage);
+        if (!lHadStart && GetStartGameEvent() != null)
+        {
+            GameInfo.UpdateData();
+        }
     }
 
     #endregion

@@ -33,10 +33,10 @@ public class OnlinePublicGameRoom : OnlineBaseGameRoom
         DispatchPlayerJoined(request.game.GetPlayerByWWWId(request.joining_player));
     }
 
-    /// <summary> The local player is never announced to itself. </summary>
+    /// <summary> The local player too: its own join is what opens the room's screen. </summary>
     private static void DispatchPlayerJoined(Player aPlayer)
     {
-        if (aPlayer == null || aPlayer.w_w_w_id == MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer.w_w_w_id)
+        if (aPlayer == null)
             return;
 
         MonoSingleton<GenericEventManager>.Instance.DispatchAsync(EGlobalEvent.OnPlayerJoinedLobby, aPlayer);

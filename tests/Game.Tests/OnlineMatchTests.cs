@@ -103,4 +103,43 @@ public class OnlineMatchTests
             vClient.Disconnect(true);
         }
     }
+    /// <summary>
+    /// Two programs play a public match: the second joins it from its game list, and their turns
+    /// alternate, each program showing the other's tile when its own turn comes.
+    /// </summary>
+    [Fact]
+    public void TwoProgramsTakeTheirTurnsInTurn()
+    {
+        ServerHost.Start();
+        string vMe = ServerHost.NewAccount("secret1"), vOther = ServerHost.NewAccount("secret2");
+        using (GameHost vGame = GameHost.Start())
+        using (SecondProgram vSecond = new SecondProgram())
+        {
+            vSecond.Run("click GenericPopup/Btn_Cancel");
+            vSecond.Run("click GenericPopup/Btn_Confirm");
+            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
+            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call MainMenuScreen.OnOnlineClick").StartsWith("called") && vSecond.Screens.Contains("LoginPopup")));
+            vSecond.Run("set LoginPopup/Input_UserName " + vOther);
+            vSecond.Run("set LoginPopup/Input_Password secret2");
+            vSecond.Run("call LoginPopup.OnOkClick");
+            OnlinePublicGameTests.CreatePublicGame(vGame);
+            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call GameListScreen/m_GameList/0.OnJoinClick").StartsWith("called")));
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: CountdownPopup") && vSecond.Screens.StartsWith("screens: CountdownPopup"); }));
+            vGame.Run("call CountdownPopup.OnTimerCompleted");
+            vSecond.Run("call CountdownPopup.OnTimerCompleted");
+
+            CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && MonoSingleton<GameManager>.Instance.Game.GameFlow.GetGameState() == GAMEFLOW_STATE.PLACETILE; }));
+            PlayTurn(vGame);
+            Assert.True(ServerHost.Until(vGame, () => !vInfo.MyTurn && vInfo.CurrentPlayer.Name == vOther));
+            Board vBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+            BoardPosition vSpot = vBoard.GetNextTileAvailableConnections()[0].m_Pos;
+            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("tap Spot " + vSpot.x + "," + vSpot.y).StartsWith("tapped")));
+            vSecond.Run("call HUDScreen.OnConfirmClick");
+            vSecond.Run("call HUDScreen.OnConfirmClick");
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && vBoard.TileGrid.ContainsKey(vSpot); }));
+            Assert.Equal(3, vBoard.PlayedTiles.Count);
+            Assert.Equal(vMe, vInfo.CurrentPlayer.Name);
+        }
+    }
 }

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>
+/// The program started a second time, in a process of its own (the host, with a data folder of
+/// its own), driven by the host's commands on its standard input.
+/// </summary>
+public sealed class SecondProgram : IDisposable
+{
+    private readonly Process m_Process;
+    private readonly List<string> m_Lines = new List<string>();
+
+    public SecondProgram()
+    {
+        ProcessStartInfo vStart = new ProcessStartInfo("dotnet", Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../Host/bin/Debug/net10.0/Host.dll")))
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false,
+        };
+        vStart.Environment["GAME_DATA_PATH"] = Directory.CreateTempSubdirectory("game-test").FullName;
+        m_Process = Process.Start(vStart);
+        m_Process.OutputDataReceived += (s, e) => { lock (m_Lines) { if (e.Data != null) m_Lines.Add(e.Data); } };
+        m_Process.BeginOutputReadLine();
+        Run("screens");
+    }
+
+    /// <summary> Runs one command and returns its answer: the line that starts with its verb's past tense, or an error. </summary>
+    public string Run(string aCommand)
+    {
+        int vFrom;
+        lock (m_Lines)
+        {
+            vFrom = m_Lines.Count;
+        }
+        m_Process.StandardInput.WriteLine(aCommand);
+        m_Process.StandardInput.WriteLine("screens");
+        m_Process.StandardInput.Flush();
+        Stopwatch vClock = Stopwatch.StartNew();
+        while (vClock.Elapsed.TotalSeconds < 60)
+        {
+            lock (m_Lines)
+            {
+                int vScreens = m_Lines.FindIndex(vFrom, l => l.StartsWith("screens: "));
+                if (vScreens >= 0)
+                {
+                    string vAnswer = m_Lines.GetRange(vFrom, vScreens - vFrom).FindLast(l => l.StartsWith("error") || l.Split(' ')[0].EndsWith("ed"));
+                    Screens = m_Lines[vScreens];
+                    return vAnswer ?? string.Empty;
+                }
+            }
+            System.Threading.Thread.Sleep(10);
+        }
+        throw new TimeoutException(aCommand);
+    }
+
+    /// <summary> The screens after the last command. </summary>
+    public string Screens { get; private set; }
+
+    public void Dispose()
+    {
+        if (!m_Process.HasExited)
+        {
+            m_Process.StandardInput.WriteLine("quit");
+            m_Process.StandardInput.Flush();
+            if (!m_Process.WaitForExit(10000))
+            {
+                m_Process.Kill();
+            }
+        }
+        m_Process.Dispose();
+    }
+}
