@@ -112,7 +112,15 @@ public class CarcGameState : GameState
         {
             MonoSingleton<AsmodeeManager2>.Instance.SwitchToInGame(MonoSingleton<AsmodeeManager2>.Instance.CurrentGameDetails);
         }
-        MonoSingleton<GenericEventManager>.Instance.Dispatch(EGlobalEvent.OnLoadGameNow);
+        // The room's screen counts down before it loads; without it (an accepted invitation) the game loads at once.
+        if (MonoSingleton<allalor.screenmanager.ScreenManager>.Instance.ScreenExist(EScreen.MatchmakingLobbyScreen))
+        {
+            MonoSingleton<GenericEventManager>.Instance.Dispatch(EGlobalEvent.OnLoadGameNow);
+        }
+        else
+        {
+            MonoSingleton<GameManager>.Instance.LoadGame();
+        }
     }
 
     /// <summary> The first state that brings the start of the game (a player who joined) brings its setup too. </summary>

@@ -43,8 +43,9 @@ public class OnlineInvitationTests
     }
 
     /// <summary>
-    /// The program invites a friend to a private game of two: the friend is chosen for the second
-    /// seat, the invitation reaches the friend, and the match starts once the friend accepts.
+    /// The program invites a friend, who runs the program too, to a private game of two: the friend
+    /// is chosen for the second seat, accepts in the invitation popup and goes into the game, where
+    /// the host's turn begins.
     /// </summary>
     [Fact]
     public void AFriendInvitedFromTheProgramAcceptsAndTheMatchStarts()
@@ -52,24 +53,28 @@ public class OnlineInvitationTests
         ServerHost.Start();
         string vMe = ServerHost.NewAccount("secret1"), vFriend = ServerHost.NewAccount("secret2");
         using (GameHost vGame = GameHost.Start())
+        using (SecondProgram vSecond = new SecondProgram())
         {
+            vSecond.Run("click GenericPopup/Btn_Cancel");
+            vSecond.Run("click GenericPopup/Btn_Confirm");
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
-            List<GameCreatedRequest> vInvitations = new List<GameCreatedRequest>();
-            ServerConnection vClient = ServerHost.Connect(vFriend, c => c.GameCreatedEvent += vInvitations.Add);
+            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call MainMenuScreen.OnOnlineClick").StartsWith("called") && vSecond.Screens.Contains("LoginPopup")));
+            vSecond.Run("set LoginPopup/Input_UserName " + vFriend);
+            vSecond.Run("set LoginPopup/Input_Password secret2");
+            vSecond.Run("call LoginPopup.OnOkClick");
             AsmodeeManager2.Instance.OnlineFriendDirectory.AddFriend(ServerHost.Account(vFriend).Id);
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return AsmodeeManager2.Instance.OnlineFriendDirectory.Friends.Count == 1; }));
+            Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.OnlineFriendDirectory.Friends.Count == 1));
 
             foreach (string vCommand in new[] { "call GameListScreen.OnCreateGameClick", "call CreateGamePopup.OnPrivateClick", "call PlayerSelectionScreen/m_PlayerSelection/m_PlayerScriptActive/1.OnChangePlayerClick", "call CreateGameTypeOfPlayerPopup.OnFriendClick 0", "call PlayerSelectionScreen.OnNextClick", "call ExpansionSelectionScreen.OnNextClick", "call GameplayOptionsScreen.OnNextClick", "call GameOverviewScreen.OnGoClick" })
             {
                 vGame.Run(vCommand);
             }
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vInvitations.Count == 1; }));
-            Assert.True(vInvitations[0].invited_by > 0);
-            vClient.AcceptInvitation(vInvitations[0].game_id);
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: CountdownPopup"); }));
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vSecond.Screens.StartsWith("screens: InvitePopup"); }));
+            vSecond.Run("call InvitePopup.OnOkClick");
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: CountdownPopup") && vSecond.Screens.StartsWith("screens: HUDScreen"); }));
             vGame.Run("call CountdownPopup.OnTimerCompleted");
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return MonoSingleton<GameManager>.Instance.Game != null && MonoSingleton<GameManager>.Instance.Game.GameStarted && MonoSingleton<GameManager>.Instance.GameInfo.MyTurn; }));
-            vClient.Disconnect(true);
+            Assert.True(ServerHost.Until(vGame, () => MonoSingleton<GameManager>.Instance.Game != null && MonoSingleton<GameManager>.Instance.Game.GameStarted && MonoSingleton<GameManager>.Instance.GameInfo.MyTurn));
+            Assert.Equal(2, MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Count);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Server.Game
         public Dictionary<int, bool> Answers;
         /// <summary>Players who have not seen how the match ended: all of them from its start.</summary>
         public readonly List<int> OutcomeNotSeen = new List<int>();
-        /// <summary>The turn order the last commit gave, the active player first.</summary>
+        /// <summary>The turn order the last commit gave, the active player first; the seats' order before one.</summary>
         public List<int> NextPlayers = new List<int>();
         public readonly List<int> Forfeiters = new List<int>();
         /// <summary>Milliseconds left by local id.</summary>
@@ -80,7 +80,7 @@ namespace Server.Game
             StatusReport vReport = new StatusReport { game_id = Id, configuration = Configuration, status = Status, active_player = ActivePlayer, turn_index = TurnIndex, data = Data, game_created_at = CreatedAt };
             vReport.players.AddRange(Players);
             vReport.outcome_not_seen.AddRange(OutcomeNotSeen);
-            vReport.next_player_ids.AddRange(NextPlayers);
+            vReport.next_player_ids.AddRange(NextPlayers.Count > 0 ? NextPlayers : Players.ConvertAll(p => p.id));
             vReport.forfeiters.AddRange(Forfeiters);
             vReport.clock.AddRange(Clocks());
             if (Answers != null)
