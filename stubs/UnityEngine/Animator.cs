@@ -78,6 +78,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The clips the controller starts with end on the next frame.</summary>
+        internal void PlayStartClips()
+        {
+            foreach (AnimatorClipEvent e in m_ClipEvents)
+            {
+                if (e.OnStart)
+                {
+                    global::LeanTween.delayedCall(0f, () => { if (isActiveAndEnabled) SendClipEvent(e.Message); });
+                }
+            }
+        }
+
         private void SendClipEvent(string message)
         {
             gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver);

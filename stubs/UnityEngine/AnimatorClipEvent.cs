@@ -12,5 +12,7 @@ namespace UnityEngine
         public string Message;
         /// <summary>The event comes a frame later, after the code that set the parameter has gone on.</summary>
         public bool NextFrame;
+        /// <summary>With no parameter: the clip the controller starts with, which plays when the animator is added to a shown object.</summary>
+        public bool OnStart;
     }
 }

@@ -90,6 +90,10 @@ namespace UnityEngine
                 {
                     Awaken(mb);
                 }
+                if (c is Animator && go.activeInHierarchy)
+                {
+                    ((Animator)c).PlayStartClips();
+                }
             }
             return c;
         }

@@ -71,8 +71,7 @@ public class OnlineInvitationTests
             }
             Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vSecond.Screens.StartsWith("screens: InvitePopup"); }));
             vSecond.Run("call InvitePopup.OnOkClick");
-            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: CountdownPopup") && vSecond.Screens.StartsWith("screens: HUDScreen"); }));
-            vGame.Run("call CountdownPopup.OnTimerCompleted");
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: HUDScreen") && vSecond.Screens.StartsWith("screens: HUDScreen"); }));
             Assert.True(ServerHost.Until(vGame, () => MonoSingleton<GameManager>.Instance.Game != null && MonoSingleton<GameManager>.Instance.Game.GameStarted && MonoSingleton<GameManager>.Instance.GameInfo.MyTurn));
             Assert.Equal(2, MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Count);
         }

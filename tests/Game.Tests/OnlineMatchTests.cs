@@ -16,8 +16,6 @@ public class OnlineMatchTests
         OnlinePublicGameTests.CreatePublicGame(aGame);
         Assert.True(ServerHost.Until(aGame, () => { vClient.Update(); return vGames != null && vGames.Count == 1; }));
         vClient.LobbyJoinGameRequest(vGames[0].game_id, null, null);
-        Assert.True(ServerHost.Until(aGame, () => { vClient.Update(); return aGame.Run("screens").StartsWith("screens: CountdownPopup"); }));
-        aGame.Run("call CountdownPopup.OnTimerCompleted");
         return vClient;
     }
 
@@ -124,9 +122,7 @@ public class OnlineMatchTests
             vSecond.Run("call LoginPopup.OnOkClick");
             OnlinePublicGameTests.CreatePublicGame(vGame);
             Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call GameListScreen/m_GameList/0.OnJoinClick").StartsWith("called")));
-            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: CountdownPopup") && vSecond.Screens.StartsWith("screens: CountdownPopup"); }));
-            vGame.Run("call CountdownPopup.OnTimerCompleted");
-            vSecond.Run("call CountdownPopup.OnTimerCompleted");
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: HUDScreen") && vSecond.Screens.StartsWith("screens: HUDScreen"); }));
 
             CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
             Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && MonoSingleton<GameManager>.Instance.Game.GameFlow.GetGameState() == GAMEFLOW_STATE.PLACETILE; }));

@@ -38,9 +38,7 @@ public class OnlinePublicGameTests
             CreatePublicGame(vGame);
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGames.Count == 1; }));
             vClient.LobbyJoinGameRequest(vGames[0].game_id, null, null);
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens").StartsWith("screens: CountdownPopup"); }));
-            vGame.Run("call CountdownPopup.OnTimerCompleted");
-            Assert.True(ServerHost.Until(vGame, () => vGame.Run("screens") == "screens: HUDScreen" && MonoSingleton<GameManager>.Instance.Game.GameStarted));
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vGame.Run("screens") == "screens: HUDScreen" && MonoSingleton<GameManager>.Instance.Game != null && MonoSingleton<GameManager>.Instance.Game.GameStarted; }));
             vClient.Disconnect(true);
         }
     }
