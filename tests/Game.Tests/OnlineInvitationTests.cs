@@ -55,13 +55,8 @@ public class OnlineInvitationTests
         using (GameHost vGame = GameHost.Start())
         using (SecondProgram vSecond = new SecondProgram())
         {
-            vSecond.Run("click GenericPopup/Btn_Cancel");
-            vSecond.Run("click GenericPopup/Btn_Confirm");
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
-            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call MainMenuScreen.OnOnlineClick").StartsWith("called") && vSecond.Screens.Contains("LoginPopup")));
-            vSecond.Run("set LoginPopup/Input_UserName " + vFriend);
-            vSecond.Run("set LoginPopup/Input_Password secret2");
-            vSecond.Run("call LoginPopup.OnOkClick");
+            Assert.True(vSecond.LogIn(vGame, vFriend, "secret2"));
             AsmodeeManager2.Instance.OnlineFriendDirectory.AddFriend(ServerHost.Account(vFriend).Id);
             Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.OnlineFriendDirectory.Friends.Count == 1));
 

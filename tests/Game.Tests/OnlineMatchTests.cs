@@ -101,6 +101,7 @@ public class OnlineMatchTests
             vClient.Disconnect(true);
         }
     }
+
     /// <summary>
     /// Two programs play a public match: the second joins it from its game list, and their turns
     /// alternate, each program showing the other's tile when its own turn comes.
@@ -113,13 +114,8 @@ public class OnlineMatchTests
         using (GameHost vGame = GameHost.Start())
         using (SecondProgram vSecond = new SecondProgram())
         {
-            vSecond.Run("click GenericPopup/Btn_Cancel");
-            vSecond.Run("click GenericPopup/Btn_Confirm");
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
-            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call MainMenuScreen.OnOnlineClick").StartsWith("called") && vSecond.Screens.Contains("LoginPopup")));
-            vSecond.Run("set LoginPopup/Input_UserName " + vOther);
-            vSecond.Run("set LoginPopup/Input_Password secret2");
-            vSecond.Run("call LoginPopup.OnOkClick");
+            Assert.True(vSecond.LogIn(vGame, vOther, "secret2"));
             OnlinePublicGameTests.CreatePublicGame(vGame);
             Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call GameListScreen/m_GameList/0.OnJoinClick").StartsWith("called")));
             Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: HUDScreen") && vSecond.Screens.StartsWith("screens: HUDScreen"); }));

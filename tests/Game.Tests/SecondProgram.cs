@@ -5,7 +5,8 @@ using System.IO;
 
 /// <summary>
 /// The program started a second time, in a process of its own (the host, with a data folder of
-/// its own), driven by the host's commands on its standard input.
+/// its own), driven by the host's commands on its standard input. A first start: its tutorial
+/// offer is declined, as GameHost does.
 /// </summary>
 public sealed class SecondProgram : IDisposable
 {
@@ -24,7 +25,24 @@ public sealed class SecondProgram : IDisposable
         m_Process = Process.Start(vStart);
         m_Process.OutputDataReceived += (s, e) => { lock (m_Lines) { if (e.Data != null) m_Lines.Add(e.Data); } };
         m_Process.BeginOutputReadLine();
-        Run("screens");
+        Run("click GenericPopup/Btn_Cancel");
+        Run("click GenericPopup/Btn_Confirm");
+    }
+
+    /// <summary>
+    /// Logs in from the main menu's online button once the connectivity check lets it, running
+    /// aGame's frames meanwhile; false if the login popup never came.
+    /// </summary>
+    public bool LogIn(GameHost aGame, string aLogin, string aPassword)
+    {
+        if (!ServerHost.Until(aGame, () => Run("call MainMenuScreen.OnOnlineClick").StartsWith("called") && Screens.Contains("LoginPopup")))
+        {
+            return false;
+        }
+        Run("set LoginPopup/Input_UserName " + aLogin);
+        Run("set LoginPopup/Input_Password " + aPassword);
+        Run("call LoginPopup.OnOkClick");
+        return true;
     }
 
     /// <summary> Runs one command and returns its answer: the line that starts with its verb's past tense, or an error. </summary>
