@@ -53,6 +53,8 @@ public class HostSession
             return;
         }
         string vArgs = vWords.Length > 1 ? vWords[1].Trim() : "";
+        // A typed command means the player is back at the program (after a page it opened, say).
+        Application.ReturnFocus();
         try
         {
             m_Out.WriteLine(Run(vWords[0], vArgs));
@@ -72,8 +74,10 @@ public class HostSession
             case "screens":
                 return "screens: " + string.Join(", ", ScreenNames());
             case "click":
-                Resolve<Button>(aArgs).onClick.Invoke();
-                return "clicked " + aArgs;
+                Button vButton = Resolve<Button>(aArgs);
+                bool vUsable = vButton.IsActive() && vButton.IsInteractable();
+                vButton.OnPointerClick(null);
+                return (vUsable ? "clicked " : "not active or not interactable: ") + aArgs;
             case "call":
                 return Call(aArgs);
             case "set":
@@ -86,6 +90,8 @@ public class HostSession
                 return Gui(aArgs);
             case "tap":
                 return Tap(aArgs);
+            case "taps":
+                return "taps: " + string.Join(" | ", Array.ConvertAll(Array.FindAll(UnityEngine.Object.FindObjectsOfType<allalor.carcassonne.input.ClickDetector>(), d => d.isActiveAndEnabled), d => d.name));
             case "wait":
                 EngineLoop.RunSeconds(float.Parse(aArgs, CultureInfo.InvariantCulture));
                 return "waited " + aArgs + " s";
@@ -269,13 +275,12 @@ public class HostSession
         {
             ((Slider)vTarget).value = float.Parse(vValue, CultureInfo.InvariantCulture);
         }
-        else if (vTarget is InputField)
+        else if (vTarget is TextInputField)
         {
-            ((InputField)vTarget).text = vValue;
-        }
-        else if (vTarget is TMPro.TMP_InputField)
-        {
-            ((TMPro.TMP_InputField)vTarget).text = vValue;
+            // Typed into the field, which is then left: its change and end-of-edit events run.
+            ((TextInputField)vTarget).ActivateInputField();
+            ((TextInputField)vTarget).text = vValue;
+            ((TextInputField)vTarget).DeactivateInputField();
         }
         else
         {

@@ -23,7 +23,12 @@ public class CheatTileSelectorScreen : BaseScreen
 
     private void Start()
     {
-        // The tile maps are built from data by the tile manager when a game loads.
+        // The tile maps are built from the tile data the program ships: by a game that has loaded,
+        // else here from the base game's set (a step that ends at once).
+        if (MonoSingleton<TileManager>.Instance._TileMaps.Count == 0)
+        {
+            StartCoroutine(MonoSingleton<TileManager>.Instance.LoadTileMapTilesInstances(EGameVersion.Classic));
+        }
         m_TileMaps.AddRange(MonoSingleton<TileManager>.Instance._TileMaps);
         // Only m_TileMaps[0] is used; the list must hold at least one map.
         for (int i = 0; i < m_TileMaps[0]._Tiles.Count; i++)

@@ -47,19 +47,6 @@ public class GenericPopup : BaseScreen
 
     public string Content { get; private set; }
 
-    protected override void Awake()
-    {
-        base.Awake();
-        if (Btn_Confirm != null)
-        {
-            Btn_Confirm.onClick.AddListener(OnConfirmClick);
-        }
-        if (Btn_Cancel != null)
-        {
-            Btn_Cancel.onClick.AddListener(OnCancelClick);
-        }
-    }
-
     public static GenericPopup Show(string content, ELocalizationSection aContentSection, EPopupButtons buttons, Action<EPopupResult> onClose)
     {
         return Show(content, string.Empty, aContentSection, null, aContentSection, buttons, onClose);

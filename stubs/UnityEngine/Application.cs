@@ -18,8 +18,10 @@ namespace UnityEngine
 
         private static string s_PersistentDataPath;
 
-        /// <summary>Forgets the data folder, so the next start reads GAME_DATA_PATH again.</summary>
-        internal static void ResetDataPath() { s_PersistentDataPath = null; }
+        private static bool s_Focused = true;
+
+        /// <summary>Forgets the data folder, so the next start reads GAME_DATA_PATH again; a new start has the focus.</summary>
+        internal static void ResetDataPath() { s_PersistentDataPath = null; s_Focused = true; }
 
         public static string productName { get { return "RentaBex"; } }
 
@@ -42,7 +44,7 @@ namespace UnityEngine
 
         public static bool isPlaying { get { return true; } }
 
-        public static bool isFocused { get { return true; } }
+        public static bool isFocused { get { return s_Focused; } }
 
         public static bool runInBackground { get; set; }
 
@@ -77,7 +79,28 @@ namespace UnityEngine
             }
         }
 
-        public static void OpenURL(string url) { Console.Out.WriteLine("OpenURL: " + url); }
+        /// <summary>Prints the URL; the page takes the player away, so the program loses the focus until ReturnFocus.</summary>
+        public static void OpenURL(string url)
+        {
+            Console.Out.WriteLine("OpenURL: " + url);
+            SetFocus(false);
+        }
+
+        /// <summary>The player comes back to the program (our own, for the host): it gets the focus again if it had lost it.</summary>
+        public static void ReturnFocus()
+        {
+            if (!s_Focused)
+            {
+                SetFocus(true);
+            }
+        }
+
+        private static void SetFocus(bool focus)
+        {
+            s_Focused = focus;
+            RaiseFocus(focus);
+            EngineLoop.SendApplicationEvent("OnApplicationFocus", focus);
+        }
 
         public static void Quit()
         {

@@ -58,12 +58,11 @@ public class AccountTests
     private static void Register(GameHost aGame, string aLogin)
     {
         aGame.Run("set RegisterPopup/m_InputName " + aLogin);
-        aGame.Run("call RegisterPopup.OnEndEditName " + aLogin);
-        aGame.Run("call RegisterPopup.OnEndEditMail " + aLogin + "@example.org");
+        aGame.Run("set RegisterPopup/m_InputMail " + aLogin + "@example.org");
         aGame.Run("set RegisterPopup/m_InputPassword " + PASSWORD);
-        aGame.Run("call RegisterPopup.OnEndEditPassword " + PASSWORD);
+        aGame.Run("set RegisterPopup/m_InputConfirmPassword " + PASSWORD + "x");
+        Assert.Equal("not active or not interactable: RegisterPopup/Btn_Confirm", aGame.Run("click RegisterPopup/Btn_Confirm"));
         aGame.Run("set RegisterPopup/m_InputConfirmPassword " + PASSWORD);
-        aGame.Run("call RegisterPopup.OnEndEditConfirmPassword " + PASSWORD);
-        aGame.Run("call RegisterPopup.OnOkClick");
+        Assert.Equal("clicked RegisterPopup/Btn_Confirm", aGame.Run("click RegisterPopup/Btn_Confirm"));
     }
 }

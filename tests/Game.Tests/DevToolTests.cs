@@ -62,16 +62,10 @@ public class DevToolTests
     }
 
     [Fact]
-    public void TheTileSelectorListsTheTilesOfTheGamesTileMap()
+    public void TheTileSelectorListsTheTilesOfTheBaseGameWithoutAGame()
     {
         using (GameHost vGame = GameHost.Start())
         {
-            vGame.Run("key LeftShift+A+C");
-            vGame.Run("gui Start AI Functional Test=E,E");
-            for (int i = 0; i < 20 && !vGame.Screens().Contains("HUDScreen"); i++)
-            {
-                vGame.Run("wait 0.5");
-            }
             vGame.Run("key LeftShift+A+O");
             CheatTests.Console(vGame, "CheatTileSelectorScreen.ShowLoginPopup()");
 

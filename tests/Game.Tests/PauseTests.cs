@@ -3,8 +3,8 @@ using Xunit;
 public class PauseTests
 {
     /// <summary>
-    /// The pause menu of a person's game: it pauses and resumes, keeps the sound volume, leaves to
-    /// the menu with a save to resume, and forfeits a second game without one.
+    /// The pause menu of a person's game: it pauses, shows the rules and comes back, resumes, keeps the
+    /// sound volume, leaves to the menu with a save to resume, and forfeits a second game without one.
     /// </summary>
     [Fact]
     public void ThePauseMenuResumesSetsTheVolumeLeavesAndForfeits()
@@ -16,6 +16,9 @@ public class PauseTests
             vGame.Run("call HUDScreen.GameMenu");
             Assert.Equal("screens: PauseScreen, HUDScreen", vGame.Screens());
             Assert.True(vManager.GamePaused);
+            vGame.Run("call PauseScreen.OnRulesBtnPressed");
+            vGame.Run("call RulesScreen.OnBackButtonTriggered");
+            Assert.Equal("screens: PauseScreen, HUDScreen", vGame.Screens());
             vGame.Run("set PauseScreen/SoundSlider 0.25");
             vGame.Run("call PauseScreen.OnSoundSliderValueUpdated");
             vGame.Run("call PauseScreen.OnResumeBtnPressed");

@@ -42,7 +42,6 @@ public class ShopTests
             {
                 vGame.Run("call ShopScreen.OnBuyClick");
                 ServerHost.Until(vGame, () => vPrinted.ToString().Contains("OpenURL"));
-                EngineLoop.SendApplicationEvent("OnApplicationFocus", true);
             }
             finally
             {
@@ -52,6 +51,27 @@ public class ShopTests
             Assert.False(IsOwned(EGameVersion.Abbot));
             vGame.Run("call ShopScreen.OnBackClick");
             Assert.StartsWith("screens: MainMenuScreen", vGame.Screens());
+        }
+    }
+
+    /// <summary>
+    /// The expansion info popup goes away when its rules or its buy button take its place.
+    /// </summary>
+    [Fact]
+    public void TheExpansionInfoPopupGivesWayToItsRulesAndToTheShop()
+    {
+        using (GameHost vGame = GameHost.Start())
+        {
+            const string RIVER_INFO = "call ExpansionSelectionScreen/m_ClassicExpansionParent/1.OnInfoClick true";
+            vGame.Run("call MainMenuScreen.OnLocalClick");
+            vGame.Run("call PlayerSelectionScreen.OnNextClick");
+            vGame.Run(RIVER_INFO);
+            vGame.Run("call ExpansionInformationPopup.OnRulesClick");
+            vGame.Run("call RulesScreen.OnBackButtonTriggered");
+            Assert.Equal("screens: ExpansionSelectionScreen", vGame.Screens());
+            vGame.Run(RIVER_INFO);
+            vGame.Run("call ExpansionInformationPopup.OnBuyClick");
+            Assert.Equal("screens: ShopScreen, BackGround", vGame.Screens());
         }
     }
 

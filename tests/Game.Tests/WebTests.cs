@@ -1,6 +1,5 @@
 using System.Linq;
 using allalor.screenmanager;
-using RentaBex.CrossPromo.Plugin.Domain;
 using Xunit;
 
 public class WebTests
@@ -59,10 +58,10 @@ public class WebTests
         using (GameHost vGame = GameHost.Start())
         {
             vGame.Run("call MainMenuScreen.OnDOWClick");
-            CrossPromoScreen vScreen = (CrossPromoScreen)ScreenManager.Instance.GetScreen(EScreen.CrossPromoScreen);
-            Assert.True(ServerHost.Until(vGame, () => vScreen.m_CrossPromoView.ShownGroup != null));
-            Product[] vShown = vScreen.m_CrossPromoView.ShownGroup.products;
-            Assert.Equal(new[] { "River Crossing", "Tower Keep" }, vShown.Select(p => p.name));
+            Assert.True(ServerHost.Until(vGame, () => vGame.Run("show CrossPromoScreen") != "show CrossPromoScreen: "));
+            Assert.Equal("show CrossPromoScreen: River Crossing | A river-building card game. | Tower Keep | Build the highest keep.", vGame.Run("show CrossPromoScreen"));
+            vGame.Run("click CrossPromoScreen/m_CrossPromoView/m_CloseButton");
+            Assert.Equal("screens: MainMenuScreen, BackGround", vGame.Screens());
         }
     }
 

@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine: UnityEventBase and UnityEvent with 0 to 4 arguments (runtime listeners only).
+// Stand-in for the Unity engine: UnityEventBase and UnityEvent with 0 to 4 arguments (runtime listeners, and the persistent ones a scene's data names).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -10,7 +12,38 @@ namespace UnityEngine.Events
         [NonSerialized]
         private List<Delegate> m_Listeners = new List<Delegate>();
 
+        [NonSerialized]
+        private List<KeyValuePair<object, MethodInfo>> m_Persistent;
+
         private List<Delegate> Listeners { get { return m_Listeners ?? (m_Listeners = new List<Delegate>()); } }
+
+        /// <summary>A listener the scene or prefab wires (from Resources data): the method gets as many of the event's arguments as it takes.</summary>
+        internal void AddPersistentListener(object target, MethodInfo method)
+        {
+            (m_Persistent ?? (m_Persistent = new List<KeyValuePair<object, MethodInfo>>())).Add(new KeyValuePair<object, MethodInfo>(target, method));
+        }
+
+        /// <summary>Persistent listeners run first, as the engine's do.</summary>
+        protected void InvokePersistent(params object[] args)
+        {
+            if (m_Persistent == null)
+            {
+                return;
+            }
+            foreach (KeyValuePair<object, MethodInfo> call in m_Persistent.ToArray())
+            {
+                object[] taken = new object[Math.Min(args.Length, call.Value.GetParameters().Length)];
+                Array.Copy(args, taken, taken.Length);
+                try
+                {
+                    call.Value.Invoke(call.Key, taken);
+                }
+                catch (TargetInvocationException e)
+                {
+                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+        }
 
         protected void AddDelegate(Delegate call)
         {
@@ -59,7 +92,7 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
 
-        public void Invoke() { ForEach<UnityAction>(a => a()); }
+        public void Invoke() { InvokePersistent(); ForEach<UnityAction>(a => a()); }
     }
 
     [Serializable]
@@ -69,7 +102,7 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
 
-        public void Invoke(T0 arg0) { ForEach<UnityAction<T0>>(a => a(arg0)); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); ForEach<UnityAction<T0>>(a => a(arg0)); }
     }
 
     [Serializable]
@@ -79,7 +112,7 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
 
-        public void Invoke(T0 arg0, T1 arg1) { ForEach<UnityAction<T0, T1>>(a => a(arg0, arg1)); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); ForEach<UnityAction<T0, T1>>(a => a(arg0, arg1)); }
     }
 
     [Serializable]
@@ -89,7 +122,7 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
 
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { ForEach<UnityAction<T0, T1, T2>>(a => a(arg0, arg1, arg2)); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokePersistent(arg0, arg1, arg2); ForEach<UnityAction<T0, T1, T2>>(a => a(arg0, arg1, arg2)); }
     }
 
     [Serializable]
@@ -99,7 +132,7 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveDelegate(call); }
 
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { ForEach<UnityAction<T0, T1, T2, T3>>(a => a(arg0, arg1, arg2, arg3)); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { InvokePersistent(arg0, arg1, arg2, arg3); ForEach<UnityAction<T0, T1, T2, T3>>(a => a(arg0, arg1, arg2, arg3)); }
     }
 
     public enum UnityEventCallState

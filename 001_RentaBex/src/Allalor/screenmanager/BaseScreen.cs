@@ -204,7 +204,12 @@ namespace allalor.screenmanager
 			BaseScreen vScreen = null;
 			if (CanComeBackToLastScreen())
 			{
-				vScreen = ScreenManager.Instance.AttachScreen(m_LastScreen, EScreen.None, aInfos, true);
+				// A last screen still attached (under this one) is shown again, not stacked a second time.
+				vScreen = ScreenManager.Instance.GetScreen(m_LastScreen);
+				if (vScreen == null)
+				{
+					vScreen = ScreenManager.Instance.AttachScreen(m_LastScreen, EScreen.None, aInfos, true);
+				}
 			}
 			Close();
 			return vScreen;

@@ -211,7 +211,7 @@ namespace allalor.screenmanager
 		}
 
 		/// <summary>
-		/// Removes every attached screen whose id is not in aKeep; popups stay.
+		/// Removes every attached screen whose id is not in aKeep; message popups stay.
 		/// </summary>
 		public void RemoveAllScreen(List<EScreen> aKeep = null)
 		{
@@ -222,8 +222,8 @@ namespace allalor.screenmanager
 				{
 					continue;
 				}
-				// Popups stand above the screens and are not cleaned with them.
-				if ((aKeep == null || !aKeep.Contains(vScreens[i].Screen)) && vScreens[i].m_Layer != EScreenLayer.Dialog)
+				// Message popups stand above the screens and are not cleaned with them.
+				if ((aKeep == null || !aKeep.Contains(vScreens[i].Screen)) && vScreens[i].Screen != EScreen.GenericPopup)
 				{
 					RemoveScreen(vScreens[i]);
 				}
