@@ -40,7 +40,7 @@ public class UnitTestManager : MonoSingleton<UnitTestManager>
 
     /// <summary>
     /// Sets up a local game with the configured AI seats and expansions and loads it. Fewer than two
-    /// seats stops the run. Expansions go through AddExpansion, so only owned ones are added.
+    /// seats stops the run. Only owned expansions are added: AddExpansion lets any in while a tutorial is loaded.
     /// </summary>
     public void UnitTest_StartGame()
     {
@@ -62,15 +62,16 @@ public class UnitTestManager : MonoSingleton<UnitTestManager>
         }
 
         bool random = m_Configuration.m_RandomExpansion;
-        if (random ? Random.Range(0, 2) == 1 : m_Configuration.m_UseAbbotExpansion)
+        List<EGameVersion> owned = MonoSingleton<GameManager>.Instance.GetGameVersionsOwned();
+        if ((random ? Random.Range(0, 2) == 1 : m_Configuration.m_UseAbbotExpansion) && owned.Contains(EGameVersion.Abbot))
         {
             gameInfo.AddExpansion(EGameVersion.Abbot);
         }
-        if (random ? Random.Range(0, 2) == 1 : m_Configuration.m_UseRiverExpansion)
+        if ((random ? Random.Range(0, 2) == 1 : m_Configuration.m_UseRiverExpansion) && owned.Contains(EGameVersion.River))
         {
             gameInfo.AddExpansion(EGameVersion.River);
         }
-        if (random ? Random.Range(0, 2) == 1 : m_Configuration.m_UseInnsNCathExpansion)
+        if ((random ? Random.Range(0, 2) == 1 : m_Configuration.m_UseInnsNCathExpansion) && owned.Contains(EGameVersion.InnsAndCathedrals))
         {
             gameInfo.AddExpansion(EGameVersion.InnsAndCathedrals);
         }

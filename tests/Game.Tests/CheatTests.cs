@@ -56,6 +56,34 @@ public class CheatTests
         }
     }
 
+    /// <summary>
+    /// The unit-test screen opened during an expansion's tutorial, with the expansions ticked and
+    /// two AI seats: its game leaves out the unbought expansions.
+    /// </summary>
+    [Fact]
+    public void TheUnitTestScreenStartedInATutorialLeavesOutUnboughtExpansions()
+    {
+        using (GameHost vGame = GameHost.Start())
+        {
+            TutorialTests.StartFromRulesAndTutorials(vGame, CarcaStoreDataManager.Instance.GetStoreItem(EGameVersion.InnsAndCathedrals).TitleKey);
+            Assert.NotNull(LorvaTor.TutorialModule.LHTutorialManager.Instance);
+            vGame.Run("key LeftShift+A+C");
+            vGame.Run("gui Display Unit Test Window");
+            vGame.Run("call CheatUnitTest.OnExpansionAbbotClick true");
+            vGame.Run("call CheatUnitTest.OnExpansionRiverClick true");
+            vGame.Run("call CheatUnitTest.OnExpansionInnsNCathClick true");
+            vGame.Run("call CheatUnitTest.OnPlayer_01Click");
+            vGame.Run("call CheatUnitTest.OnPlayer_02Click");
+            vGame.Run("call CheatUnitTest.OnValideClick");
+            vGame.Run("wait 2");
+
+            MaskFlag vVersions = MonoSingleton<GameManager>.Instance.GameInfo.GameVersions;
+            Assert.True(vVersions.HasFlag(EGameVersion.Classic));
+            Assert.False(vVersions.HasFlag(EGameVersion.Abbot) || vVersions.HasFlag(EGameVersion.River) || vVersions.HasFlag(EGameVersion.InnsAndCathedrals));
+            Assert.Equal(72, MonoSingleton<GameManager>.Instance.GameInfo.TileOrder.Count);
+        }
+    }
+
     internal static string Console(GameHost aGame, string aCommand)
     {
         aGame.Run("set " + CONSOLE + "/m_Input " + aCommand);

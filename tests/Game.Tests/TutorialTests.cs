@@ -11,7 +11,7 @@ public class TutorialTests
     /// <summary>
     /// Options, rules and tutorials, then the tutorial button of the row titled aTitleKey.
     /// </summary>
-    private static void StartFromRulesAndTutorials(GameHost aGame, string aTitleKey)
+    internal static void StartFromRulesAndTutorials(GameHost aGame, string aTitleKey)
     {
         aGame.Run("call MainMenuScreen.OnOptionClick");
         aGame.Run("call OptionScreen.OnRulesAndTutorialsClick");
