@@ -30,7 +30,7 @@ public class TileManager : MonoSingleton<TileManager>
     private readonly List<TileMap> m_BuiltMaps = new List<TileMap>();
     private static JObject s_TileSets;
 
-    /// <summary> Keys of the tiles built from data: the expansion times this, plus the copy's index. </summary>
+    /// <summary> Keys of the tiles built from data: the expansion's index plus one times this, plus the tile's index (the base game's 1000-1071). </summary>
     public const int KEYS_PER_VERSION = 1000;
 
     #region Loading
@@ -160,7 +160,7 @@ public class TileManager : MonoSingleton<TileManager>
             }
             for (int i = 0; i < lCount; ++i)
             {
-                (lVersion == EGameVersion.River ? lRiver : lOthers).Add((int)lVersion * KEYS_PER_VERSION + i);
+                (lVersion == EGameVersion.River ? lRiver : lOthers).Add(((int)lVersion + 1) * KEYS_PER_VERSION + i);
             }
         }
         lRiver.Shuffle();
@@ -177,7 +177,7 @@ public class TileManager : MonoSingleton<TileManager>
         lMap._Tiles = new List<Tile>();
         JObject lLegend = (JObject)TileSets["Legend"];
         JObject lSlotMeeples = (JObject)TileSets["SlotMeeples"];
-        int lKey = (int)aGameVersion * KEYS_PER_VERSION;
+        int lKey = ((int)aGameVersion + 1) * KEYS_PER_VERSION;
         foreach (JToken lTileData in GetTiles(aGameVersion))
         {
             int lCount = (int)lTileData["Count"];

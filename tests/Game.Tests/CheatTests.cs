@@ -84,6 +84,37 @@ public class CheatTests
         }
     }
 
+    /// <summary>
+    /// A save cheat's game (the first commit's deck, keys 1000-1071) resumes from the list, the AI
+    /// plays its turn, and the person's turn plays on.
+    /// </summary>
+    [Fact]
+    public void ASaveCheatsGameResumesAndPlaysOn()
+    {
+        using (GameHost vGame = GameHost.Start())
+        {
+            vGame.Run("key LeftShift+A+C");
+            vGame.Run("gui Create SaveGame finished with PlaceMeeple");
+            vGame.Run("key LeftShift+A+C");
+            vGame.Run("call MainMenuScreen.OnResumeClick");
+            vGame.Run("call ResumeGameScreen/m_HudResumeGame.OnOfflineGameClick");
+            vGame.Run("call ResumeGameScreen/m_HudResumeGame/m_GameListObj/0.OnResumeLocalGameClick");
+            vGame.Run("wait 3");
+
+            Board vBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+            Assert.Equal(3, vBoard.PlayedTiles.Count);
+            Assert.Contains(vBoard.PlayedTiles, t => t.m_Key == 1005 && t.Position.x == 0 && t.Position.y == -1);
+            Assert.Equal(GAMEFLOW_STATE.PLACETILE, MonoSingleton<GameManager>.Instance.Game.GameFlow.GetGameState());
+            BoardPosition vSpot = vBoard.GetNextTileAvailableConnections()[0].m_Pos;
+            vGame.Run("tap Spot " + vSpot.x + "," + vSpot.y);
+            vGame.Run("call HUDScreen.OnConfirmClick");
+            vGame.Run("call HUDScreen.OnConfirmClick");
+            vGame.Run("wait 3");
+            Assert.Equal(5, vBoard.PlayedTiles.Count);
+            Assert.Equal(67, vBoard.TileLeftCount);
+        }
+    }
+
     internal static string Console(GameHost aGame, string aCommand)
     {
         aGame.Run("set " + CONSOLE + "/m_Input " + aCommand);
