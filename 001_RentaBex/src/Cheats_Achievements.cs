@@ -153,6 +153,7 @@ public class Cheats_Achievements
         {
             aValue = lData.m_Goal;
         }
+        MonoSingleton<IglooSaveGameManager>.Instance.SetAchievementData(aAward, aValue);
         // Cloud data is saved on each award, so one call with many values saves many times.
         MonoSingleton<IglooSaveGameManager>.Instance.SaveAchievementCloudData();
     }
