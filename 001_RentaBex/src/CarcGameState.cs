@@ -496,11 +496,15 @@ public class CarcGameState : GameState
 
     /// <summary>
     /// Fills the log from a saved game's text (see GetSaveGameData); moves after the last turn
-    /// handed over are left out, that turn is played again. False when the text has no valid start.
+    /// handed over are left out, that turn is played again. With the "Load round" cheat on
+    /// (GameManager.Cheat_LoadRound, rounds counted from 0 in Cheat_IndexRound) the log stops at
+    /// the start of that round. False when the text has no valid start.
     /// </summary>
     public override bool FillFromData(string aData)
     {
         List<IEvent> lEvents = new List<IEvent>();
+        GameManager lManager = MonoSingleton<GameManager>.Instance;
+        lManager.Cheat_IndexRound = 0;
         try
         {
             foreach (string lLine in (aData ?? string.Empty).Split('\n'))
@@ -517,6 +521,10 @@ public class CarcGameState : GameState
                     if (lEvent != null)
                     {
                         lEvents.Add(lEvent);
+                    }
+                    if (lEvent is NextPlayerEvent && lManager.Cheat_LoadRound > -1 && lManager.Cheat_IndexRound++ >= lManager.Cheat_LoadRound)
+                    {
+                        break;
                     }
                 }
             }
