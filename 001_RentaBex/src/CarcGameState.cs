@@ -360,7 +360,7 @@ public class CarcGameState : GameState
                     GameInfo.CycleNextPlayer();
                 }
             }
-            if (aIsLast && !GameInfo.IsOnline)
+            if (aIsLast && (!GameInfo.IsOnline || (IsLoading && GameInfo.WillBeMyTurn)))
             {
                 MonoSingleton<GameManager>.Instance.StartCoroutine(SetCurrentPlayerNextFrame(lNextPlayer));
             }
@@ -378,7 +378,8 @@ public class CarcGameState : GameState
 
     /// <summary>
     /// Starts the turn of a local game on the next frame, once the turn that recorded the event
-    /// has ended. Online, the game server announces the turn (EGlobalEvent.OnPlayerTurn).
+    /// has ended. Online, the game server announces the turn (EGlobalEvent.OnPlayerTurn); a match
+    /// resumed on one's own turn had it announced before its board was loaded, so it starts here.
     /// </summary>
     private System.Collections.IEnumerator SetCurrentPlayerNextFrame(NextPlayerEvent aEvent)
     {

@@ -52,7 +52,6 @@ public enum EGameVersion
     /// Last is an end marker for iterating the versions, not a playable version.
     /// </summary>
     Last,
-    None = Last,
 }
 
 public enum ELocalizationSection

@@ -4,7 +4,8 @@ using allalor.screenmanager;
 
 /// <summary>
 /// Popup of the game creation that chooses who takes a seat: a human, an AI level or (online) a
-/// friend. The choice comes back as a new player (a friend as the game's own player class).
+/// friend. The choice comes back as a new player (a friend as the game's own player class, with
+/// the agent of a person, as the friend list makes its players).
 /// </summary>
 public class CreateGameTypeOfPlayer : BaseScreen
 {
@@ -74,7 +75,9 @@ public class CreateGameTypeOfPlayer : BaseScreen
         {
             return;
         }
-        Answer(new CarcPlayer(aFriend));
+        CarcPlayer vFriend = new CarcPlayer(aFriend);
+        vFriend.Agent = new HumanAgent();
+        Answer(vFriend);
     }
 
     /// <summary> Online: the friend at aIndex of the friend list takes the seat. </summary>

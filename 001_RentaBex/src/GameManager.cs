@@ -391,7 +391,7 @@ public class GameManager : MonoSingleton<GameManager>
             List<EScreen> vLDontDestroy = new List<EScreen>() { EScreen.ScoreboardScreen };
             MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vLDontDestroy);
             MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.GameListScreen, EScreen.None, false);
             IsLoadingGame = false;
         }
 
@@ -426,7 +426,7 @@ public class GameManager : MonoSingleton<GameManager>
                 List<EScreen> vLDontDestroy = new List<EScreen>() { EScreen.ScoreboardScreen };
                 MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vLDontDestroy);
                 MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-                MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
+                MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.GameListScreen, EScreen.None, false);
                 IsLoadingGame = false;   
             }
             else
@@ -456,7 +456,7 @@ public class GameManager : MonoSingleton<GameManager>
         List<EScreen> vLDontDestroy = new List<EScreen>(){ EScreen.ScoreboardScreen };
         MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vLDontDestroy);
         MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
+        MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.GameListScreen, EScreen.None, false);
 
         m_NbReceiveGameUpdate = MAX_RECEIVE_GAME_UPDATE;
         m_GameIDNeedUpdate = -1;
@@ -713,7 +713,7 @@ public class GameManager : MonoSingleton<GameManager>
         {
 			MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>(){ EScreen.ScoreboardScreen });
 			MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MainMenuScreen);
-		 	MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen, EScreen.None, false);
+		 	MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.GameListScreen, EScreen.None, false);
 		}
 	}
 
@@ -1244,7 +1244,7 @@ public class GameManager : MonoSingleton<GameManager>
         {
             List<EScreen> vListToDestroy = new List<EScreen>() {EScreen.ScoreboardScreen, EScreen.MainMenuScreen, EScreen.WaitingScreen, EScreen.InvitePopup};
             MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(vListToDestroy);
-            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.MatchmakingLobbyScreen);
+            MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.GameListScreen);
         }
 
         MonoSingleton<GameManager>.Instance.GameInfo.Reset("GameManager");

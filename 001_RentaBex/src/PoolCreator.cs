@@ -197,6 +197,9 @@ public class PoolCreator : MonoBehaviour
             case EPooledObject.ELeaderboardElement:
                 aObject.AddComponent<LeaderboardPlayerInfo>();
                 break;
+            case EPooledObject.EChatEntry:
+                aObject.AddComponent<ChatMessage>();
+                break;
         }
     }
 

@@ -34,6 +34,9 @@ public class OnlineFriendsTests
             vGame.Run("call MatchmakingLobbyScreen.OnSearchPlayerClick");
             Assert.True(Rows().Find(r => r.Player.Name == vPest).gameObject.activeSelf);
             Assert.False(Rows().Find(r => r.Player.Name == vFriend).gameObject.activeSelf);
+            vGame.Run("set MatchmakingLobbyScreen/m_FriendSearchInput nobody" + vPest);
+            vGame.Run("call MatchmakingLobbyScreen.OnSearchPlayerClick");
+            Assert.True(UnityEngine.Object.FindObjectOfType<MatchmakingLobbyScreen>().transform.Find("m_NoResultSearch").gameObject.activeSelf);
 
             vFriendClient.Disconnect(true);
             Assert.True(ServerHost.Until(vGame, () => vDirectory.GetFriend(ServerHost.Account(vFriend).Id).Presence == EPlayerPresence.Absent));

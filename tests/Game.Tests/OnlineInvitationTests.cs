@@ -45,10 +45,10 @@ public class OnlineInvitationTests
     /// <summary>
     /// The program invites a friend, who runs the program too, to a private game of two: the friend
     /// is chosen for the second seat, accepts in the invitation popup and goes into the game, where
-    /// the host's turn begins.
+    /// the host's turn begins. The friend's turn then reaches the host's board.
     /// </summary>
     [Fact]
-    public void AFriendInvitedFromTheProgramAcceptsAndTheMatchStarts()
+    public void AFriendInvitedFromTheProgramAcceptsAndTheFriendsTurnReachesTheCreator()
     {
         ServerHost.Start();
         string vMe = ServerHost.NewAccount("secret1"), vFriend = ServerHost.NewAccount("secret2");
@@ -68,7 +68,16 @@ public class OnlineInvitationTests
             vSecond.Run("call InvitePopup.OnOkClick");
             Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: HUDScreen") && vSecond.Screens.StartsWith("screens: HUDScreen"); }));
             Assert.True(ServerHost.Until(vGame, () => MonoSingleton<GameManager>.Instance.Game != null && MonoSingleton<GameManager>.Instance.Game.GameStarted && MonoSingleton<GameManager>.Instance.GameInfo.MyTurn));
-            Assert.Equal(2, MonoSingleton<GameManager>.Instance.GameInfo.PlayersBySlotIndex.Count);
+            CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
+            Assert.Equal(2, vInfo.PlayersBySlotIndex.Count);
+
+            Assert.True(ServerHost.Until(vGame, () => MonoSingleton<GameManager>.Instance.Game.GameFlow.GetGameState() == GAMEFLOW_STATE.PLACETILE));
+            OnlineMatchTests.PlayTurn(vGame);
+            Assert.True(ServerHost.Until(vGame, () => !vInfo.MyTurn && vInfo.CurrentPlayer.Name == vFriend));
+            Board vBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+            BoardPosition vSpot = OnlineMatchTests.SecondPlaysATurn(vGame, vSecond);
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && vBoard.TileGrid.ContainsKey(vSpot); }));
+            Assert.Equal(3, vBoard.PlayedTiles.Count);
         }
     }
 }

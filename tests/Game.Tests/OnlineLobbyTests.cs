@@ -25,4 +25,37 @@ public class OnlineLobbyTests
             vClient.Disconnect(true);
         }
     }
+
+    /// <summary>
+    /// The second program is logged in; the program logs in from the main menu's online button and
+    /// the game list it opens starts without an error and shows how many players are online.
+    /// </summary>
+    [Fact]
+    public void TheGameListOpenedByTheLogInStartsAndShowsThePlayersOnline()
+    {
+        ServerHost.Start();
+        string vMe = ServerHost.NewAccount("secret1"), vOther = ServerHost.NewAccount("secret2");
+        using (GameHost vGame = GameHost.Start())
+        using (SecondProgram vSecond = new SecondProgram())
+        {
+            Assert.True(vSecond.LogIn(vGame, vOther, "secret2"));
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vSecond.Screens.StartsWith("screens: GameListScreen"); }));
+            System.IO.TextWriter vConsole = System.Console.Error;
+            System.IO.StringWriter vPrinted = new System.IO.StringWriter();
+            System.Console.SetError(vPrinted);
+            try
+            {
+                Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
+                vGame.Run("wait 0.5");
+            }
+            finally
+            {
+                System.Console.SetError(vConsole);
+            }
+            Assert.DoesNotContain("Exception", vPrinted.ToString());
+            int vOnline = AsmodeeManager2.Instance.OnlineServerInfo.ConnectedPlayersCount;
+            Assert.True(vOnline >= 2);
+            Assert.Equal("show GameListScreen/m_PlayerCount: " + vOnline, vGame.Run("show GameListScreen/m_PlayerCount"));
+        }
+    }
 }

@@ -13,14 +13,52 @@ public class OnlineMatchTests
     {
         List<GameDetails> vGames = null;
         ServerConnection vClient = ServerHost.Connect(aOther, c => { c.LobbyGameListEvent += l => vGames = l.games; c.ActionRequiredEvent += aTurns.Add; });
-        OnlinePublicGameTests.CreatePublicGame(aGame);
+        OnlinePublicGameTests.CreatePublicGame(aGame.Run);
         Assert.True(ServerHost.Until(aGame, () => { vClient.Update(); return vGames != null && vGames.Count == 1; }));
         vClient.LobbyJoinGameRequest(vGames[0].game_id, null, null);
         return vClient;
     }
 
+    /// <summary> From the game list, my games: the first online game listed is joined. </summary>
+    private static void JoinFromMyGames(GameHost aGame)
+    {
+        aGame.Run("call GameListScreen.OnBackClick");
+        aGame.Run("call MainMenuScreen.OnResumeClick");
+        aGame.Run("call ResumeGameScreen/m_HudResumeGame.OnOnlineGameClick");
+        Assert.True(ServerHost.Until(aGame, () => UnityEngine.Object.FindObjectOfType<ResumeListGame>() != null));
+        UnityEngine.Object.FindObjectOfType<ResumeListGame>().OnJoinClick();
+    }
+
+    /// <summary>
+    /// The program creates a public match from its game list, the second program joins it from its
+    /// own; both show the board, and the turn is the program's.
+    /// </summary>
+    private static void StartWithSecondProgram(GameHost aGame, SecondProgram aSecond, string aMe, string aOther)
+    {
+        Assert.True(ServerHost.EnterLobby(aGame, aMe, "secret1"));
+        Assert.True(aSecond.LogIn(aGame, aOther, "secret2"));
+        OnlinePublicGameTests.CreatePublicGame(aGame.Run);
+        Assert.True(ServerHost.Until(aGame, () => aSecond.Run("call GameListScreen/m_GameList/0.OnJoinClick").StartsWith("called")));
+        Assert.True(ServerHost.Until(aGame, () => { aSecond.Run("wait 0.1"); return aGame.Screens().StartsWith("screens: HUDScreen") && aSecond.Screens.StartsWith("screens: HUDScreen"); }));
+        CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
+        Assert.True(ServerHost.Until(aGame, () => { aSecond.Run("wait 0.1"); return vInfo.MyTurn && MonoSingleton<GameManager>.Instance.Game.GameFlow.GetGameState() == GAMEFLOW_STATE.PLACETILE; }));
+    }
+
+    /// <summary>
+    /// The second program's turn: its tile (the one the program's board shows next) on the first
+    /// free spot, no meeple; returns the spot.
+    /// </summary>
+    internal static BoardPosition SecondPlaysATurn(GameHost aGame, SecondProgram aSecond)
+    {
+        BoardPosition vSpot = MonoSingleton<GameManager>.Instance.Game.Board.GetNextTileAvailableConnections()[0].m_Pos;
+        Assert.True(ServerHost.Until(aGame, () => aSecond.Run("tap Spot " + vSpot.x + "," + vSpot.y).StartsWith("tapped")));
+        aSecond.Run("call HUDScreen.OnConfirmClick");
+        aSecond.Run("call HUDScreen.OnConfirmClick");
+        return vSpot;
+    }
+
     /// <summary> The person's turn: a tile on the first free spot, no meeple. </summary>
-    private static void PlayTurn(GameHost aGame)
+    internal static void PlayTurn(GameHost aGame)
     {
         aGame.Run("tap " + PersonTurnTests.FirstActive<SelectionSquare>());
         aGame.Run("call HUDScreen.OnConfirmClick");
@@ -88,11 +126,7 @@ public class OnlineMatchTests
         using (vGame = vGame.Restart())
         {
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
-            vGame.Run("call GameListScreen.OnBackClick");
-            vGame.Run("call MainMenuScreen.OnResumeClick");
-            vGame.Run("call ResumeGameScreen/m_HudResumeGame.OnOnlineGameClick");
-            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return UnityEngine.Object.FindObjectOfType<ResumeListGame>() != null; }));
-            UnityEngine.Object.FindObjectOfType<ResumeListGame>().OnJoinClick();
+            JoinFromMyGames(vGame);
             GameInstance vInstance = null;
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); vInstance = MonoSingleton<GameManager>.Instance.Game; return vInstance != null && vInstance.GameStarted && MonoSingleton<GameManager>.Instance.GameInfo.CurrentPlayer != null; }));
             Assert.Equal(vPlayed, vInstance.Board.PlayedTiles.ConvertAll(t => t.m_Key));
@@ -104,34 +138,56 @@ public class OnlineMatchTests
 
     /// <summary>
     /// Two programs play a public match: the second joins it from its game list, and their turns
-    /// alternate, each program showing the other's tile when its own turn comes.
+    /// alternate, each program showing the other's tile when its own turn comes. The program quits
+    /// on its own turn; started again, it resumes the match from my games and that turn starts.
     /// </summary>
     [Fact]
-    public void TwoProgramsTakeTheirTurnsInTurn()
+    public void TwoProgramsTakeTheirTurnsInTurnAndOneResumesTheMatchOnItsOwnTurn()
+    {
+        ServerHost.Start();
+        string vMe = ServerHost.NewAccount("secret1"), vOther = ServerHost.NewAccount("secret2");
+        using (SecondProgram vSecond = new SecondProgram())
+        {
+            GameHost vGame = GameHost.Start();
+            StartWithSecondProgram(vGame, vSecond, vMe, vOther);
+            CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
+            PlayTurn(vGame);
+            Assert.True(ServerHost.Until(vGame, () => !vInfo.MyTurn && vInfo.CurrentPlayer.Name == vOther));
+            Board vBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+            BoardPosition vSpot = SecondPlaysATurn(vGame, vSecond);
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && vBoard.TileGrid.ContainsKey(vSpot); }));
+            Assert.Equal(3, vBoard.PlayedTiles.Count);
+            Assert.Equal(vMe, vInfo.CurrentPlayer.Name);
+
+            using (vGame = vGame.Restart())
+            {
+                Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
+                JoinFromMyGames(vGame);
+                Assert.True(ServerHost.Until(vGame, () => MonoSingleton<GameManager>.Instance.Game != null && MonoSingleton<GameManager>.Instance.GameInfo.MyTurn && MonoSingleton<GameManager>.Instance.Game.GameFlow.GetGameState() == GAMEFLOW_STATE.PLACETILE));
+                Assert.Equal(3, MonoSingleton<GameManager>.Instance.Game.Board.PlayedTiles.Count);
+                Assert.StartsWith("tapped", vGame.Run("tap " + PersonTurnTests.FirstActive<SelectionSquare>()));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The second program forfeits from its pause menu while the program is on its turn: the
+    /// program's match is called off and it goes back to the main menu.
+    /// </summary>
+    [Fact]
+    public void WhenTheOtherProgramForfeitsTheMatchEnds()
     {
         ServerHost.Start();
         string vMe = ServerHost.NewAccount("secret1"), vOther = ServerHost.NewAccount("secret2");
         using (GameHost vGame = GameHost.Start())
         using (SecondProgram vSecond = new SecondProgram())
         {
-            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
-            Assert.True(vSecond.LogIn(vGame, vOther, "secret2"));
-            OnlinePublicGameTests.CreatePublicGame(vGame);
-            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("call GameListScreen/m_GameList/0.OnJoinClick").StartsWith("called")));
-            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vGame.Screens().StartsWith("screens: HUDScreen") && vSecond.Screens.StartsWith("screens: HUDScreen"); }));
-
-            CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
-            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && MonoSingleton<GameManager>.Instance.Game.GameFlow.GetGameState() == GAMEFLOW_STATE.PLACETILE; }));
-            PlayTurn(vGame);
-            Assert.True(ServerHost.Until(vGame, () => !vInfo.MyTurn && vInfo.CurrentPlayer.Name == vOther));
-            Board vBoard = MonoSingleton<GameManager>.Instance.Game.Board;
-            BoardPosition vSpot = vBoard.GetNextTileAvailableConnections()[0].m_Pos;
-            Assert.True(ServerHost.Until(vGame, () => vSecond.Run("tap Spot " + vSpot.x + "," + vSpot.y).StartsWith("tapped")));
-            vSecond.Run("call HUDScreen.OnConfirmClick");
-            vSecond.Run("call HUDScreen.OnConfirmClick");
-            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && vBoard.TileGrid.ContainsKey(vSpot); }));
-            Assert.Equal(3, vBoard.PlayedTiles.Count);
-            Assert.Equal(vMe, vInfo.CurrentPlayer.Name);
+            StartWithSecondProgram(vGame, vSecond, vMe, vOther);
+            vSecond.Run("call HUDScreen.GameMenu");
+            vSecond.Run("call PauseScreen.OnForfeitBtnPressed");
+            vSecond.Run("click GenericPopup/Btn_Confirm");
+            Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: MainMenuScreen")));
+            Assert.False(AsmodeeManager2.Instance.IsInOnlineGame);
         }
     }
 }

@@ -150,9 +150,16 @@ namespace Server.Game
                 vOld.Close();
             }
             aSession.Player = PlayerOf(vAccount);
+            // The player is in the lobby before he hears that he is logged in, and hears how many are
+            // online right after: the log-in opens the game list, which shows both.
+            aSession.InLobby = true;
+            aSession.Send(new LobbyEnteredRequest());
             aSession.Send(new AsyncConnectedRequest { player = aSession.Player, session = new Session { id = Guid.NewGuid().ToString(), created_at = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() } });
-            Presence(vAccount.Id, true);
+            aSession.WantsStatistics = true;
             SendStatistics();
+            SendPlayerList();
+            aSession.Send(PublicGames());
+            Presence(vAccount.Id, true);
         }
 
         private static void HandleAuthenticated(GameSession aSession, ClientRequest aRequest)
@@ -436,6 +443,11 @@ namespace Server.Game
 
         private static void Answer(GameSession aSession, ServerGame aGame, Player aSeat, bool aAccept)
         {
+            if (aSeat != null && !aAccept && aGame.Status == GameStatus.ABORTED)
+            {
+                // A game already called off has nothing to decline: its notice to the inviter declines it on closing.
+                return;
+            }
             if (aSeat == null || aGame.Answers == null || aGame.Status != GameStatus.PROPOSAL)
             {
                 aSession.Send(new ErrorRequest { code = ErrorCode.NOT_YOUR_INVITATION, game_id = aGame != null ? aGame.Id : 0 });
@@ -486,7 +498,10 @@ namespace Server.Game
             }
         }
 
-        /// <summary>A player gives up; a match left with one player in it is over.</summary>
+        /// <summary>
+        /// A player gives up; a match left with one player in it is over, and is called off for that
+        /// player: a client plays on only against someone.
+        /// </summary>
         private static void Forfeit(ServerGame aGame, int aPlayerId)
         {
             if (aGame.Forfeiters.Contains(aPlayerId) || aGame.Status > GameStatus.ONGOING)
@@ -502,6 +517,7 @@ namespace Server.Game
             else if (aGame.Players.Count - aGame.Forfeiters.Count <= 1)
             {
                 End(aGame, GameStatus.FORFEITED);
+                aGame.Players.FindAll(p => !aGame.Forfeiters.Contains(p.id)).ForEach(p => Session(p.w_w_w_id)?.Send(new GameAbortedRequest { game_id = aGame.Id }));
             }
             else if (aGame.ActivePlayer == aPlayerId)
             {

@@ -14,7 +14,8 @@ namespace Server.Game
         public GameStatus Status = GameStatus.PROPOSAL;
         public int ActivePlayer;
         public int TurnIndex;
-        public byte[] Data;
+        /// <summary>The state the last commit stored; empty (no events yet) before the first.</summary>
+        public byte[] Data = new byte[0];
         /// <summary>Answers to an invitation by local id; null for a public game.</summary>
         public Dictionary<int, bool> Answers;
         /// <summary>Players who have not seen how the match ended: all of them from its start.</summary>

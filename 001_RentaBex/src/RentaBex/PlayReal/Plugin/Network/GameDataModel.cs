@@ -11,9 +11,16 @@ namespace RentaBex.PlayReal.Plugin.Network
     /// </summary>
     public class GameDataModel
     {
-        /// <summary>Reads a value written by Serialize; value and type are those the caller expects.</summary>
+        /// <summary>
+        /// Reads a value written by Serialize; value and type are those the caller expects. Nothing
+        /// to read (a game no turn was committed to yet) is an empty value, as protobuf reads it.
+        /// </summary>
         public object Deserialize(Stream source, object value, Type type)
         {
+            if (source.Position == source.Length)
+            {
+                return value ?? Activator.CreateInstance(type);
+            }
 #pragma warning disable SYSLIB0011
             return new BinaryFormatter().Deserialize(source);
 #pragma warning restore SYSLIB0011
