@@ -20,11 +20,11 @@ public class AccountTests
 
             Register(vGame, vTaken);
             Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: GenericPopup, RegisterPopup")));
-            Assert.Equal("show GenericPopup/m_ContentText: CARC_ERROR_REGISTER_POPUP_USERNAME_ALREADY_REGISTERED", vGame.Run("show GenericPopup/m_ContentText"));
+            Assert.Equal("show GenericPopup/m_ContentText: This user name is already taken.", vGame.Run("show GenericPopup/m_ContentText"));
             vGame.Run("click GenericPopup/Btn_Confirm");
 
             Register(vGame, vNew);
-            Assert.True(ServerHost.Until(vGame, () => vGame.Run("show GenericPopup/m_ContentText").EndsWith("CARC_HUD_POPUP_ACCOUNT_CREATION_SUCCESS")));
+            Assert.True(ServerHost.Until(vGame, () => vGame.Run("show GenericPopup/m_ContentText").EndsWith("Your account is ready. Welcome!")));
             Assert.Equal(vNew + "@example.org", ServerHost.Account(vNew).Email);
         }
     }
@@ -37,7 +37,7 @@ public class AccountTests
         using (GameHost vGame = GameHost.Start())
         {
             ServerHost.LogIn(vGame, vLogin, "Wrong123");
-            Assert.True(ServerHost.Until(vGame, () => vGame.Run("show GenericPopup/m_ContentText").EndsWith("CARC_ERROR_LOGIN_FAILED")));
+            Assert.True(ServerHost.Until(vGame, () => vGame.Run("show GenericPopup/m_ContentText").EndsWith("Wrong user name or password.")));
             Assert.False(RestAPIManager.RestAPI.HasPrivateAccessToken);
             vGame.Run("click GenericPopup/Btn_Confirm");
 

@@ -24,15 +24,15 @@ public class AchievementTests
             vGame.Run("call ProfileScreen.OnAchievementClick");
             Assert.StartsWith("screens: AchievementScreen", vGame.Screens());
             Assert.Equal(21, vGame.Run("show AchievementScreen/m_AchievementContent").Split('|').Length);
-            Assert.Equal("show AchievementScreen/m_Info: CARC_UI_ACHIEVEMENT_WELCOME_WAGON | 0/1", vGame.Run("show AchievementScreen/m_Info"));
+            Assert.Equal("show AchievementScreen/m_Info: Welcome wagon | 0/1", vGame.Run("show AchievementScreen/m_Info"));
 
             AchievementElement vDone = Array.Find(UnityEngine.Object.FindObjectsOfType<AchievementElement>(), e => e.Data != null && e.Data.m_Type == AchievementList.UNDER_CONSTRUCTION);
             Assert.True(vDone.m_DoneMark.activeSelf);
             vDone.OnClick();
-            Assert.EndsWith("CARC_UI_ACHIEVEMENT_UNDER_CONSTRUCTION | 1/1", vGame.Run("show AchievementScreen/m_Info"));
+            Assert.EndsWith("Under construction | 1/1", vGame.Run("show AchievementScreen/m_Info"));
 
             vGame.Run("call AchievementScreen.OnCategoryClick " + (int)EGameVersion.InnsAndCathedrals);
-            Assert.Equal("show AchievementScreen/m_AchievementContent: CARC_UI_ACHIEVEMENT_BED_AND_BREAKFAST | CARC_UI_ACHIEVEMENT_CHURCH_AND_STATE | CARC_UI_ACHIEVEMENT_PIOUS | CARC_UI_ACHIEVEMENT_SIZE_MATTERS",
+            Assert.Equal("show AchievementScreen/m_AchievementContent: Bed and breakfast | Church and state | Pious | Size matters",
                 vGame.Run("show AchievementScreen/m_AchievementContent"));
         }
     }
@@ -61,7 +61,7 @@ public class AchievementTests
             }
 
             AchievementData vShown = UnityEngine.Object.FindObjectOfType<AchievementUnlockedNotification>().m_AchievementData;
-            Assert.Equal("show AchievementUnlockedNotificationPopup: " + vShown.m_NameId, vGame.Run("show AchievementUnlockedNotificationPopup"));
+            Assert.Equal("show AchievementUnlockedNotificationPopup: " + LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, vShown.m_NameId), vGame.Run("show AchievementUnlockedNotificationPopup"));
             Assert.True(vShown.IsDone);
             Assert.Equal(vShown.m_Goal, MonoSingleton<IglooSaveGameManager>.Instance.DataAchievements.GetAchievementGoal(vShown.m_Type));
             Assert.True(ServerHost.Until(vGame, () => ServerHost.Account(vLogin).Awards.ContainsKey(vShown.m_Type.ToString())));

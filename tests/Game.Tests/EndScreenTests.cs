@@ -66,7 +66,7 @@ public class EndScreenTests
             {
                 Assert.Equal("show PlayerSlot" + i + ": " + vPlayers[i].Name + " | 0 | 1", vGame.Run("show PlayerSlot" + i));
             }
-            Assert.Equal("show ScoreboardScreen/m_ScrollContent: CARC_UI_SCOREBOARD_ROAD | 0 | 0 | 0 | CARC_UI_SCOREBOARD_ABBEY | 0 | 0 | 0 | CARC_UI_SCOREBOARD_CASTLE | 0 | 0 | 0",
+            Assert.Equal("show ScoreboardScreen/m_ScrollContent: Roads | 0 | 0 | 0 | Monasteries | 0 | 0 | 0 | Cities | 0 | 0 | 0",
                 vGame.Run("show ScoreboardScreen/m_ScrollContent"));
 
             vGame.Run("call ScoreboardScreen.OnMainMenuButtonPressed");
@@ -97,7 +97,7 @@ public class EndScreenTests
 
             vGame.Run("tap VictoryPopup");
             Assert.Contains("AchievementUnlockedPopup", vGame.Screens());
-            Assert.Equal("show AchievementUnlockedPopup: CARC_UI_ACHIEVEMENT_WELCOME_WAGON", vGame.Run("show AchievementUnlockedPopup"));
+            Assert.Equal("show AchievementUnlockedPopup: Welcome wagon", vGame.Run("show AchievementUnlockedPopup"));
             vGame.Run("tap AchievementUnlockedPopup");
             Assert.True(ServerHost.Until(vGame, () => ServerHost.Account(vLogin).Awards.ContainsKey(AchievementList.WELCOME_WAGON.ToString())));
             Assert.Contains("ScoreboardScreen", vGame.Screens());

@@ -33,7 +33,7 @@ public class ShopTests
                 Assert.NotNull(vItem.GetComponentInChildren<UnityEngine.UI.Image>().sprite);
                 Assert.False(vItem.GetComponent<Animator>().GetBool("ExpansionBought"));
             }
-            Assert.EndsWith("The Abbot | CARC_UI_GENERIC_EXPANSIONS_ABBOT_DESC | CARC_UI_BUY_BUTTON", vGame.Run("show ShopScreen"));
+            Assert.EndsWith("The Abbot | An abbot for monasteries and gardens, taken back when you like. | Buy", vGame.Run("show ShopScreen"));
 
             TextWriter vConsole = Console.Out;
             StringWriter vPrinted = new StringWriter();

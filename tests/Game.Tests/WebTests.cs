@@ -76,7 +76,7 @@ public class WebTests
             {
                 vGame.Run("wait 1");
                 vGame.Run("call MainMenuScreen.OnProfileClick");
-                Assert.Equal("show GenericPopup/m_ContentText: CARC_ERROR_MAIN_MENU_POPUP_NO_CONNECTION", vGame.Run("show GenericPopup/m_ContentText"));
+                Assert.Equal("show GenericPopup/m_ContentText: No connection. Check your network and try again.", vGame.Run("show GenericPopup/m_ContentText"));
                 vGame.Run("click GenericPopup/Btn_Confirm");
                 vGame.Run("call MainMenuScreen.OnLocalClick");
                 Assert.StartsWith("screens: PlayerSelection", vGame.Screens());
