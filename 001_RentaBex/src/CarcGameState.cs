@@ -20,6 +20,9 @@ public class CarcGameState : GameState
     /// <summary> A replayed tile waits for its meeple moves; the NextPlayerEvent that follows ends its turn. </summary>
     private bool m_HasReplayedTile;
 
+    /// <summary> A replayed tile is on its way to the board (the camera goes to it first): the events after it wait until it is down. </summary>
+    private bool m_IsDroppingTile;
+
     /// <summary> The gingerbread man's move-out scoring has run for the current event. </summary>
     public bool m_HasCompleteGingerMoveOutEvent;
 
@@ -45,6 +48,7 @@ public class CarcGameState : GameState
         base.Reset();
         m_IsStarted = false;
         m_HasReplayedTile = false;
+        m_IsDroppingTile = false;
         m_HasCompleteGingerMoveOutEvent = false;
     }
 
@@ -102,7 +106,7 @@ public class CarcGameState : GameState
     /// <summary> No event runs before the board is ready: those received earlier wait for StartGame. </summary>
     public override bool ExecuteNextEvent()
     {
-        return m_IsStarted && base.ExecuteNextEvent();
+        return m_IsStarted && !m_IsDroppingTile && base.ExecuteNextEvent();
     }
 
     /// <summary> Loads at once the game this log describes (online rejoin); a player still in the room goes into the game. </summary>
@@ -397,7 +401,11 @@ public class CarcGameState : GameState
         PlaceTileEvent lTile = aEvent as PlaceTileEvent;
         if (lTile != null)
         {
-            lBoard.SetCurrentTilePos(new BoardPosition(lTile.X, lTile.Y), lTile.Rotation, null, true);
+            // Another player's tile shows once the camera is on it; its turn ends (and the next
+            // tile's spots count it) once it is down.
+            bool lAtOnce = m_IsDroppingTile = true;
+            lBoard.SetCurrentTilePos(new BoardPosition(lTile.X, lTile.Y), lTile.Rotation, () => OnReplayedTileDown(lAtOnce), true);
+            lAtOnce = false;
             m_HasReplayedTile = true;
             return;
         }
@@ -425,6 +433,27 @@ public class CarcGameState : GameState
         else
         {
             lAgent.TakeBackMeeple(lBoard, lTakeBack.MeepleType, lSlot);
+        }
+    }
+
+    /// <summary>
+    /// The replayed tile is down; unless it came down at once, the events after it run now, and the
+    /// turn the server awaits from this player starts (the game flow let its announcement pass while
+    /// events were pending).
+    /// </summary>
+    private void OnReplayedTileDown(bool aAtOnce)
+    {
+        m_IsDroppingTile = false;
+        if (aAtOnce)
+        {
+            return;
+        }
+        while (ExecuteNextEvent())
+        {
+        }
+        if (GameInfo.IsOnline && IsAtEndAndFinishedLastEvent() && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.RequiredActionTurnIndex >= 0)
+        {
+            SetCurrentPlayer((NextPlayerEvent)GetLastEvent(), false);
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using com.zenmerix.async;
 using RentaBex.PlayReal.Plugin.Network;
 using Xunit;
@@ -188,6 +189,43 @@ public class OnlineMatchTests
             vSecond.Run("click GenericPopup/Btn_Confirm");
             Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: MainMenuScreen")));
             Assert.False(AsmodeeManager2.Instance.IsInOnlineGame);
+        }
+    }
+
+    /// <summary> The free spots a `taps` answer lists, in name order. </summary>
+    private static List<string> Spots(string aTaps)
+    {
+        return aTaps.Split(new[] { "taps: ", " | " }, System.StringSplitOptions.RemoveEmptyEntries).Where(t => t.StartsWith("Spot ")).OrderBy(t => t).ToList();
+    }
+
+    /// <summary>
+    /// Three turns each, the second program on the first spot its own board offers: once its turn
+    /// has begun it offers just the spots the program's board has for its tile (none on a tile played
+    /// already), and its tile lands on the program's board where it was played.
+    /// </summary>
+    [Fact]
+    public void AfterAlternatingTurnsBothProgramsBoardsHoldTheSameTiles()
+    {
+        ServerHost.Start();
+        string vMe = ServerHost.NewAccount("secret1"), vOther = ServerHost.NewAccount("secret2");
+        using (GameHost vGame = GameHost.Start())
+        using (SecondProgram vSecond = new SecondProgram())
+        {
+            StartWithSecondProgram(vGame, vSecond, vMe, vOther);
+            CarcGameInfo vInfo = MonoSingleton<GameManager>.Instance.GameInfo;
+            Board vBoard = MonoSingleton<GameManager>.Instance.Game.Board;
+            for (int vTurn = 1; vTurn <= 3; vTurn++)
+            {
+                PlayTurn(vGame);
+                List<string> vSpots = null;
+                Assert.True(ServerHost.Until(vGame, () => (vSpots = Spots(vSecond.Run("taps"))).Count > 0));
+                Assert.Equal(vBoard.GetNextTileAvailableConnections().Select(c => "Spot " + c.m_Pos.x + "," + c.m_Pos.y).Distinct().OrderBy(t => t), vSpots);
+                Assert.Equal("tapped " + vSpots[0], vSecond.Run("tap " + vSpots[0]));
+                vSecond.Run("call HUDScreen.OnConfirmClick");
+                vSecond.Run("call HUDScreen.OnConfirmClick");
+                Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vInfo.MyTurn && vBoard.PlayedTiles.Count == 1 + 2 * vTurn; }));
+                Assert.Equal(vSpots[0], "Spot " + vBoard.PlayedTiles[2 * vTurn].Position.x + "," + vBoard.PlayedTiles[2 * vTurn].Position.y);
+            }
         }
     }
 }

@@ -45,7 +45,7 @@ public sealed class SecondProgram : IDisposable
         return true;
     }
 
-    /// <summary> Runs one command and returns its answer: the line that starts with its verb's past tense, or an error. </summary>
+    /// <summary> Runs one command and returns its answer: the line that starts with its verb's past tense, or with the command and a colon (a listing such as taps), or an error. </summary>
     public string Run(string aCommand)
     {
         int vFrom;
@@ -64,7 +64,7 @@ public sealed class SecondProgram : IDisposable
                 int vScreens = m_Lines.FindIndex(vFrom, l => l.StartsWith("screens: "));
                 if (vScreens >= 0)
                 {
-                    string vAnswer = m_Lines.GetRange(vFrom, vScreens - vFrom).FindLast(l => l.StartsWith("error") || l.Split(' ')[0].EndsWith("ed"));
+                    string vAnswer = m_Lines.GetRange(vFrom, vScreens - vFrom).FindLast(l => l.StartsWith("error") || l.Split(' ')[0].EndsWith("ed") || l.StartsWith(aCommand + ": "));
                     Screens = m_Lines[vScreens];
                     return vAnswer ?? string.Empty;
                 }
