@@ -486,7 +486,12 @@ public class ProfileScreen : BaseScreen
 			Debug.Log("ProfileScreen::OnGetGameDataSuccess");
 		}
 
-		UpdateInfoBySaveCloud(aGameData);
+		// A new account has no cloud data until SaveGameCloud's first upload lands; the local
+		// numbers drawn in Start then stay.
+		if (aGameData != null)
+		{
+			UpdateInfoBySaveCloud(aGameData);
+		}
 	}
 
 	public override void LostConnection(EErrorAsmodee error)

@@ -26,6 +26,17 @@ public class AccountTests
             Register(vGame, vNew);
             Assert.True(ServerHost.Until(vGame, () => vGame.Run("show GenericPopup/m_ContentText").EndsWith("Your account is ready. Welcome!")));
             Assert.Equal(vNew + "@example.org", ServerHost.Account(vNew).Email);
+
+            // Logged in, the profile shows; the new account's first cloud answer may come before its data is uploaded.
+            string vException = null;
+            Application.LogCallback vOnLog = (aText, aStack, aType) => vException = aType == LogType.Exception ? aText : vException;
+            Application.logMessageReceived += vOnLog;
+            vGame.Run("click GenericPopup/Btn_Confirm");
+            Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: ProfileScreen")));
+            ServerHost.Until(vGame, () => vException != null, 2);
+            Application.logMessageReceived -= vOnLog;
+            Assert.Null(vException);
+            Assert.Equal("show ProfileScreen/m_TotalGameText: 0", vGame.Run("show ProfileScreen/m_TotalGameText"));
         }
     }
 
