@@ -206,6 +206,8 @@ public class GameInstance : MonoBehaviour
 			this.DragonPhaseSystem.DragonPhaseActiveEvent -= OnDragonPhaseActive;
 		}
 
+		Tile.ClearCamMovementCallbacks();
+
 		// Pools and IntGuid are cleared last, after every user of pooled objects above has been
 		// reset.
 		FastPoolUtil.ClearAllPool();

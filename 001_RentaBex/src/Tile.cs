@@ -1833,6 +1833,14 @@ public class Tile : MonoBehaviour
         MonoSingleton<GameManager>.Instance.CamTarget.StartAutoMove(MonoSingleton<TileManager>.Instance.GetTileInstance(aTileData.m_Key).transform.position);
     }
 
+    /// <summary>
+    /// Drops the callbacks of a camera move that never ended: a game left during the move must not
+    /// run them in the next game.
+    /// </summary>
+    public static void ClearCamMovementCallbacks() {
+        m_CamMovementDoneCallback = null;
+    }
+
     private static void ActivateTile() {
         if (ApplicationManager.useDebugLog) {
             Debug.Log(Time.frameCount + "DEBUG Tile::ActivateTile");
