@@ -97,9 +97,7 @@ public class CarcGameState : GameState
     {
         m_IsStarted = true;
         IsLoading = Events.Count - m_NextEventIndex > 1;
-        while (ExecuteNextEvent())
-        {
-        }
+        ExecutePendingEvents();
         IsLoading = false;
     }
 
@@ -275,9 +273,7 @@ public class CarcGameState : GameState
         AddEvent(lEvent, true);
         if (m_IsStarted && !IsLoading)
         {
-            while (ExecuteNextEvent())
-            {
-            }
+            ExecutePendingEvents();
         }
     }
 
@@ -448,9 +444,7 @@ public class CarcGameState : GameState
         {
             return;
         }
-        while (ExecuteNextEvent())
-        {
-        }
+        ExecutePendingEvents();
         if (GameInfo.IsOnline && IsAtEndAndFinishedLastEvent() && MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.RequiredActionTurnIndex >= 0)
         {
             SetCurrentPlayer((NextPlayerEvent)GetLastEvent(), false);

@@ -88,6 +88,14 @@ public class GameState
         }
     }
 
+    /// <summary> Runs the events of the log in turn until one can't run yet or none is left. </summary>
+    public void ExecutePendingEvents()
+    {
+        while (ExecuteNextEvent())
+        {
+        }
+    }
+
     /// <summary> Runs the next pending event; false when there is none. </summary>
     public virtual bool ExecuteNextEvent()
     {
@@ -152,9 +160,7 @@ public class GameState
         }
         NextPlayers.Clear();
         NextPlayers.AddRange(aMessage.State.NextPlayers);
-        while (ExecuteNextEvent())
-        {
-        }
+        ExecutePendingEvents();
     }
 
     /// <summary> Sends aMessage to the players aPlayerLocalIds of the current online game; a local game has no one to send to. </summary>
