@@ -39,7 +39,6 @@ public class OnlineLobbyTests
         using (SecondProgram vSecond = new SecondProgram())
         {
             Assert.True(vSecond.LogIn(vGame, vOther, "secret2"));
-            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vSecond.Screens.StartsWith("screens: GameListScreen"); }));
             System.IO.TextWriter vConsole = System.Console.Error;
             System.IO.StringWriter vPrinted = new System.IO.StringWriter();
             System.Console.SetError(vPrinted);

@@ -58,7 +58,6 @@ public class OnlinePublicGameTests
         {
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
             Assert.True(vSecond.LogIn(vGame, vOther, "secret2"));
-            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vSecond.Screens.StartsWith("screens: GameListScreen"); }));
             CreatePublicGame(vSecond.Run);
             GameListScreen vList = UnityEngine.Object.FindObjectOfType<GameListScreen>();
             Assert.True(ServerHost.Until(vGame, () => vList.m_QuickPlayButton.interactable));

@@ -31,7 +31,8 @@ public sealed class SecondProgram : IDisposable
 
     /// <summary>
     /// Logs in from the main menu's online button once the connectivity check lets it, running
-    /// aGame's frames meanwhile; false if the login popup never came.
+    /// aGame's frames meanwhile, and waits until the game list shows; false if the login popup or
+    /// the list never came.
     /// </summary>
     public bool LogIn(GameHost aGame, string aLogin, string aPassword)
     {
@@ -42,7 +43,7 @@ public sealed class SecondProgram : IDisposable
         Run("set LoginPopup/Input_UserName " + aLogin);
         Run("set LoginPopup/Input_Password " + aPassword);
         Run("call LoginPopup.OnOkClick");
-        return true;
+        return ServerHost.Until(aGame, () => { Run("wait 0.1"); return Screens.StartsWith("screens: GameListScreen"); });
     }
 
     /// <summary> Runs one command and returns its answer: the line that starts with its verb's past tense, or with the command and a colon (a listing such as taps), or an error. </summary>

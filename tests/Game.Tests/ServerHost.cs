@@ -79,7 +79,7 @@ public static class ServerHost
         return true;
     }
 
-    /// <summary>Logs in from the main menu's online button, which opens the public game list, and waits until the lobby is entered.</summary>
+    /// <summary>Logs in from the main menu's online button, which opens the public game list, and waits until the lobby is entered and the list shows.</summary>
     public static bool EnterLobby(GameHost aGame, string aLogin, string aPassword)
     {
         Until(aGame, () => MonoSingleton<ConnectivityManager>.Instance.HasConnectivity);
@@ -87,7 +87,7 @@ public static class ServerHost
         aGame.Run("set LoginPopup/Input_UserName " + aLogin);
         aGame.Run("set LoginPopup/Input_Password " + aPassword);
         aGame.Run("call LoginPopup.OnOkClick");
-        return Until(aGame, () => AsmodeeManager2.Instance.IsInLobby && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null);
+        return Until(aGame, () => AsmodeeManager2.Instance.IsInLobby && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null && aGame.Screens().Contains("GameListScreen"));
     }
 
     /// <summary>Logs in from the main menu's profile button with the login popup.</summary>
