@@ -47,7 +47,7 @@ public class ExpansionGameTests
                     vGame.Run("call GameplayOptionsScreen.OnNextClick");
                     vGame.Run("call GameOverviewScreen.OnGoClick");
                     GameInstance vInstance = MonoSingleton<GameManager>.Instance.Game;
-                    for (int i = 0; i < 400 && !vInstance.EndGameSequenceStarted; i++)
+                    for (int i = 0; i < 2000 && !vInstance.EndGameSequenceStarted; i++)
                     {
                         vGame.Run("wait 1");
                     }

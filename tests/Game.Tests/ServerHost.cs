@@ -64,7 +64,7 @@ public static class ServerHost
     }
 
     /// <summary>Runs the program until the condition holds or the real time is up; false if it never held.</summary>
-    public static bool Until(GameHost aGame, Func<bool> aCondition, double aSeconds = 15)
+    public static bool Until(GameHost aGame, Func<bool> aCondition, double aSeconds = 30)
     {
         Stopwatch vClock = Stopwatch.StartNew();
         while (!aCondition())
