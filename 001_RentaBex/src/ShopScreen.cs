@@ -340,6 +340,7 @@ public class ShopScreen : BaseScreen
                 else
                 {
                     MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, AmplitudeScreen.TutorialConfirmationPopup, EScreen.MainMenuScreen, AmplitudeNavAction.no, AmplitudeOtherAction.not_applicable);
+                    UnlockInputs();
                 }
             });
         });

@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: QualitySettings.
+// Stand-in for the Unity engine: QualitySettings. The level chosen is kept in PlayerPrefs, as the engine keeps it
+// between runs.
 namespace UnityEngine
 {
     public static class QualitySettings
     {
-        private static int s_Level = 2;
+        private const string LEVEL_KEY = "UnityGraphicsQuality";
 
         public static string[] names { get { return new string[] { "Low", "Medium", "High" }; } }
         public static int antiAliasing { get; set; }
@@ -13,15 +14,15 @@ namespace UnityEngine
         public static float shadowDistance { get; set; } = 40f;
         public static float lodBias { get; set; } = 1f;
 
-        public static int GetQualityLevel() { return s_Level; }
+        public static int GetQualityLevel() { return PlayerPrefs.GetInt(LEVEL_KEY, 2); }
 
         public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { PlayerPrefs.SetInt(LEVEL_KEY, Mathf.Clamp(index, 0, names.Length - 1)); }
 
-        public static void IncreaseLevel() { SetQualityLevel(s_Level + 1); }
+        public static void IncreaseLevel() { SetQualityLevel(GetQualityLevel() + 1); }
 
-        public static void DecreaseLevel() { SetQualityLevel(s_Level - 1); }
+        public static void DecreaseLevel() { SetQualityLevel(GetQualityLevel() - 1); }
     }
 
     public enum ShadowQuality

@@ -45,7 +45,8 @@ public class OnlineInvitationTests
     /// <summary>
     /// The program invites a friend, who runs the program too, to a private game of two: the friend
     /// is chosen for the second seat, accepts in the invitation popup and goes into the game, where
-    /// the host's turn begins. The friend's turn then reaches the host's board.
+    /// the host's turn begins. The friend's turn then reaches the host's board. A first invitation,
+    /// declined, is shown to the host as called off by that friend.
     /// </summary>
     [Fact]
     public void AFriendInvitedFromTheProgramAcceptsAndTheFriendsTurnReachesTheCreator()
@@ -60,7 +61,20 @@ public class OnlineInvitationTests
             AsmodeeManager2.Instance.OnlineFriendDirectory.AddFriend(ServerHost.Account(vFriend).Id);
             Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.OnlineFriendDirectory.Friends.Count == 1));
 
-            foreach (string vCommand in new[] { "call GameListScreen.OnCreateGameClick", "call CreateGamePopup.OnPrivateClick", "call PlayerSelectionScreen/m_PlayerSelection/m_PlayerScriptActive/1.OnChangePlayerClick", "call CreateGameTypeOfPlayerPopup.OnFriendClick 0", "call PlayerSelectionScreen.OnNextClick", "call ExpansionSelectionScreen.OnNextClick", "call GameplayOptionsScreen.OnNextClick", "call GameOverviewScreen.OnGoClick" })
+            string[] vCreate = { "call GameListScreen.OnCreateGameClick", "call CreateGamePopup.OnPrivateClick", "call PlayerSelectionScreen/m_PlayerSelection/m_PlayerScriptActive/1.OnChangePlayerClick", "call CreateGameTypeOfPlayerPopup.OnFriendClick 0", "call PlayerSelectionScreen.OnNextClick", "call ExpansionSelectionScreen.OnNextClick", "call GameplayOptionsScreen.OnNextClick", "call GameOverviewScreen.OnGoClick" };
+            foreach (string vCommand in vCreate)
+            {
+                vGame.Run(vCommand);
+            }
+            // Declined first: the creator is told who declined, and OK leads back to the game list.
+            Assert.True(ServerHost.Until(vGame, () => { vSecond.Run("wait 0.1"); return vSecond.Screens.StartsWith("screens: InvitePopup"); }));
+            vSecond.Run("call InvitePopup.OnCancelClick");
+            Assert.True(ServerHost.Until(vGame, () => vGame.Screens().StartsWith("screens: InvitePopup")));
+            Assert.Contains(vFriend, vGame.Run("show InvitePopup/m_TitleText"));
+            vGame.Run("call InvitePopup.OnOkClick");
+            Assert.Equal("screens: GameListScreen, BackGround", vGame.Screens());
+
+            foreach (string vCommand in vCreate)
             {
                 vGame.Run(vCommand);
             }

@@ -46,12 +46,24 @@ public class StartTests
         vGame.Run("call OptionScreen.OnSettingsClick");
         float vBefore = MonoSingleton<IglooSaveGameManager>.Instance.DataSettings.m_MusicVolume;
         vGame.Run("call SettingScreen.OnMusicVolumeMinusClick");
+        vGame.Run("call SettingScreen.OnQualityClick");
+        vGame.Run("wait 1");
+        Assert.Equal("show SettingScreen/m_QualityTextBtn: Low", vGame.Run("show SettingScreen/m_QualityTextBtn"));
         vGame.Run("call SettingScreen.OnBackClick");
 
         using (vGame = vGame.Restart())
         {
             float vAfter = MonoSingleton<IglooSaveGameManager>.Instance.DataSettings.m_MusicVolume;
             Assert.True(vAfter < vBefore, vBefore + " -> " + vAfter);
+            Assert.Equal(0, UnityEngine.QualitySettings.GetQualityLevel());
+            vGame.Run("call MainMenuScreen.OnOptionClick");
+            vGame.Run("call OptionScreen.OnSettingsClick");
+            Assert.Equal("show SettingScreen/m_QualityTextBtn: Low", vGame.Run("show SettingScreen/m_QualityTextBtn"));
+        }
+        // The level is kept with the player's data, not in the running program: another data folder starts on High.
+        using (GameHost vOther = GameHost.Start())
+        {
+            Assert.Equal(2, UnityEngine.QualitySettings.GetQualityLevel());
         }
     }
 

@@ -79,6 +79,11 @@ namespace allalor.screenmanager
 		private readonly List<BaseScreen> m_Screens = new List<BaseScreen>();
 
 		/// <summary>
+		/// The screen each removed screen id went back to, so that a screen a back brings again keeps its way back.
+		/// </summary>
+		private readonly Dictionary<EScreen, EScreen> m_RemovedLastScreens = new Dictionary<EScreen, EScreen>();
+
+		/// <summary>
 		/// Attached screens, top first: highest layer first, then the latest attached.
 		/// </summary>
 		public List<BaseScreen> AttachedScreens
@@ -194,6 +199,7 @@ namespace allalor.screenmanager
 				Debug.Log("ScreenManager::RemoveScreen " + aScreen.Screen);
 
 			m_Screens.Remove(aScreen);
+			m_RemovedLastScreens[aScreen.Screen] = aScreen.GetLastScreen();
 			aScreen.NotifyDetached();
 			Destroy(aScreen.gameObject);
 		}
@@ -211,7 +217,7 @@ namespace allalor.screenmanager
 		}
 
 		/// <summary>
-		/// Removes every attached screen whose id is not in aKeep; message popups stay.
+		/// Removes every attached screen whose id is not in aKeep; message and invitation popups stay.
 		/// </summary>
 		public void RemoveAllScreen(List<EScreen> aKeep = null)
 		{
@@ -222,8 +228,9 @@ namespace allalor.screenmanager
 				{
 					continue;
 				}
-				// Message popups stand above the screens and are not cleaned with them.
-				if ((aKeep == null || !aKeep.Contains(vScreens[i].Screen)) && vScreens[i].Screen != EScreen.GenericPopup)
+				// Message popups and invitations (or their called-off notice) stand above the screens and are
+				// not cleaned with them: the player answers them.
+				if ((aKeep == null || !aKeep.Contains(vScreens[i].Screen)) && vScreens[i].Screen != EScreen.GenericPopup && vScreens[i].Screen != EScreen.InvitePopup)
 				{
 					RemoveScreen(vScreens[i]);
 				}
@@ -269,6 +276,15 @@ namespace allalor.screenmanager
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The screen that the last removed screen with this id went back to, or EScreen.None.
+		/// </summary>
+		public EScreen GetRemovedLastScreen(EScreen aScreen)
+		{
+			EScreen vLastScreen;
+			return m_RemovedLastScreens.TryGetValue(aScreen, out vLastScreen) ? vLastScreen : EScreen.None;
 		}
 
 		public List<BaseScreen> GetScreens(EScreen aScreen)
