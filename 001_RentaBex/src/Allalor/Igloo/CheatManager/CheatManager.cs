@@ -138,9 +138,8 @@ namespace Allalor.Igloo.CheatManager
                         }
                         else
                         {
-                            // Invoked with no arguments, so a bound method that takes one
-                            // parameter gets no value from a key press.
-                            m_KeyMethods[key].m_Set.Invoke(null, null);
+                            // A bound method that takes one parameter gets its stored value.
+                            m_KeyMethods[key].m_Set.Invoke(null, m_KeyMethods[key].m_Set.GetParameters().Length == 0 ? null : m_KeyMethods[key].m_ParameterValue);
                         }
                     }
                 }
