@@ -318,7 +318,8 @@ namespace Allalor.Igloo.CheatManager
 			}
 			else if (aType == typeof(short) || aType == typeof(int) || aType == typeof(long))
 			{
-				resConverted = DisplayInt(aMethodCheat, resConverted);
+				int shown = (int) DisplayInt(aMethodCheat, resConverted == null ? null : (object) Convert.ToInt32(resConverted));
+				resConverted = aType == typeof(short) ? (object) (short) shown : aType == typeof(long) ? (object) (long) shown : shown;
 			}
 			else if (aType == typeof(float))
 			{
