@@ -640,7 +640,7 @@ public class Board : MonoBehaviour
         else
         {
             FieldRegion originRegion = (((Region)origin).GetRootRegion()) as FieldRegion;
-            List<CastleRegion> closedCastle = originRegion._ClosedCastle;
+            List<CastleRegion> closedCastle = new List<CastleRegion>(originRegion._ClosedCastle);
             closedCastle.AddRangeUnique(originRegion._UnclosedCastle);
             foreach (var item in targets)
             {
@@ -769,7 +769,6 @@ public class Board : MonoBehaviour
             List<CastleRegion> targetCastle = ((target as FieldRegion).GetRootRegion() as FieldRegion)._CastleRegionsOwnedByField;
             // Field case: castles owned by both fields would be counted twice after the merge.
             // Their potential score is therefore subtracted from every winning player's gain.
-            originCastle.AddRangeUnique(targetCastle);
 
             float totalPotentialScore = 0;
             foreach (var item in originCastle)
@@ -1033,7 +1032,7 @@ public class Board : MonoBehaviour
             {
                 return attacks;
             }
-            ERegion regionTypeTarget = regionType;
+            ERegion regionTypeTarget = r2.RegionType;
             edgeConnection.TileSectionOrigins = lBoard.m_TileGrid[aOriginPosition].GetAllTileSection(edgeConnection.TileEdgeOrigine);
             ERegion regionTypeOrigin = lBoard.BoardState.GetRegion(edgeConnection.TileSectionOrigin.RegionId).RegionType;
             // When the origin edge's middle section is a road, the field touching it is one of the
@@ -2532,12 +2531,18 @@ public class Board : MonoBehaviour
             BoardPosition lPosition = aBoard.m_FreePos[i];
             if (aSpecificPositions != null)
             {
+                bool lFound = false;
                 for (int j = 0; j < aSpecificPositions.Count; ++j)
                 {
-                    if (aSpecificPositions[j].x != lPosition.x || aSpecificPositions[j].y != lPosition.y)
+                    if (aSpecificPositions[j].x == lPosition.x && aSpecificPositions[j].y == lPosition.y)
                     {
-                        continue;
+                        lFound = true;
+                        break;
                     }
+                }
+                if (!lFound)
+                {
+                    continue;
                 }
             }
             aBoard.GetAdjacentSideTilesWithRegion(results, lPosition, aRegion);
@@ -3329,6 +3334,15 @@ public class Board : MonoBehaviour
                 // Moves the unplaceable tile out of view.
                 SetCurrentTilePos(new BoardPosition(9999, 9999), ETileEdge.Top, null, aForceToDropTile: false); // Place the Tile somewhere out of view.
                 ShowNextTile();
+            }
+            else
+            {
+                ++m_CurTileIndex;
+                if (m_CurTileIndex < m_TileContainer.Length)
+                {
+                    m_CurTileID = m_TileContainer[m_CurTileIndex].m_TileData.m_Key;
+                    CurrentTileData = TileDatas[m_CurTileID];
+                }
             }
 
             return GetNextTileAvailableConnections();
