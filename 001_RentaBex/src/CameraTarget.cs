@@ -414,9 +414,8 @@ public class CameraTarget : MonoBehaviour
 		if (!Input.GetMouseButton(0))
 		{
 			// Once the mouse button is released the last drag velocity keeps being applied here
-			// every frame, scaled by m_Damping each time. A factor below 1 makes the glide decay,
-			// while the default of 6 makes it grow until SetPos clamps it.
-			m_Velocity *= m_Damping;
+			// every frame, decaying towards zero at a rate set by m_Damping per second.
+			m_Velocity = Vector3.Lerp(m_Velocity, Vector3.zero, m_Damping * Time.deltaTime);
 			SetPos(base.transform.position + m_Velocity);
 		}
 	}
