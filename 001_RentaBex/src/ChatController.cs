@@ -113,7 +113,7 @@ public class ChatController : MonoBehaviour
         // cost over several frames.
         int maxPerFrame = 10;
 
-        foreach (ChatHistoryEntry message in GetChatMessages())
+        foreach (ChatHistoryEntry message in new List<ChatHistoryEntry>(GetChatMessages()))
         {
             AddMessage(message);
             m_Scroll.verticalNormalizedPosition = 0;
