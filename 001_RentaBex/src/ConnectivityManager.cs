@@ -363,7 +363,7 @@ public class ConnectivityManager : MonoSingleton<ConnectivityManager>
                 }
             }
 
-            foreach (var item in m_callback)
+            foreach (var item in m_callback.ToArray())
             {
                 item.tryLeft--;
                 if (item.tryLeft <= 0)
