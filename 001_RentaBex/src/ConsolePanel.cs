@@ -67,21 +67,50 @@ public class ConsolePanel : MonoBehaviour
 
   public void Execute()
   {
-    // Splits on '.' and '(' so "A.B(1,2)" gives ["A", "B", "1,2)"]; a namespaced class or a
-    // Vector3 argument yields more pieces and falls into the default case, which runs nothing.
-    var splitInput = m_Input.text.Split(new char[] { '.', '(' }, StringSplitOptions.RemoveEmptyEntries);
-    switch (splitInput.Length)
+    // The text before the first '(' is split at its last '.', so "A.B(1,2)" gives "A", "B" and
+    // ["1", "2"]; a namespaced class keeps its dots and arguments may contain '.' or '('.
+    string text = m_Input.text;
+    int parenIndex = text.IndexOf('(');
+    string head = parenIndex < 0 ? text : text.Substring(0, parenIndex);
+    int dotIndex = head.LastIndexOf('.');
+    if (dotIndex < 0)
     {
-      case 0  : CheckCommand(null, null, null);  break;
-      case 1  : CheckCommand(splitInput[0], null, null);  break;
-      case 2  : CheckCommand(splitInput[0], splitInput[1], null);  break;
-      // The third piece keeps the closing ')' and is split again, e.g. "1,2)" becomes ["1", "2"].
-      case 3  : CheckCommand(splitInput[0], splitInput[1], splitInput[2].Split(new char[] { ',', ')' },
-                                                                            StringSplitOptions.RemoveEmptyEntries)); break;
-      default : break;
+      CheckCommand(head.Length > 0 ? head : null, null, null);
+    }
+    else
+    {
+      string method = head.Substring(dotIndex + 1);
+      CheckCommand(head.Substring(0, dotIndex), method.Length > 0 ? method : null,
+                   parenIndex < 0 ? null : SplitArguments(text.Substring(parenIndex + 1)));
     }
     
     ActivateOutput(true);
+  }
+
+  private static string[] SplitArguments(string aText)
+  {
+    // Splits at commas outside nested parentheses and stops at the call's closing ')'.
+    var result = new List<string>();
+    int depth = 0;
+    int start = 0;
+    int i = 0;
+    for (; i < aText.Length; ++i)
+    {
+      char c = aText[i];
+      if (c == '(')
+        ++depth;
+      else if (c == ')' && depth-- == 0)
+        break;
+      else if (c == ',' && depth == 0)
+      {
+        if (i > start)
+          result.Add(aText.Substring(start, i - start));
+        start = i + 1;
+      }
+    }
+    if (i > start)
+      result.Add(aText.Substring(start, i - start));
+    return result.ToArray();
   }
 
   private void ActivateOutput(bool aActivate)
@@ -136,8 +165,7 @@ public class ConsolePanel : MonoBehaviour
           {
             if (aParameters[i].Contains("Vector3"))
             {
-              // Expects the form "Vector3(x" with y and z in later pieces, but the outer split on
-              // '(' and ',' has already broken the text apart.
+              // Expects the form "Vector3(x,y,z)" kept whole as one argument.
               var vectorSplit = aParameters[i].Split(new char[] { '(' }, StringSplitOptions.RemoveEmptyEntries);
               vectorSplit = vectorSplit[1].Split(new char[] { ',', ')' }, StringSplitOptions.RemoveEmptyEntries);
               input.Add(new Vector3(float.Parse(vectorSplit[0]), float.Parse(vectorSplit[1]), float.Parse(vectorSplit[2])));
