@@ -47,7 +47,7 @@ public static class DirectionUtils
             if ((int)(directionFlag & (EDirectionFlag)(1 << directionIndex)) != 0)
             {
                 if (activeDirectionCount == index)
-                    return (EDirectionFlag)directionIndex;
+                    return (EDirectionFlag)(1 << directionIndex);
                 else
                     activeDirectionCount++;
             }
