@@ -122,7 +122,7 @@ public class DragonPath
                     // already closed.
                     if (slot != null && slot.MeepleData != null && slot.MeepleData.MeepleType != EMeepleType.Dragon
                         && slot.MeepleData.MeepleType != EMeepleType.Fairy
-                        && aBoard.BoardState.GetRootRegionByMeepleSlot(slot).mRegionAlreadyClosed == false)
+                        && aBoard.BoardState.GetRootRegionByMeepleSlot(slot)?.mRegionAlreadyClosed != true)
                     {
                             m_EatedMeeple.Add(slot.MeepleData);
                     }
