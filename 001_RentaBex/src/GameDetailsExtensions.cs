@@ -55,7 +55,7 @@ public static class GameDetailsExtensions
 
 	public static int GetGameAvailabeSlot(this com.zenmerix.IGameDetails gameDetails)
 	{
-		return gameDetails.players.Count - gameDetails.configuration.max_players;
+		return gameDetails.configuration.max_players - gameDetails.players.Count;
 	}
 
 	public static com.zenmerix.Player GetOwner(this com.zenmerix.IGameDetails gameDetails)
