@@ -314,7 +314,7 @@ public class GameInfo : IDisposable
 			if (PlayersBySlotIndex.ContainsKey(playerIndex))
 			{
 				PlayersBySlotIndex[playerIndex].SetDOWPlayer(null);
-				RemovePlayerWithWWWId(playerIndex);
+				RemovePlayer(playerIndex);
 			}
 		}
 	}
@@ -743,7 +743,7 @@ public class GameInfo : IDisposable
 					Debug.Log("JORDAN JORDAN_PRIVATE_START GameInfo " + m_MyManager + "::AmINextPlayer LocalId:null NextId" + GameState.GetBaseState().NextPlayers.First());
 				}
 			}
-			return GetMyOnlinePlayer().LocalPlayerID == GameState.GetBaseState().NextPlayers.First();
+			return GetMyOnlinePlayer() != null && GetMyOnlinePlayer().LocalPlayerID == GameState.GetBaseState().NextPlayers.First();
 		}
 		return true;
 	}
@@ -982,7 +982,7 @@ public class GameInfo : IDisposable
 
 	private void DecrementAllLocalIdAbove(int aIndex)
 	{
-		for (int i = aIndex; i < PlayersBySlotIndex.Count; i++)
+		for (int i = aIndex; i < MAX_PLAYER_COUNT; i++)
 		{
 			if (!PlayersBySlotIndex.ContainsKey(i))
 			{
