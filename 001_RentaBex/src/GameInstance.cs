@@ -410,6 +410,7 @@ public class GameInstance : MonoBehaviour
 	{
 		if (MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager.HasConnectivity == true)
 		{
+			m_DelayOnlineGameBrokenBackToMenu = WAIT_IN_ONLINE_GAME_BROKEN;
 			if (m_DelayUpdatePlayerClock < 0)
 			{
 				MonoSingleton<AsmodeeManager2>.Instance.OnlineInGameWorkflow.UpdatePlayerClock();
