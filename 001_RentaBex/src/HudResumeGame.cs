@@ -63,8 +63,7 @@ public class HudResumeGame : MonoBehaviour
 		}
         bool isOnline = MonoSingleton<AsmodeeManager2>.Instance.OnlineGameList.GameList.Count > 0;
         bool foundLocal = SetLocalSaveGame();
-        // Opens on the online tab when server games exist, or when the current local save was not
-        // found.
+        // Opens on the online tab when server games exist, or when no local save was found.
         m_IsOnlineDisplayed = isOnline || !foundLocal;
 	   RefreshGameListDisplay();
 	}
@@ -117,6 +116,7 @@ public class HudResumeGame : MonoBehaviour
                 if(MonoSingleton<IglooSaveGameManager>.Instance.CurrentSaveGame != saveGameData.m_StorageFile.FileName)
                 {
                     AddElement(saveGameData);
+                    foundLocal = true;
                 }
 				else
 				{
