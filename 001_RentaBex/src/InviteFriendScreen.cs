@@ -61,9 +61,12 @@ public class InviteFriendScreen : BaseScreen
 
     private void RefreshFriendList()
     {
-        // The handler unsubscribes itself, so the list is built once. Running again would append
-        // duplicate rows.
-        MonoSingleton<AsmodeeManager2>.Instance.OnlineFriendDirectory.OnFriendsUpdated -= RefreshFriendList;
+        // The list is rebuilt on every update, so the existing rows are removed first.
+        for (int i = 0; i < m_FriendObj.Count; ++i)
+        {
+            GameObject.Destroy(m_FriendObj[i].gameObject);
+        }
+        m_FriendObj.Clear();
 
         for (int i = 0; i < MonoSingleton<AsmodeeManager2>.Instance.OnlineFriendDirectory.Friends.Count; ++i)
         {
@@ -103,14 +106,13 @@ public class InviteFriendScreen : BaseScreen
     }
 
     /// <summary>
-    /// Marks the kicked player's friend row available again. If no row matches, index 0 is used, so
-    /// that row gets re-enabled instead.
+    /// Marks the kicked player's friend row available again. If no row matches, no row is changed.
     /// </summary>
     public void KickPlayer(int aPlayerSlotIndex)
     {
         AsmodeePlayer lKickerPlayer = MonoSingleton<GameManager>.Instance.GameInfo.GetPlayerAtIndex(aPlayerSlotIndex);
 
-        int lIndex = 0;
+        int lIndex = -1;
         for(int i = 0; i < m_FriendObj.Count; ++i)
         {
             if(m_FriendObj[i].Player.WWWPlayerID != lKickerPlayer.DOWPlayer.w_w_w_id)
@@ -122,7 +124,10 @@ public class InviteFriendScreen : BaseScreen
             break;
         }
 
-        m_FriendObj[lIndex].OnPlayerKicked();
+        if (lIndex >= 0)
+        {
+            m_FriendObj[lIndex].OnPlayerKicked();
+        }
     }
 
     /// <summary>
