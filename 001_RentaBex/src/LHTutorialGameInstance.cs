@@ -93,9 +93,8 @@ public class LHTutorialGameInstance : GameInstance
 
             if (Current.InitialTilesSetupList[i].HaveMeeple)
             {
-                // Meeples on bot tiles go to the human slot and the others to the bot slot, the
-                // reverse of what PlayedByBot suggests.
-                int PlayerIndex = IniSetup.PlayedByBot ? HumanIndex : BotIndex;
+                // Meeples on bot tiles go to the bot slot and the others to the human slot.
+                int PlayerIndex = IniSetup.PlayedByBot ? BotIndex : HumanIndex;
                 // Tile container index is i + 1, so entry 0 is taken to be the starting tile not
                 // in the setup list.
                 MeepleSlot MyMeeplaSlot = MonoSingleton<GameManager>.Instance.Game.Board.m_TileContainer[i + 1].m_TileData.m_MeepleSlot[IniSetup.MeeplePositionIndex];
