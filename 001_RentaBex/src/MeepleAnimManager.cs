@@ -119,6 +119,13 @@ public class MeepleAnimManager : MonoBehaviour
 
     void EnterMeepleBounce()
     {
+        // Empty list: back to IDLE, which restarts the delay.
+        if (m_MeeplesToBounce.Count <= 0)
+        {
+            m_StateMachineBounce.SetState(MEEPLE_BOUNCE_STATE.IDLE);
+            return;
+        }
+
         // Clamped because the list can shrink between bounces; with three pieces and index 5, the
         // third is bounced.
         m_IndexMeepleToBounce = Mathf.Max(m_IndexMeepleToBounce, 0);
