@@ -108,9 +108,9 @@ public abstract class MergeableRegion : Region
         lCopyRegion._NumberOpenEdge = _NumberOpenEdge;
         lCopyRegion._TotalNumberEdge = _TotalNumberEdge;
 
-        // This also zeroes the source's cached chance, while both keep the last-tile key, so
-        // neither will recompute until another tile is placed.
-        lCopyRegion._ChanceToClose = _ChanceToClose = 0;
+        // The copy takes the source's cached chance along with its last-tile key, so neither
+        // will recompute until another tile is placed.
+        lCopyRegion._ChanceToClose = _ChanceToClose;
         lCopyRegion._LastTilePlacedKeyAfterCalculateChanceToClose = _LastTilePlacedKeyAfterCalculateChanceToClose;
         lCopyRegion._LastTilePlacedPositionAfterCalculateChanceToClose = _LastTilePlacedPositionAfterCalculateChanceToClose;
         lCopyRegion._LastTilePlacedRotationAfterCalculateChanceToClose = _LastTilePlacedRotationAfterCalculateChanceToClose;
