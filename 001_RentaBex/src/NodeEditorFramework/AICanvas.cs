@@ -483,11 +483,12 @@ namespace NodeEditorFramework
                 ETradersResources resourceToBeChecked = (ETradersResources)i;
 
                 int aResourceNeededToBeDominant = ResourceNeededToBeDominat(resourceToBeChecked, aBoard);
-                // aCount is not reset for each player, so a player without the resource key is
-                // checked with the previous player's count.
+                // aCount is reset for each player, so a player without the resource key is
+                // checked with a count of 0.
                 int aCount = 0;
                 foreach (CarcPlayer aPlayer in allPlayer)
                 {
+                    aCount = 0;
                     if (aPlayer.NumberOfEachResource.ContainsKey(resourceToBeChecked))
                     {
                         aCount = aPlayer.NumberOfEachResource[resourceToBeChecked];
@@ -625,12 +626,12 @@ namespace NodeEditorFramework
                     else
                     {
                         OppCount++;
-                        maxOpp = count * ratiocherf;
+                        maxOpp = Mathf.Max(maxOpp, count * ratiocherf);
                     }
                 }
                 // Mathf.Min(1, OppCount) is 0 with no opponents and 1 otherwise. Example: myself
                 // 4, maxOpp 3 with one opponent gives 4 - 3/1 = 1.
-                float castleValue = myself - maxOpp / Mathf.Min(1, OppCount);
+                float castleValue = OppCount > 0 ? myself - maxOpp / Mathf.Min(1, OppCount) : myself;
                 aCastle.Add(v, castleValue);
             }
             FastPoolUtil.Put(allGingerPossibleMeeple);
