@@ -10,6 +10,8 @@ namespace NodeEditorFramework.Standard
     {
         [SerializeField] private NodeEditorPopup m_NodeEditorPopup_NodeType;
 
+        private static Texture2D s_BoxHoverTexture;
+
         [SerializeField] public EAIAgentVariable VariableType;
 
         public NodeOutput Output
@@ -73,7 +75,9 @@ namespace NodeEditorFramework.Standard
 
             var boxStyle = new GUIStyle();
             boxStyle.normal.textColor = Color.white;
-            boxStyle.hover.background = boxStyle.onHover.background = new Texture2D(2, 2);
+            if (s_BoxHoverTexture == null)
+                s_BoxHoverTexture = new Texture2D(2, 2);
+            boxStyle.hover.background = boxStyle.onHover.background = s_BoxHoverTexture;
             boxStyle.padding.left = boxStyle.padding.right = boxStyle.padding.top = boxStyle.padding.bottom = 4;
             lEnumIndex = m_NodeEditorPopup_NodeType.List(
                 new Rect(25, 60, 150, 20),
