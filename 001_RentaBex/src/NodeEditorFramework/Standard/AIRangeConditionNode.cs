@@ -52,10 +52,9 @@ namespace NodeEditorFramework.Standard {
             
             for (int i = 0; i < Ranges.Count; i++)
             {
-                // Inclusive ends widen the bound by a whole 1, not by an epsilon: with Min 2
-                // inclusive, 1.5 passes since 1.5 > 1. Exclusive ends compare strictly.
-                if(lValue > (Ranges[i].MinInclusive ? Ranges[i].Min - 1 : Ranges[i].Min)
-                    && lValue < (Ranges[i].MaxInclusive ? Ranges[i].Max + 1 : Ranges[i].Max))
+                // Inclusive ends accept a value equal to the bound. Exclusive ends compare strictly.
+                if((Ranges[i].MinInclusive ? lValue >= Ranges[i].Min : lValue > Ranges[i].Min)
+                    && (Ranges[i].MaxInclusive ? lValue <= Ranges[i].Max : lValue < Ranges[i].Max))
                 {
                     // A matching range with no connection is skipped, so a later overlapping range
                     // can still take the value.
