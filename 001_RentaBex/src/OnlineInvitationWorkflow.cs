@@ -130,7 +130,7 @@ public class OnlineInvitationWorkflow
 		
 		if (GameRoom != null)
 		{
-			DeclineGameInvite(request.game_id);
+			MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection.DeclineInvitation(request.game_id);
 			return;
 		}
 
