@@ -141,10 +141,10 @@ public class OnlineLobbyWorkflow
 
                 break;
             
-            // Only reconcile when we believed we were IN; the error is ignored in other states.
+            // Only reconcile when we believed we were IN or EXITING; the error is ignored in other states.
             case ErrorCode.NOT_IN_THE_LOBBY:
 
-                if (_state != STATE.IN)
+                if (_state != STATE.IN && _state != STATE.EXITING)
                     return;
 
                 OnExit();
