@@ -51,7 +51,11 @@ public class PopupTilesLeft : MonoBehaviour
         // Returns old rows first, so reopening never doubles the list.
         if(m_Tiles != null && m_Tiles.Count > 0)
         {
-            DestroyList();
+            foreach (GameObject tile in m_Tiles)
+            {
+                tile.GetComponent<TileRemaining>().Reset();
+                MonoSingleton<GameManager>.Instance.PoolCreatorMenu.ReturnObject(tile);
+            }
         }
         m_Tiles = new List<GameObject>();
         Dictionary<ETileType, int> tilesLeft = MonoSingleton<TileManager>.Instance.GetRemaingTileLeftInGame();
