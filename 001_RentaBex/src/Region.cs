@@ -492,7 +492,7 @@ public abstract class Region
         {
             MeepleData meepleInstance = _Meeples[j];
 
-            if(meepleInstance.Owner.LocalPlayerID == aPlayer.LocalPlayerID)
+            if(meepleInstance.Owner != null && meepleInstance.Owner.LocalPlayerID == aPlayer.LocalPlayerID)
             {
                 if(aMeepleType == EMeepleType.None || aMeepleType == meepleInstance.MeepleType)
                 {
