@@ -98,7 +98,8 @@ namespace RentaBex.Common.Plugin.Network
                 bool isValid = false;
 
                 // The loop stops at the first certificate in the chain whose public key matches a
-                // pinned key. An empty chain or an empty pin list leaves isValid false, so the
+                // pinned key. Every certificate before it must be signed by the next one in the
+                // chain. An empty chain or an empty pin list leaves isValid false, so the
                 // connection is rejected.
                 for (int i = 0; i < certs.Length && isValid == false; i++)
                 {
@@ -114,8 +115,29 @@ namespace RentaBex.Common.Plugin.Network
                             break;
                         }
                     }
+                    if (isValid == false && !IsSignedByNext(certs, i))
+                    {
+                        break;
+                    }
                 }
                 return (isValid);
+            }
+
+            private static bool IsSignedByNext(Org.BouncyCastle.Asn1.X509.X509CertificateStructure[] certs, int i)
+            {
+                if (i + 1 >= certs.Length)
+                {
+                    return false;
+                }
+                try
+                {
+                    new Org.BouncyCastle.X509.X509Certificate(certs[i]).Verify(new Org.BouncyCastle.X509.X509Certificate(certs[i + 1]).GetPublicKey());
+                    return true;
+                }
+                catch
+                {
+                    return false;
+                }
             }
         }
 
