@@ -19,7 +19,7 @@ public class RoadRegion : MergeableRegion
 
         if (_NumberOfInn > 0)
         {
-            lPoint = 1 + GetNbTiles();
+            lPoint = 2;
         }
 
         return lPoint;
