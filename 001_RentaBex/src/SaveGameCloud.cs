@@ -356,9 +356,14 @@ public class SaveGameCloud
         DataCheck(ref achData.m_MagicalPortal, SaveGameCloudKey.A_MAGIC_PORTAL, aGameData, DATACHECK.INCREMENTAL);
         DataCheck(ref achData.m_Banishment, SaveGameCloudKey.A_BANISHMENT, aGameData, DATACHECK.INCREMENTAL);
         DataCheck(ref achData.m_FallBack, SaveGameCloudKey.A_FALL_BACK, aGameData, DATACHECK.INCREMENTAL);
-        // The three newest achievements, sent by MakeAchievementCloudData, are not merged here, so
-        // server values for them are never adopted locally and never queued for upload on sync.
+        // Every achievement sent by MakeAchievementCloudData is merged here, so server values are
+        // adopted locally and missing keys are queued for upload on sync.
         DataCheck(ref achData.m_RoyalAcquisition, SaveGameCloudKey.A_ROYAL_ACQUISITION, aGameData, DATACHECK.INCREMENTAL);
+        DataCheck(ref achData.m_GingerbreadHouse, SaveGameCloudKey.A_GINGERBREAD_HOUSE, aGameData, DATACHECK.INCREMENTAL);
+        DataCheck(ref achData.m_HolidayRun, SaveGameCloudKey.A_HOLIDAY_RUN, aGameData, DATACHECK.INCREMENTAL);
+        DataCheck(ref achData.m_PickingUpTheCrumbs, SaveGameCloudKey.A_PICKING_UP_THE_CRUMBS, aGameData, DATACHECK.INCREMENTAL);
+        DataCheck(ref achData.m_CrumbTastic, SaveGameCloudKey.A_CRUMB_TASTIC, aGameData, DATACHECK.INCREMENTAL);
+        DataCheck(ref achData.m_ATastyTreat, SaveGameCloudKey.A_A_TASTY_TREAT, aGameData, DATACHECK.INCREMENTAL);
 
         // Records which account these local values were merged with; PostCloudData posts under
         // this name.

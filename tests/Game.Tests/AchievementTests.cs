@@ -1,13 +1,15 @@
 using System;
+using RentaBex.Common.Plugin.Network;
 using Xunit;
 
 public class AchievementTests
 {
     private const string PASSWORD = "Secret123!x";
 
-    private static GameHost LoggedIn(string aLogin)
+    private static GameHost LoggedIn(string aLogin, Action aBeforeLogIn = null)
     {
         GameHost vGame = GameHost.Start();
+        aBeforeLogIn?.Invoke();
         ServerHost.LogIn(vGame, aLogin, PASSWORD);
         Assert.True(ServerHost.Until(vGame, () => MonoSingleton<AchievementManager>.Instance.mIsAchievementReady && vGame.Screens().StartsWith("screens: ProfileScreen")));
         return vGame;
@@ -19,8 +21,15 @@ public class AchievementTests
         ServerHost.Start();
         string vLogin = ServerHost.NewAccount(PASSWORD);
         ServerHost.Account(vLogin).Awards[AchievementList.UNDER_CONSTRUCTION.ToString()] = DateTime.Now;
-        using (GameHost vGame = LoggedIn(vLogin))
+        // Progress the account made on another device (which unlocked these there) is taken on at log-in, the holiday achievements' too.
+        ServerHost.Account(vLogin).Awards[AchievementList.ROYAL_ACQUISITION.ToString()] = DateTime.Now;
+        ServerHost.Account(vLogin).Awards[AchievementList.GINGERBREAD_HOUSE.ToString()] = DateTime.Now;
+        Action vProgressElsewhere = () => ServerHost.Account(vLogin).GameData[RestAPIManager.RestAPI.GameId] =
+            new System.Text.Json.Nodes.JsonObject { ["A_ROYAL_ACQUISITION"] = "2", ["A_GINGERBREAD_HOUSE"] = "3" };
+        using (GameHost vGame = LoggedIn(vLogin, vProgressElsewhere))
         {
+            Assert.Equal(new[] { 2, 3 }, new[] { MonoSingleton<IglooSaveGameManager>.Instance.DataAchievements.m_RoyalAcquisition,
+                MonoSingleton<IglooSaveGameManager>.Instance.DataAchievements.m_GingerbreadHouse });
             vGame.Run("call ProfileScreen.OnAchievementClick");
             Assert.StartsWith("screens: AchievementScreen", vGame.Screens());
             Assert.Equal(21, vGame.Run("show AchievementScreen/m_AchievementContent").Split('|').Length);
