@@ -109,6 +109,7 @@ public class SettingScreen : BaseScreen
 
         m_MeepleBounce = MonoSingleton<IglooSaveGameManager>.Instance.DataSettings.m_MeepleBounce;
         m_MeepleOutline = MonoSingleton<IglooSaveGameManager>.Instance.DataSettings.m_MeepleOutline;
+        m_Quality = QualitySettings.GetQualityLevel();
      
         OnSelectLanguage(m_Language);
 

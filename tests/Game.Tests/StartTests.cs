@@ -44,6 +44,10 @@ public class StartTests
         GameHost vGame = GameHost.Start();
         vGame.Run("call MainMenuScreen.OnOptionClick");
         vGame.Run("call OptionScreen.OnSettingsClick");
+        // Back with nothing changed saves the quality the settings show.
+        vGame.Run("call SettingScreen.OnBackClick");
+        Assert.Equal(UnityEngine.QualitySettings.GetQualityLevel(), MonoSingleton<IglooSaveGameManager>.Instance.DataSettings.m_Quality);
+        vGame.Run("call OptionScreen.OnSettingsClick");
         float vBefore = MonoSingleton<IglooSaveGameManager>.Instance.DataSettings.m_MusicVolume;
         vGame.Run("call SettingScreen.OnMusicVolumeMinusClick");
         vGame.Run("call SettingScreen.OnQualityClick");
