@@ -302,16 +302,17 @@ public class ShopScreen : BaseScreen
             lInfos.m_ExpansionOpen = lRuleType;
             lInfos.m_JustCloseScreen = true;
 
-            // Cameras are disabled while the rules screen is over the shop and re-enabled only
-            // through this close callback.
+            // Cameras are disabled while the rules screen is over the shop and re-enabled, with
+            // the shop's inputs, only through this close callback.
             lInfos.m_CallbackClose = () =>
             {
                 EnableScreenCameras();
+                UnlockInputs();
             };
 
-            // The shop itself is not kept in this list, so it is removed when rules open;
+            // The shop itself is kept in this list, so it stays under the rules screen;
             // RulesScreen is attached with ShopScreen given as its back target.
-            MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.BackGround, EScreen.ProfileScreen });
+            MonoSingleton<ScreenManager>.Instance.RemoveAllScreen(new List<EScreen>() { EScreen.BackGround, EScreen.ProfileScreen, EScreen.ShopScreen });
             MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.RulesScreen, EScreen.ShopScreen, lInfos);
 
             DisableScreenCameras();

@@ -50,11 +50,11 @@ public class ShopTests
             Assert.Contains("OpenURL: http://127.0.0.1/store/abbot", vPrinted.ToString());
             Assert.False(IsOwned(EGameVersion.Abbot));
 
-            // The tutorial declined leaves the shop usable; back from its rules, the shop still goes back to the menu.
+            // The tutorial declined leaves the shop usable; its rules open over it, and back from them the shop still goes back to the menu.
             vGame.Run("call ShopScreen.OnClickTuto");
             vGame.Run("click GenericPopup/Btn_Cancel");
             vGame.Run("call ShopScreen.OnRulesClick");
-            Assert.Equal("screens: RulesScreen, BackGround", vGame.Screens());
+            Assert.Equal("screens: RulesScreen, ShopScreen, BackGround", vGame.Screens());
             vGame.Run("call RulesScreen.OnBackButtonTriggered");
             Assert.Equal("screens: ShopScreen, BackGround", vGame.Screens());
             vGame.Run("call ShopScreen.OnBackClick");
