@@ -80,7 +80,7 @@ public class Tile : MonoBehaviour
 
     public void TrimVegetation(bool aIsHudTile)
     {
-        float trimRatio = 1.0f;
+        float trimRatio = 0.0f;
         // Quality levels 0, 1 and 2 drop about 50%, 35% and 20% of vegetation renderers at random.
         // Higher levels keep them all.
         switch (QualitySettings.GetQualityLevel())
@@ -111,7 +111,7 @@ public class Tile : MonoBehaviour
 
     public void TrimConstruction(bool aIsHudTile)
     {
-        float trimRatio = 1.0f;
+        float trimRatio = 0.0f;
         switch (QualitySettings.GetQualityLevel())
         {
             case 0:
@@ -1582,7 +1582,7 @@ public class Tile : MonoBehaviour
         if (aMeeple.MeepleType == EMeepleType.Fairy) {
             aBoard.m_Fairy = aMeeple;
         } else if (aMeeple.MeepleType == EMeepleType.Ginger) {
-            if (!aBoard.IsDeepCopy && aBoard.m_Ginger != null && aBoard.m_Ginger.Owner != null) {
+            if (!aBoard.IsDeepCopy && aBoard.m_Ginger != null && aBoard.m_Ginger != aMeeple && aBoard.m_Ginger.MeepleObject != null) {
                 GameInstance.RemoveMeepleGameObject(aBoard.m_Ginger);
             }
             aBoard.m_Ginger = aMeeple;
@@ -1640,10 +1640,10 @@ public class Tile : MonoBehaviour
                 }
 
                 // Return the meeple to the player and destroy the gameObject
-                if (aMeepleSlot.MeepleData.Owner != null) {
-                    aMeepleSlot.MeepleData.Owner.ReturnMeepleToPlayer(meeple.MeepleObject);
+                if (meeple.Owner != null) {
+                    meeple.Owner.ReturnMeepleToPlayer(meeple.MeepleObject);
                 } else {
-                    MeepleBounce meepleBounce = aMeepleSlot.MeepleData.MeepleObject.gameObject.GetComponent<MeepleBounce>();
+                    MeepleBounce meepleBounce = meeple.MeepleObject.gameObject.GetComponent<MeepleBounce>();
                     if (meepleBounce != null) {
                         MonoSingleton<GameManager>.Instance.Game.GetComponent<MeepleAnimManager>().RemoveMeepleOnBoard(meepleBounce);
                         MonoSingleton<GameManager>.Instance.Game.GetComponent<MeepleAnimManager>().RemoveMeepleToBounceList(meepleBounce);
