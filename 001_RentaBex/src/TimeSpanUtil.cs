@@ -46,7 +46,7 @@ public static class TimeSpanUtil
             return aTimeSpan.Add(new TimeSpan(0, 0, 59 - aTimeSpan.Minutes, 59 - aTimeSpan.Seconds, 1000 - aTimeSpan.Milliseconds));
         }
         
-        return aTimeSpan.Add(TimeSpan.FromMilliseconds(1000 - aTimeSpan.Milliseconds));
+        return aTimeSpan.Add(new TimeSpan(0, 0, 0, 59 - aTimeSpan.Seconds, 1000 - aTimeSpan.Milliseconds));
     }
     
     public static string GetTimeText(TimeSpan aTimeSpan, EPlayerClockTimeFormat aFormat)
