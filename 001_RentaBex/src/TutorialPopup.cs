@@ -155,6 +155,7 @@ public class TutorialPopup : BaseScreen
 		m_CloseButtonCallback = null;
 		m_SimpleToolTip.gameObject.SetActive(value: false);
 		m_TransparentBlocker.SetActive(value: false);
+		m_OpaqueBlocker.SetActive(value: false);
 		ResetInput();
 	}
 
