@@ -30,6 +30,7 @@ public abstract class WinnerScreen : BaseScreen
 
     private Action OnCloseScreenCallback;
     private Coroutine LifetimeCoroutine = null;
+    private bool m_IsClosing = false;
 
     public abstract void Initialize(List<CarcPlayer> aWinners);
 
@@ -45,6 +46,7 @@ public abstract class WinnerScreen : BaseScreen
     public void ShowScreen(Action aOnCloseScreenCallback)
     {
         OnCloseScreenCallback = aOnCloseScreenCallback;
+        m_IsClosing = false;
 
         // Any input release closes the screen; the handler unsubscribes itself, so closing only
         // happens once.
@@ -58,7 +60,10 @@ public abstract class WinnerScreen : BaseScreen
         FadeInOrOut(true, () =>
         {
             // The auto-close timer starts only after the fade-in has finished.
-            LifetimeCoroutine = StartCoroutine(StartScreenLifetimeTimeoutCoroutine());
+            if (!m_IsClosing)
+            {
+                LifetimeCoroutine = StartCoroutine(StartScreenLifetimeTimeoutCoroutine());
+            }
         });
     }
 
@@ -82,6 +87,7 @@ public abstract class WinnerScreen : BaseScreen
     private void OnInputUpHandler(TouchInfo aTouchInfo)
     {
         MonoSingleton<InputManager>.Instance.OnUp -= OnInputUpHandler;
+        m_IsClosing = true;
         if (LifetimeCoroutine != null)
         {
             StopCoroutine(LifetimeCoroutine);
