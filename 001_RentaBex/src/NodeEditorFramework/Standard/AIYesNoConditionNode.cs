@@ -9,6 +9,8 @@ namespace NodeEditorFramework.Standard
     [Node(false, "AI/Condition/Yes-No Node")]
     public class AIYesNoConditionNode : AIConditionNode
     {
+        private static Texture2D s_BoxHoverTexture;
+
         /// <summary>
         /// None keeps the condition always false, sending flow to the False output.
         /// </summary>
@@ -133,7 +135,9 @@ namespace NodeEditorFramework.Standard
             // Code necessary to display our dropdown box
             GUIStyle s_backgroundBigBlueOnHover = new GUIStyle();
             s_backgroundBigBlueOnHover.normal.textColor = Color.white;
-            s_backgroundBigBlueOnHover.hover.background = s_backgroundBigBlueOnHover.onHover.background = new Texture2D(2, 2);
+            if (s_BoxHoverTexture == null)
+                s_BoxHoverTexture = new Texture2D(2, 2);
+            s_backgroundBigBlueOnHover.hover.background = s_backgroundBigBlueOnHover.onHover.background = s_BoxHoverTexture;
             s_backgroundBigBlueOnHover.padding.left = s_backgroundBigBlueOnHover.padding.right = s_backgroundBigBlueOnHover.padding.top = s_backgroundBigBlueOnHover.padding.bottom = 4;
             
             // This index is overwritten by the popup result below.
