@@ -26,7 +26,7 @@ public class DragonMeepleRotationHelper : MonoBehaviour
             bool faceRight = diffPosition.x < 0;
             RotateDragonToFace(faceRight, aAnimate, aOnRotationComplete);
         }
-        // CARC-24758: En birdview la rotación en el eje Y es errónea, ya que en realidad se debe rotar en el eje Z
+        // En birdview la rotación en el eje Y es errónea, ya que en realidad se debe rotar en el eje Z
         else if (!MonoSingleton<GameManager>.Instance.CamTarget.IsBirdView && diffPosition.y != 0)
         {
             bool faceLeft = diffPosition.y < 0;

@@ -53,12 +53,12 @@ public class LHTutorialGameInstance : GameInstance
         // Expansion and Fields option are added before the base load, which builds the components
         // from this game info.
         MonoSingleton<GameManager>.Instance.GameInfo.AddExpansion(MonoSingleton<GameManager>.Instance.CurrentTutorialGameVersion);
-        MonoSingleton<GameManager>.Instance.GameInfo.AddOption(EGameOption.Fields); // CARC-19623: necesaria para jugar con campos
+        MonoSingleton<GameManager>.Instance.GameInfo.AddOption(EGameOption.Fields); // necesaria para jugar con campos
 
         // Remaining tiles are assigned only after the base load has finished and the tile manager
         // is ready.
         yield return StartCoroutine(base.LoadGameComponentsCoroutine());
-        // CARC-19557: Asignamos al TileContenner los tiles restantes
+        // Asignamos al TileContenner los tiles restantes
         MonoSingleton<TileManager>.Instance.SetTypeTileLeftLHTuto();
     }
 
