@@ -302,12 +302,11 @@ public class ShopScreen : BaseScreen
             lInfos.m_ExpansionOpen = lRuleType;
             lInfos.m_JustCloseScreen = true;
 
-            // Cameras are disabled while the rules screen is over the shop and re-enabled, with
-            // the shop's inputs, only through this close callback.
+            // Cameras are disabled while the rules screen is over the shop and re-enabled only
+            // through this close callback.
             lInfos.m_CallbackClose = () =>
             {
                 EnableScreenCameras();
-                UnlockInputs();
             };
 
             // The shop itself is kept in this list, so it stays under the rules screen;

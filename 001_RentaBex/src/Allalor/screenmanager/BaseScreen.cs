@@ -204,12 +204,16 @@ namespace allalor.screenmanager
 			BaseScreen vScreen = null;
 			if (CanComeBackToLastScreen())
 			{
-				// A last screen still attached (under this one) is shown again, not stacked a second time;
-				// one attached again goes back where it went when it was removed.
+				// A last screen still attached (under this one) is shown again, not stacked a second time, and
+				// takes inputs again; one attached again goes back where it went when it was removed.
 				vScreen = ScreenManager.Instance.GetScreen(m_LastScreen);
 				if (vScreen == null)
 				{
 					vScreen = ScreenManager.Instance.AttachScreen(m_LastScreen, ScreenManager.Instance.GetRemovedLastScreen(m_LastScreen), aInfos, true);
+				}
+				else
+				{
+					vScreen.UnlockInputs();
 				}
 			}
 			Close();
