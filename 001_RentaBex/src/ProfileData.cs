@@ -2,8 +2,8 @@ using System.IO;
 using Allalor.Igloo.SaveGame.Serialization;
 
 /// <summary>
-/// Profile statistics and rate-popup state. There is only version 0, so every field is read
-/// unconditionally. Adding a field needs a version bump and a guarded read.
+/// Profile statistics and rate-popup state. Version 1 added the last synced user name, read only
+/// from files of version 1 or more. Adding a field needs a version bump and a guarded read.
 /// </summary>
 public class ProfileData : ISerializable<ProfileData>
 {
@@ -29,7 +29,7 @@ public class ProfileData : ISerializable<ProfileData>
     // For each new version of your data, increment this method result by one
     public int CurVersion
     {
-        get { return 0; }
+        get { return 1; }
     }
 
     // Implement this method to read your datas
@@ -52,7 +52,10 @@ public class ProfileData : ISerializable<ProfileData>
         SerializerValue<int>.Read(aBinReader, out m_NbGamesPlayedLastTimeRatePopupShown);
         // The long follows the int, so changing either type shifts every byte after it.
         SerializerValue<long>.Read(aBinReader, out m_LastTimeRatePopupDisplayed);
-        
+        if (aVersion >= 1)
+        {
+            SerializerValue<string>.Read(aBinReader, out lastSyncUserName);
+        }
         
 
         // Return your objet
@@ -79,6 +82,7 @@ public class ProfileData : ISerializable<ProfileData>
         SerializerValue<bool>.Write(aBinWriter, m_ShouldRatePopupBeShownLater);
         SerializerValue<int>.Write(aBinWriter, m_NbGamesPlayedLastTimeRatePopupShown);
         SerializerValue<long>.Write(aBinWriter, m_LastTimeRatePopupDisplayed);
+        SerializerValue<string>.Write(aBinWriter, lastSyncUserName);
     
     }
 }

@@ -10,6 +10,7 @@ public class SaveDataTests
     {
         GameHost vGame = GameHost.Start();
         IglooSaveGameManager vSave = MonoSingleton<IglooSaveGameManager>.Instance;
+        vSave.DataProfile.lastSyncUserName = "ann";
         vSave.SaveFavoriteColor(3);
         vSave.SaveOfflinePlayerName("Ann, {1|2}");
         vSave.SaveGameOptionPrefs(false, true, false);
@@ -23,6 +24,7 @@ public class SaveDataTests
             vSave = MonoSingleton<IglooSaveGameManager>.Instance;
             Assert.Equal(3, vSave.DataProfile.m_FavoriteColor);
             Assert.Equal("Ann, {1|2}", vSave.DataProfile.m_OfflinePlayerName);
+            Assert.Equal("ann", vSave.DataProfile.lastSyncUserName);
             Assert.False(vSave.DataGamePrefs.m_DeadTileActivated);
             Assert.True(vSave.DataGamePrefs.m_FieldsActivated);
             Assert.Equal(new List<int> { 2, 5 }, vSave.DataGamePrefs.m_ExpansionsSelected);
