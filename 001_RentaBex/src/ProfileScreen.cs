@@ -317,11 +317,9 @@ public class ProfileScreen : BaseScreen
 
 		string lperson = "N/A";
 
-		// Read before the login check, so OnlineAccount must be non-null even on the offline
-		// branch.
-		com.zenmerix.Player connectedPlayer = MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer;
 		if (MonoSingleton<AsmodeeManager2>.Instance.IsLoggedIn)
 		{
+			com.zenmerix.Player connectedPlayer = MonoSingleton<AsmodeeManager2>.Instance.OnlineAccount.ConnectedPlayer;
 			CleanupPlayerAvatarLoader();
 			if (m_playerAvatarLoader == null) {
 				m_playerAvatarLoader = new PlayerAvatarLoader();
