@@ -54,13 +54,16 @@ public class InvitationPopup : BaseScreen
 
     protected override void OnAwake() {
         base.OnAwake();
-        // A decline arriving from elsewhere closes this popup. It is unsubscribed in OnDestroy, so
-        // the handler never outlives the screen.
+        // A decline of this popup's game arriving from elsewhere closes it. It is unsubscribed in
+        // OnDestroy, so the handler never outlives the screen.
         MonoSingleton<GenericEventManager>.Instance.AddListener<InvitationAnsweredRequest>(EGlobalEvent.OnDeclineInvite, OnDeclineInvite);
     }
 
     void OnDeclineInvite(InvitationAnsweredRequest request)
     {
+        if (request.game_id != m_GameId)
+            return;
+
         // Marks the popup as a cancelled game before removing it, so a pending game-list callback
         // does not join the room.
         m_isDecline = true;
