@@ -864,8 +864,8 @@ namespace NodeEditorFramework
             return retVal;
         }
         /// <summary>
-        /// For each current anchor, adds its fitting count and subtracts the count of the first
-        /// anchor from before. Regions are keyed by reference, so regions not in the
+        /// For each current anchor, adds its fitting count and subtracts the count the anchor at the
+        /// same position had before, if any. Regions are keyed by reference, so regions not in the
         /// before-snapshot skip the subtraction.
         /// </summary>
         public float CalculateAttackAnchorChanceByAction(Region r, CarcPlayer carcPlayer)
@@ -875,7 +875,7 @@ namespace NodeEditorFramework
             {
                 if (BoardDataBefore._AttackAncoreChancebyRegion.ContainsKey(r))
                 {
-                    var v = BoardDataBefore._AttackAncoreChancebyRegion[r].First(y => y.position != anchor.position);
+                    var v = BoardDataBefore._AttackAncoreChancebyRegion[r].FirstOrDefault(y => y.position.Equals(anchor.position));
                     if (v != null)
                     {
                         retVal -= v.fittingTileToAttackCount;
