@@ -6,7 +6,7 @@ using com.zenmerix.async;
 /// Keeps the chat history, a separate list of admin messages, and shows a popup when the server
 /// blocks the connected player's chat.
 /// </summary>
-public class OnlineChat
+public class OnlineChat : IDisposable
 {
     public const int ADMIN_PLAYER_ID = 0;
 
@@ -23,7 +23,7 @@ public class OnlineChat
 
     public ChatHistoryEntry LastMessage { get { return Messages.Count > 0 ? Messages[Messages.Count - 1] : null; } }
 
-    ~OnlineChat()
+    public void Dispose()
     {
         if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager != null && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection != null)
         {

@@ -20,7 +20,9 @@ public class OnlineInvitationWorkflow
 
 	}
 
-	public OnlinePrivateGameRoom GameRoom { get; private set; }
+	private OnlinePrivateGameRoom m_GameRoom;
+	/// <summary>The room left or replaced is disposed, so it stops handling server events.</summary>
+	public OnlinePrivateGameRoom GameRoom { get { return m_GameRoom; } private set { m_GameRoom?.Dispose(); m_GameRoom = value; } }
 
 	~OnlineInvitationWorkflow()
 	{

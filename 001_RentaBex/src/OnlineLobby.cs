@@ -6,9 +6,9 @@ using com.zenmerix.@async;
 
 /// <summary>
 /// Lobby-scoped view of the server: chat, public game list and the players currently present, all
-/// fed by server connection events subscribed for this object's lifetime.
+/// fed by server connection events subscribed until Dispose.
 /// </summary>
-public class OnlineLobby
+public class OnlineLobby : IDisposable
 {
     public List<AsmodeePlayer> Players { get; private set; } = new List<AsmodeePlayer>();
 
@@ -48,9 +48,11 @@ public class OnlineLobby
     // DESTROY
     // ---------------------------------------------------------------------------
 
-    ~OnlineLobby()
+    public void Dispose()
     {
         Chat.OnMessageReceived -= DispatchReceivedMessage;
+        Chat.Dispose();
+        GameList.Dispose();
 
         Chat     = null;
         GameList = null;

@@ -11,7 +11,9 @@ public class OnlineLobbyWorkflow
     public Action OnLobbyEntered;
     public Action OnLobbyExited;
 
-    public OnlineLobby Lobby { get; private set; }
+    private OnlineLobby m_Lobby;
+    /// <summary>The lobby left or replaced is disposed, so it stops handling server events.</summary>
+    public OnlineLobby Lobby { get { return m_Lobby; } private set { m_Lobby?.Dispose(); m_Lobby = value; } }
 
     private STATE _state;
 
@@ -181,8 +183,7 @@ public class OnlineLobbyWorkflow
 
         _state = STATE.OUT;
 
-        // The old lobby unsubscribes only in its finalizer, so it can keep receiving events until
-        // collected.
+        // Disposing the old lobby unsubscribes it from the server events.
         Lobby = null;
 
         MonoSingleton<GenericEventManager>.Instance.DispatchAsync(EGlobalEvent.OnMainLobbyExited);

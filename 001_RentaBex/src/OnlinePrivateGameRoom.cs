@@ -8,7 +8,7 @@ using com.zenmerix.@async;
 /// Tracks invitation confirmations; it first waits for one status report for its game, then follows
 /// invitation answers.
 /// </summary>
-public class OnlinePrivateGameRoom : OnlineBaseGameRoom
+public class OnlinePrivateGameRoom : OnlineBaseGameRoom, IDisposable
 {
     public Action          OnIsFull;
     public bool            IsInitialized { get; private set; }
@@ -25,7 +25,7 @@ public class OnlinePrivateGameRoom : OnlineBaseGameRoom
     /// <summary>
     /// Exactly one of the two events is subscribed at any time, chosen by IsInitialized.
     /// </summary>
-    ~OnlinePrivateGameRoom()
+    public void Dispose()
     {
         if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager != null && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection != null)
         {

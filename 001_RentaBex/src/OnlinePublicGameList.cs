@@ -6,7 +6,7 @@ using com.zenmerix.@async;
 /// <summary>
 /// Latest public game list sent by the server while in the lobby.
 /// </summary>
-public class OnlinePublicGameList
+public class OnlinePublicGameList : IDisposable
 {
     public List<GameDetails> Games { get; private set; } = new List<GameDetails>();
 
@@ -17,7 +17,7 @@ public class OnlinePublicGameList
         MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection.LobbyGameListEvent += OnLobbyGameListEvent;
     }
 
-    ~OnlinePublicGameList()
+    public void Dispose()
     {
         if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager != null && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection != null)
         {

@@ -5,7 +5,7 @@ using com.zenmerix.async;
 /// The waiting room of a public game: created when the player creates or joins one. The players
 /// already in it and those who join later are announced, so the game knows them all when it starts.
 /// </summary>
-public class OnlinePublicGameRoom : OnlineBaseGameRoom
+public class OnlinePublicGameRoom : OnlineBaseGameRoom, System.IDisposable
 {
     public OnlinePublicGameRoom(IGameDetails gameDetails, bool isOwned) : base(gameDetails, isOwned)
     {
@@ -16,7 +16,7 @@ public class OnlinePublicGameRoom : OnlineBaseGameRoom
         }
     }
 
-    ~OnlinePublicGameRoom()
+    public void Dispose()
     {
         if (MonoSingleton<AsmodeeManager2>.IsInstantiated && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager != null && MonoSingleton<AsmodeeManager2>.Instance.ConnectionManager._ServerConnection != null)
         {

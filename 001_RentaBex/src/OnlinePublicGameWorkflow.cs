@@ -30,7 +30,9 @@ public class OnlinePublicGameWorkflow
         }
     }
     
-    public OnlinePublicGameRoom GameRoom { get; private set; }
+    private OnlinePublicGameRoom m_GameRoom;
+    /// <summary>The room left or replaced is disposed, so it stops handling server events.</summary>
+    public OnlinePublicGameRoom GameRoom { get { return m_GameRoom; } private set { m_GameRoom?.Dispose(); m_GameRoom = value; } }
 
     public void Create(int aPlayerCount, GameConfiguration.GameMode aGameMode, int aMinKarma, int aMinRank,
         int aGameClock, GameInfo gameInfo)

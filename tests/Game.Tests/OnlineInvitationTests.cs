@@ -6,12 +6,12 @@ using Xunit;
 
 public class OnlineInvitationTests
 {
-    /// <summary>A friend invites the player to a private game of two, the way the program's own invitation workflow does.</summary>
-    private static void Invite(ServerConnection aFriend, int aInvitedId)
+    /// <summary>A friend invites the players to a private game of them all, the way the program's own invitation workflow does.</summary>
+    private static void Invite(ServerConnection aFriend, params int[] aInvitedIds)
     {
         CarcGameConfigurationData vData = new CarcGameConfigurationData { GameVersions = 1, Events = new List<IEvent>() };
-        GameConfiguration vConfiguration = new GameConfiguration { name = "invitation", min_players = 2, max_players = 2, first_player = 1, @private = true, data = ByteConverter.ObjectToByteArray(vData) };
-        aFriend.CreateInvitationGame(vConfiguration, new List<int> { aInvitedId });
+        GameConfiguration vConfiguration = new GameConfiguration { name = "invitation", min_players = aInvitedIds.Length + 1, max_players = aInvitedIds.Length + 1, first_player = 1, @private = true, data = ByteConverter.ObjectToByteArray(vData) };
+        aFriend.CreateInvitationGame(vConfiguration, new List<int>(aInvitedIds));
     }
 
     [Fact]
@@ -39,6 +39,35 @@ public class OnlineInvitationTests
             Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return vAnswers.Count == 2 && AsmodeeManager2.Instance.IsInPrivateRoom; }));
             Assert.Equal("True", vAnswers[1]);
             vClient.Disconnect(true);
+        }
+    }
+
+    /// <summary>
+    /// Invited with another player to a game of three, the player accepts; the room of the
+    /// invitation is replaced by the room joined, so the other's accept fills the room once.
+    /// </summary>
+    [Fact]
+    public void AnInvitationOfThreeIsFullOnceTheOtherAcceptsToo()
+    {
+        ServerHost.Start();
+        string vMe = ServerHost.NewAccount("secret1"), vFriend = ServerHost.NewAccount("secret2"), vThird = ServerHost.NewAccount("secret3");
+        using (GameHost vGame = GameHost.Start())
+        {
+            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
+            ServerConnection vClient = ServerHost.Connect(vFriend), vThirdClient = ServerHost.Connect(vThird);
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); vThirdClient.Update(); return AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby.Players.FindAll(p => p.Name == vFriend || p.Name == vThird).Count == 2; }));
+            int vFull = 0;
+            MonoSingleton<GenericEventManager>.Instance.AddListener(EGlobalEvent.OnMatchMakingLobbyFull, () => vFull++);
+
+            Invite(vClient, ServerHost.Account(vMe).Id, ServerHost.Account(vThird).Id);
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); vThirdClient.Update(); return vGame.Run("screens").StartsWith("screens: InvitePopup"); }));
+            vGame.Run("call InvitePopup.OnOkClick");
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); vThirdClient.Update(); return AsmodeeManager2.Instance.IsInPrivateRoom; }));
+            vThirdClient.AcceptInvitation(AsmodeeManager2.Instance.OnlineInvitationWorkflow.GameRoom.GameDetails.game_id);
+            ServerHost.Until(vGame, () => { vClient.Update(); vThirdClient.Update(); return vFull > 1; }, 3);
+            Assert.Equal(1, vFull);
+            vClient.Disconnect(true);
+            vThirdClient.Disconnect(true);
         }
     }
 

@@ -27,6 +27,37 @@ public class OnlineLobbyTests
     }
 
     /// <summary>
+    /// A local game leaves the lobby and the menu after it enters it again: the lobby left is done
+    /// with, so a chat message reaches the lobby's chat once.
+    /// </summary>
+    [Fact]
+    public void ALobbyLeftForALocalGameNoLongerTakesTheChat()
+    {
+        ServerHost.Start();
+        string vMe = ServerHost.NewAccount("secret1"), vOther = ServerHost.NewAccount("secret2");
+        using (GameHost vGame = GameHost.Start())
+        {
+            Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
+            OnlineLobby vLeft = AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby;
+            foreach (string vCommand in new[] { "call GameListScreen.OnBackClick", "call MainMenuScreen.OnLocalClick", "call PlayerSelectionScreen.OnNextClick", "call ExpansionSelectionScreen.OnNextClick",
+                "call GameplayOptionsScreen.OnNextClick", "call GameOverviewScreen.OnGoClick", "wait 1", "call HUDScreen.GameMenu", "call PauseScreen.OnLeaveGameBtnPressed", "click GenericPopup/Btn_Confirm" })
+            {
+                vGame.Run(vCommand);
+            }
+            Assert.True(ServerHost.Until(vGame, () => AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != null && AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby != vLeft));
+
+            int vReceived = 0;
+            MonoSingleton<GenericEventManager>.Instance.AddListener<OnlineChat.OnGameChatMessageData>(EGlobalEvent.OnLobbyChatMessage, m => vReceived += m.entry.text == "hi" ? 1 : 0);
+            ServerConnection vClient = ServerHost.Connect(vOther);
+            Assert.True(ServerHost.Until(vGame, () => { vClient.Update(); return AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby.Players.Exists(p => p.Name == vOther); }));
+            vClient.MultiCastChatRequest("hi");
+            ServerHost.Until(vGame, () => { vClient.Update(); return vReceived > 1; }, 2);
+            Assert.Equal(1, vReceived);
+            vClient.Disconnect(true);
+        }
+    }
+
+    /// <summary>
     /// The second program is logged in; the program logs in from the main menu's online button and
     /// the game list it opens starts without an error and shows how many players are online.
     /// </summary>
