@@ -39,8 +39,9 @@ public class OnlineLobbyTests
         {
             Assert.True(ServerHost.EnterLobby(vGame, vMe, "secret1"));
             OnlineLobby vLeft = AsmodeeManager2.Instance.OnlineLobbyWorkflow.Lobby;
-            foreach (string vCommand in new[] { "call GameListScreen.OnBackClick", "call MainMenuScreen.OnLocalClick", "call PlayerSelectionScreen.OnNextClick", "call ExpansionSelectionScreen.OnNextClick",
-                "call GameplayOptionsScreen.OnNextClick", "call GameOverviewScreen.OnGoClick", "wait 1", "call HUDScreen.GameMenu", "call PauseScreen.OnLeaveGameBtnPressed", "click GenericPopup/Btn_Confirm" })
+            vGame.Run("call GameListScreen.OnBackClick");
+            PersonTurnTests.StartPersonAgainstAI(vGame);
+            foreach (string vCommand in new[] { "call HUDScreen.GameMenu", "call PauseScreen.OnLeaveGameBtnPressed", "click GenericPopup/Btn_Confirm" })
             {
                 vGame.Run(vCommand);
             }
